@@ -28,7 +28,7 @@ public class BasicInteract : MonoBehaviour
 		{
 			// Stays null if UIManager is missing at Awake or the touch area is not a
 			// UITouchInteract. Update relies on it.
-			touchInteract = uiManager.touchArea[(int)UIManager.TouchAreaType.Interact] as UITouchInteract;
+			touchInteract = uiManager.touchArea[(int)UITouchArea.UIControl.Interact] as UITouchInteract;
 		}
 	}
 

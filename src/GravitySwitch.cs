@@ -37,8 +37,8 @@ public class GravitySwitch: MonoBehaviour, IGameSerializable
         UIManager uim = UIManager.Instance;
         if(uim != null)
         {
-            // Interaction input comes from the jump touch area; Update requires this to be found.
-            touchInteract = uim.touchArea[(int)UIManager.ButtonType.Jump] as UITouchInteract;
+            // Interaction input comes from the interact touch area; Update requires this to be found.
+            touchInteract = uim.touchArea[(int)UITouchArea.UIControl.Interact] as UITouchInteract;
         }
     }   
 	private void Update()

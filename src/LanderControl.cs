@@ -136,7 +136,7 @@ public class LanderControl : MonoBehaviour
         touchArea = UIManager.Instance.touchArea;
         // Cached once; assumes the Interact slot of the touch area array holds a UITouchInteract,
         // otherwise this is null.
-        touchInteract = touchArea[(int)UITouchAction.TouchArea.Interact] as UITouchInteract;
+        touchInteract = touchArea[(int)UITouchArea.UIControl.Interact] as UITouchInteract;
         // Stores the modifier distance before piloting changes it, so the camera can lerp back to
         // it.
         cameraDefaultDistance = cameraModifier.distance;
@@ -705,11 +705,11 @@ public class LanderControl : MonoBehaviour
 
             inputDirection = Vector2.zero;
 
-            if (touchArea[(int)UITouchAction.TouchArea.Left].Touched())
+            if (touchArea[(int)UITouchArea.UIControl.MoveLeft].Touched())
             {
                 inputDirection.x += -1f;
             }
-            if (touchArea[(int)UITouchAction.TouchArea.Right].Touched())
+            if (touchArea[(int)UITouchArea.UIControl.MoveRight].Touched())
             {
                 inputDirection.x += 1f;
             }
@@ -743,10 +743,10 @@ public class LanderControl : MonoBehaviour
             if (externalControled != null)
             {
                 // While piloted, Left and Right act as side thrusters instead of movement.
-                inputThrottle = touchArea[(int)UITouchAction.TouchArea.Fire].Touched();
-                inputThrottleLeft = touchArea[(int)UITouchAction.TouchArea.Left].Touched();
-                inputThrottleRight = touchArea[(int)UITouchAction.TouchArea.Right].Touched();
-                inputOrientToGravity = (groundCollider == null) && touchArea[(int)UITouchAction.TouchArea.Fire1].Touched();
+                inputThrottle = touchArea[(int)UITouchArea.UIControl.Jump].Touched();
+                inputThrottleLeft = touchArea[(int)UITouchArea.UIControl.MoveLeft].Touched();
+                inputThrottleRight = touchArea[(int)UITouchArea.UIControl.MoveRight].Touched();
+                inputOrientToGravity = (groundCollider == null) && touchArea[(int)UITouchArea.UIControl.ThrowBubble].Touched();
             }
 
             if (externalRequested != null)

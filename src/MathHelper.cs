@@ -166,6 +166,28 @@ public partial class MathHelper {
 		return Vector2Rotate(v1, angle);
 	}
 	
+	/// <summary>
+	/// Intersection of the infinite lines a1-a2 and b1-b2. Parallel lines return false with res set
+	/// to a1.
+	/// </summary>
+	public static bool Vector2GetLineIntersectionPoint(Vector2 a1, Vector2 a2, Vector2 b1, Vector2 b2, out Vector2 res)
+	{
+		Vector2 da = a2 - a1;
+		Vector2 db = b2 - b1;
+		float denom = da.x * db.y - da.y * db.x;
+
+		if (Mathf.Abs(denom) < 0.00001f)
+		{
+			res = a1;
+			return false;
+		}
+
+		Vector2 dab = b1 - a1;
+		float t = (dab.x * db.y - dab.y * db.x) / denom;
+		res = a1 + da * t;
+		return true;
+	}
+	
 	public static bool Vector2GetSegmentLineIntersectionPoint(Vector2 s1, Vector2 s2, Vector2 l1, Vector2 l2, out Vector2 res)
 	{
 		if (Vector2GetLineIntersectionPoint(l1, l2, s1, s2, out res))

@@ -5,6 +5,7 @@ public class ObjectUniqueID : MonoBehaviour
     [System.Flags]
     public enum SerializableFlags
     {
+        None = 0,
         Transform = (1 << 0),
         ActiveSelf = (1 << 1),
     }

@@ -10,7 +10,7 @@ public class PathDefinition : MonoBehaviour
 	public Transform[] nodes;
 	public float bezierCPOffset=0.5f;
 
-	public IEnumerator<Transform> GetPathEnumerator(Vector3? position, bool loopPath, int direction)
+	public IEnumerator<Transform> GetPathEnumerator(Vector3? position, bool loopPath, int direction = 1)
 	{
 		if (nodes==null || nodes.Length<1)
 		{

@@ -12,7 +12,7 @@ public class PhysicsHelper
     // dodesn't allow to change the physics 2D queries settings in the middle of a fixed update cycle. Use the following methods to make sure
     // to detect is start collider state. The reason is to avoid specifing manually the setting (true or false) for each call
     // since it may be confusing.
-    public static RaycastHit2D Raycast2D(Vector2 origin, Vector2 direction, float distance, int layerMask, bool startInColliders)
+    public static RaycastHit2D Raycast2D(Vector2 origin, Vector2 direction, float distance, int layerMask, bool startInColliders = false)
     {
         // The setting is global, so it is saved and put back around this one query and other
         // queries in the same step keep the setting they rely on.
@@ -47,7 +47,7 @@ public class PhysicsHelper
         return new RaycastHit2D();
     }
 
-    public static RaycastHit2D Linecast2D(Vector2 start, Vector2 end, int layerMask, bool startInColliders)
+    public static RaycastHit2D Linecast2D(Vector2 start, Vector2 end, int layerMask, bool startInColliders = false)
     {
         bool tmp = Physics2D.queriesStartInColliders;
         Physics2D.queriesStartInColliders = startInColliders;
@@ -98,7 +98,7 @@ public class PhysicsHelper
     }
 
     // Does a raycast on left side and right side of the Transform and outputs the results 
-    public static void DoubleRaycastDown(Vector3 rayOrigin, Vector3 rayDirection, float rayLength, Vector2 rayOffset, int defaultTerrainLayerMask, out RaycastHit2D leftHitInfo, out RaycastHit2D rightHitInfo, Collider2D[] excludeColliders)
+    public static void DoubleRaycastDown(Vector3 rayOrigin, Vector3 rayDirection, float rayLength, Vector2 rayOffset, int defaultTerrainLayerMask, out RaycastHit2D leftHitInfo, out RaycastHit2D rightHitInfo, Collider2D[] excludeColliders = null)
     {
         // NOTE: II inverse two time because our ray direction is facing down and else we would use Vector3.Cross(Vector3.back, direction) which is practical at some point for perp() alteration
         Vector3 orientationUp = -rayDirection;

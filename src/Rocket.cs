@@ -16,7 +16,7 @@ public class Rocket : MonoBehaviour {
 	void OnTriggerEnter2D (Collider2D col) {
 		if(col.CompareTag("Enemy"))
 		{
-			Messenger.Send(col.gameObject, "Damage");
+			Messenger.Send<DamageEvent>(col.gameObject, "Damage", new DamageEvent { damageSender = gameObject, damageAmount = 10 });
 			OnExplode();
 			Destroy(gameObject);
 		} 

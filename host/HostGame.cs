@@ -1,0 +1,181 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Host
+{
+	// Does the engine's part for the game: boots scene 0, runs frames, feeds the player's input, tells what the screen shows.
+	public static class HostGame
+	{
+		static readonly string[] areas = { "left", "right", "jump", "throw", "interact" };
+		static readonly List<Action> atFrameStart = new List<Action>();
+
+		public static bool Quit { get { return Engine.quitRequested; } }
+
+		public static void Boot(string saveFolder, int width, int height, Action<string> log)
+		{
+			Engine.Reset();
+			Engine.SetLog(log);
+			Engine.persistentDataPath = saveFolder;
+			Screen.SetResolution(width, height, false);
+			Engine.FrameStart = () => { foreach (Action a in atFrameStart) a(); atFrameStart.Clear(); };
+			Scenes.Register();
+			Application.LoadLevel(0);
+			// Unity shows the boot scene, then GameManager loads the spawn world system's scene.
+			for (int i = 0; i < 600 && (Application.loadedLevel == 0 || GameManager.Instance.IsLoadingInProgress()); i++)
+				Frame();
+			Frames(30);
+		}
+
+		public static void Frame()
+		{
+			Engine.Frame();
+		}
+
+		public static void Frames(int count)
+		{
+			for (int i = 0; i < count && !Quit; i++)
+				Frame();
+		}
+
+		public static void Seconds(float seconds)
+		{
+			Frames(Mathf.CeilToInt(seconds / Engine.frameTime));
+		}
+
+		// Applies one input line; returns an error text, or null when it was applied.
+		public static string Apply(string line)
+		{
+			string[] w = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			string rest = line.Length > w[0].Length ? line.Substring(w[0].Length + 1) : "";
+			switch (w[0])
+			{
+				case "press":
+				case "release":
+				case "tap":
+					int area = Array.IndexOf(areas, w.Length > 1 ? w[1] : "");
+					if (area < 0) return "touch areas: " + string.Join(", ", areas);
+					GameObject target = UIManager.Instance.touchArea[area].gameObject;
+					if (!target.activeInHierarchy) return w[1] + " area is hidden";
+					Vector2 at = Vector2.zero;
+					if (w[0] != "release") atFrameStart.Add(() => UIInput.PointerDown(target, at, area));
+					if (w[0] == "tap") Frame();
+					if (w[0] != "press") atFrameStart.Add(() => UIInput.PointerUp(target, at, area));
+					Frame();
+					return null;
+				case "key":
+					KeyCode key;
+					if (w.Length < 2 || !Enum.TryParse(w[1], true, out key)) return "key <KeyCode>";
+					atFrameStart.Add(() => Input.SetKey(key, true));
+					Frame();
+					atFrameStart.Add(() => Input.SetKey(key, false));
+					Frame();
+					return null;
+				case "click":
+					Vector3 p = Point(w, 1);
+					atFrameStart.Add(() => Input.SetMouse(p, 0, true));
+					Frame();
+					atFrameStart.Add(() => Input.SetMouse(p, 0, false));
+					Frame();
+					return null;
+				case "drag":
+					Vector3 from = Point(w, 1), to = Point(w, 3);
+					int steps = w.Length > 5 ? int.Parse(w[5]) : 10;
+					for (int i = 0; i <= steps; i++)
+					{
+						Vector3 q = Vector3.Lerp(from, to, i / (float)steps);
+						atFrameStart.Add(() => Input.SetMouse(q, 0, true));
+						Frame();
+					}
+					atFrameStart.Add(() => Input.SetMouse(to, 0, false));
+					Frame();
+					return null;
+				case "scroll":
+					float d = float.Parse(w[1], CultureInfo.InvariantCulture);
+					atFrameStart.Add(() => Input.SetScroll(d));
+					Frame();
+					atFrameStart.Add(() => Input.SetScroll(0f));
+					Frame();
+					return null;
+				case "button":
+					GameObject button = FindActive(rest);
+					if (button == null) return "no button named " + rest;
+					atFrameStart.Add(() => UIInput.Click(button));
+					Frame();
+					return null;
+				case "type":
+				case "typing":
+					atFrameStart.Add(() => { UIInput.Type(rest); if (w[0] == "type") UIInput.Submit(); });
+					Frame();
+					return null;
+				case "wait":
+					string n = w.Length > 1 ? w[1] : "1";
+					if (n.EndsWith("s")) Seconds(float.Parse(n.TrimEnd('s'), CultureInfo.InvariantCulture));
+					else Frames(int.Parse(n));
+					return null;
+				case "show":
+					return null;
+				case "quit":
+					Application.Quit();
+					return null;
+			}
+			return "unknown input: " + w[0] + " (press|release|tap <area>, key <KeyCode>, click x y, drag x1 y1 x2 y2 [frames], scroll d, button <name>, type <text>, typing <text>, wait N|Ns, show, quit)";
+		}
+
+		static Vector3 Point(string[] w, int i)
+		{
+			return new Vector3(float.Parse(w[i], CultureInfo.InvariantCulture), float.Parse(w[i + 1], CultureInfo.InvariantCulture), 0f);
+		}
+
+		public static GameObject FindActive(string name)
+		{
+			return UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+		}
+
+		// What the screen would show, in one line.
+		public static string Status()
+		{
+			var s = new StringBuilder();
+			s.Append("scene=").Append(string.Join("+", Scenes.Loaded()));
+			if (Time.timeScale == 0f) s.Append(" paused");
+			GameManager gm = GameManager.Instance;
+			PlayerControl player = gm != null ? gm.player : null;
+			if (player != null)
+			{
+				Transform t = player.transform;
+				s.Append(" player=").Append(V(t.position)).Append(' ').Append(player.state).Append(player.IsFacingRight() ? " right" : " left");
+				s.Append(" parent=").Append(t.parent != null ? t.parent.name : "-");
+			}
+			UIManager ui = UIManager.Instance;
+			if (ui != null)
+			{
+				s.Append(" bubbles=").Append(ui.bubbles.text).Append(" lives=").Append(ui.lives.text);
+				s.Append(" stars=").Append(ui.stars.Count(r => r.gameObject.activeSelf));
+				var open = UnityEngine.Object.FindObjectsOfType<UIPanel>().Where(p => p.State == UIPanel.UIState.Active && p.gameObject.activeInHierarchy).Select(p => p.name);
+				s.Append(" panels=[").Append(string.Join(",", open)).Append(']');
+				UITouchArea[] a = ui.touchArea;
+				s.Append(" areas=[").Append(string.Join(",", a.Select(x => x.gameObject.activeInHierarchy ? x.TouchActionId.ToString() : "-"))).Append(']');
+			}
+			if (gm != null && gm.lander != null)
+			{
+				GameObject pilot = gm.lander.GetExternalControled();
+				s.Append(" lander=").Append(V(gm.lander.transform.position)).Append(" pilot=").Append(pilot != null ? pilot.name : "-");
+			}
+			if (GConsole.Instance != null && GConsole.Instance.uGUI != null && GConsole.Instance.uGUI.gameObject.activeInHierarchy)
+				s.Append(" console");
+			// ed (issue #20): the runtime level editor's state in the edit scene, from Scenes.Editor.cs.
+			s.Append(Scenes.EditorStatus());
+			return s.ToString();
+		}
+
+		public static string V(Vector3 v)
+		{
+			return "(" + v.x.ToString("0.0", CultureInfo.InvariantCulture) + "," + v.y.ToString("0.0", CultureInfo.InvariantCulture) + ")";
+		}
+	}
+}

@@ -1,0 +1,66 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using static Host.Build;
+
+namespace Host
+{
+	public static partial class Scenes
+	{
+		// A world-system scene: its SceneController at the root, spawn points and a planet.
+		static void WorldSystem(string name, int index)
+		{
+			GameObject root = Obj(name);
+			var scene = Add<SceneController>(root, c => { c.scene = name; c.teleportPipes = new TeleportPipe[0]; });
+			GameObject spawn = Obj("PlayerSpawn", root.transform, 0f, 20.6f);
+			GameObject landerSpawn = Obj("LanderSpawn", root.transform, 7f, 19.4f);
+			landerSpawn.transform.rotation = Quaternion.Euler(0f, 0f, -20f);
+			scene.playerSpawnPoints = new[] { spawn.transform };
+			scene.landerSpawnPoints = new[] { landerSpawn.transform };
+			World world = Planet("Planet", root.transform, 0f, 0f, Circle(20f, 48));
+			var saved = new List<ObjectUniqueID> { Id(world.gameObject, Guid(index, 1), ObjectUniqueID.SerializableFlags.None) };
+			scene.savedObjects = saved.ToArray();
+		}
+
+		// A planet: PolygonWorld + World from its outline, with its gravity zone; baked once awake.
+		public static World Planet(string name, Transform parent, float x, float y, Vector2[] outline)
+		{
+			GameObject go = Obj(name, parent, x, y, "Ground", Terrain);
+			Add<MeshFilter>(go, f => f.sharedMesh = new Mesh());
+			Add<MeshRenderer>(go, r => r.sharedMaterials = new[] { Material("Ground"), Material("Grass") });
+			go.AddComponent<PolygonCollider2D>();
+			Add<PolygonWorld>(go, p => p.polygonDatas = new List<PolygonData> { new PolygonData { points = outline.ToList() } });
+			GameObject zone = Obj("LocalGravity", go.transform, 0f, 0f, null, LocalGravityLayer);
+			Add<PolygonCollider2D>(zone, c => c.isTrigger = true);
+			zone.AddComponent<MeshFilter>();
+			var gravity = Add<LocalGravity>(zone, g => { g.priority = 0; g.gravity = Vector3.zero; });
+			World world = Add<World>(go, w =>
+			{
+				w.grasslandMap = new GrasslandMap();
+				w.bubbleAreas = new List<BubbleArea>();
+				w.plants = new AnimateSpawn[0];
+				w.items = new AnimateSpawn[0];
+				w.onGrasslandFilled = new World.GrasslandFilledEvent();
+				w.grasslandMesh = go.GetComponent<MeshFilter>();
+				w.localGravityArea = gravity;
+				w.bubbleAnimationCurve = Curve(0f, 1f);
+			});
+			AfterAwake(go, () =>
+			{
+				go.GetComponent<PolygonWorld>().UpdateWorld();
+				world.grasslandCount = world.grasslandMap.Count;
+			});
+			return world;
+		}
+
+		static void Inside()
+		{
+			GameObject root = Obj(names[3]);
+			var scene = Add<SceneController>(root, c => { c.scene = names[3]; c.teleportPipes = new TeleportPipe[0]; c.landerAllowed = false; });
+			scene.playerSpawnPoints = new[] { Obj("PlayerSpawn", root.transform, 0f, 20.6f).transform };
+			scene.disablePoint = Obj("LanderPark", root.transform, 0f, -500f).transform;
+			Planet("Cave", root.transform, 0f, 0f, Circle(20f, 32));
+			scene.savedObjects = new ObjectUniqueID[0];
+		}
+	}
+}

@@ -1,0 +1,340 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using static Host.Build;
+
+namespace Host
+{
+	// The game's scenes, built in code in place of Unity's scene files (build index order).
+	public static partial class Scenes
+	{
+		public const int Player = 8, Enemies = 9, Projectiles = 10, Terrain = 12, LocalGravityLayer = 13, Map = 21;
+		public static readonly string[] names = { "Preload", "WorldSystem1", "WorldSystem2", "InsidePipe1", "EditLevel" };
+
+		public static void Register()
+		{
+			LayerMask.SetLayerName(Player, "Player");
+			LayerMask.SetLayerName(Enemies, "Enemies");
+			LayerMask.SetLayerName(Terrain, "Ground");
+			LayerMask.SetLayerName(LocalGravityLayer, "LocalGravity");
+			Engine.RegisterScene(names[0], Boot);
+			Engine.RegisterScene(names[1], () => WorldSystem(names[1], 1));
+			Engine.RegisterScene(names[2], () => WorldSystem(names[2], 2));
+			Engine.RegisterScene(names[3], Inside);
+			Engine.RegisterScene(names[4], EditLevel);
+		}
+
+		public static IEnumerable<string> Loaded()
+		{
+			return Object.FindObjectsOfType<SceneController>().Where(c => !c.dontDestroyOnLoad).Select(c => c.scene);
+		}
+
+		// Build index 0: the persistent objects, then GameManager loads the spawn world system.
+		static void Boot()
+		{
+			GameObject root = Obj("Preload");
+			var preload = Add<SceneController>(root, c => { c.scene = names[0]; c.dontDestroyOnLoad = true; c.teleportPipes = new TeleportPipe[0]; });
+			Obj("SaveManager", root.transform).AddComponent<SaveManager>();
+			Obj("MessengerManager", root.transform).AddComponent<MessengerManager>();
+			Obj("GameplaySettings", root.transform).AddComponent<GameplaySettings>();
+			Obj("InputManager", root.transform).AddComponent<InputManager>();
+			Obj("WorldManager", root.transform).AddComponent<WorldManager>();
+			GameObject audio = Obj("AudioManager", root.transform);
+			audio.AddComponent<AudioManager>();
+			Add<AudioBankMounter>(audio, m => m.BanksToMount.Add("Main"));
+			Add<AdsManager>(Obj("AdsManager", root.transform), a =>
+			{
+				a.onAdsFinished = new AdsManager.AdsFinishedvent();
+				a.onAdsSkipped = new AdsManager.AdsSkippedvent();
+				a.onAdsFailed = new AdsManager.AdsFinishedvent();
+			});
+			Pools(root.transform);
+
+			PlayerControl player = MakePlayer(root.transform);
+			LanderControl lander = MakeLander(root.transform);
+			UIManager ui = MakeUI(root.transform);
+			Camera background = Add<Camera>(Obj("BackgroundCamera", root.transform, 0f, 0f), c => c.fieldOfView = 60f);
+			background.gameObject.AddComponent<BackgroundCamera>();
+			GameObject cam = Obj("MainCamera", root.transform, 0f, 0f, "MainCamera");
+			cam.transform.position = new Vector3(0f, 0f, -100f);
+			Camera main = Add<Camera>(cam, c => c.fieldOfView = 15f);
+			Add<CameraControl>(cam, c => { c.defaultModifier = new CameraModifierValue(); c.backgroundCamera = background; });
+			MakeConsole(ui.transform);
+
+			GameObject gmObject = Obj("GameManager", root.transform);
+			ObjectUniqueID gmId = Id(gmObject, Guid(0, 1), ObjectUniqueID.SerializableFlags.None);
+			var gm = Add<GameManager>(gmObject, g =>
+			{
+				g.player = player;
+				g.lander = lander;
+				g.mainCamera = main;
+				g.backgroundCamera = background;
+				g.cameraModifierUniverseMap = new CameraModifierValue { fieldOfView = 30f, distance = 10000f, trackMode = CameraModifierValue.TrackMode.None, blendTime = 1f, unscaledTime = true };
+				g.sceneInfos = new SceneInfoMap();
+				for (int i = 0; i < names.Length; i++)
+					g.sceneInfos.Add(names[i], new SceneInfo { sceneBuildId = i });
+			});
+			UniverseManager universe = MakeUniverse(gmObject);
+			var saved = new List<ObjectUniqueID> { gmId };
+			for (int i = 0; i < universe.constellations.Length; i++)
+				saved.Add(Id(universe.constellations[i].gameObject, Guid(0, 10 + i), ObjectUniqueID.SerializableFlags.None));
+			preload.savedObjects = saved.ToArray();
+		}
+
+		static void Pools(Transform parent)
+		{
+			GameObject bubble = Prefab("BubblePickup");
+			Add<CircleCollider2D>(bubble, c => { c.radius = 0.5f; c.isTrigger = true; });
+			Add<Rigidbody2D>(bubble, r => r.gravityScale = 0f);
+			var pickup = Add<BubblePickup>(bubble, b => b.healthBonus = 1);
+			bubble.AddComponent<Destroyer>();
+			Add<ObjectPoolManager>(Obj("ObjectPoolManager", parent), m =>
+			{
+				m.bubblePickupPool = new BubblePickupPool { prefab = pickup, initialSize = 8 };
+				m.healthBubblePool = new ProjectilePool { prefab = MakeProjectile("HealthBubble", true), initialSize = 4 };
+			});
+		}
+
+		public static Projectile MakeProjectile(string name, bool health = false)
+		{
+			GameObject go = Prefab(name, "Bullet", Projectiles);
+			Add<CircleCollider2D>(go, c => { c.radius = 0.5f; c.isTrigger = true; });
+			Add<Rigidbody2D>(go, r => r.gravityScale = 0f);
+			var p = go.AddComponent<Projectile>();
+			Add<Destroyer>(go);
+			return p;
+		}
+
+		static PlayerControl MakePlayer(Transform parent)
+		{
+			GameObject go = Obj("Player", parent, 0f, 30f, "Player", Player);
+			Material[] materials = { Material("PlayerDefault"), Material("PlayerGhost") };
+			Add<Rigidbody2D>(go, r => { r.gravityScale = 0f; r.mass = 1f; r.freezeRotation = true; });
+			var body = Add<CircleCollider2D>(go, c => { c.radius = 0.5f; c.offset = new Vector2(0f, 0.5f); });
+			Add<BoxCollider2D>(go, c => { c.size = new Vector2(0.8f, 1.2f); c.offset = new Vector2(0f, 0.9f); });
+			Add<CircleCollider2D>(go, c => { c.radius = 1f; c.offset = new Vector2(0f, 0.8f); c.isTrigger = true; });
+			Add<PlayerHealth>(go);
+			Obj("groundCheck", go.transform, 0f, -0.1f);
+			GameObject trail = Obj("trail", go.transform);
+			trail.AddComponent<ParticleSystem>();
+			trail.AddComponent<ParticlesController>();
+			GameObject jetpack = Obj("jetpackTrail", go.transform);
+			var jetpackTrail = jetpack.AddComponent<ParticleSystem>();
+			GameObject art = Obj("Art", go.transform);
+			Add<SpriteRenderer>(art, r => { r.sharedMaterial = materials[0]; r.sprite = Sprite(); });
+			Add<Animator>(art, a => a.runtimeAnimatorController = Animations.Player());
+			art.AddComponent<AnimEventListener>();
+			GameObject gun = Obj("Gun", art.transform, 0.6f, 0.8f);
+			Add<Gun>(gun, g => { g.rocket = MakeProjectile("BubbleProjectile").GetComponent<Rigidbody2D>(); g.audioEvent = "POP"; });
+			return Add<PlayerControl>(go, p =>
+			{
+				p.bodyColliders = new Collider2D[] { body };
+				p.materials = materials;
+				p.jetpackTrail = jetpackTrail;
+				p.jetPackForceBySpeed = Curve(1f, 0.5f);
+			});
+		}
+
+		static LanderControl MakeLander(Transform parent)
+		{
+			GameObject go = Obj("Lander", parent, 6f, 30f, "LunarLander");
+			Add<Rigidbody2D>(go, r => { r.gravityScale = 0f; r.mass = 2f; });
+			var body = Add<CircleCollider2D>(go, c => { c.radius = 1.2f; c.offset = new Vector2(0f, 1.2f); });
+			Obj("groundCheck", go.transform, 0f, -0.1f);
+			Obj("trail", go.transform).AddComponent<ParticleSystem>();
+			Add<SpriteRenderer>(Obj("Art", go.transform), r => r.sprite = Sprite());
+			var lander = Add<LanderControl>(go, l =>
+			{
+				l.bodyColliders = new Collider2D[] { body };
+				l.throttleForceBySpeed = Curve(1f, 0.5f);
+			});
+			lander.cameraModifier = new CameraModifierValue { fieldOfView = 20f, distance = 150f, trackTarget = go.transform, blendTime = 1f };
+			GameObject door = Obj("Door", go.transform, 0f, 1f);
+			Add<CircleCollider2D>(door, c => { c.radius = 2.5f; c.isTrigger = true; });
+			Add<Rigidbody2D>(door, r => { r.isKinematic = true; r.gravityScale = 0f; });
+			Add<Trigger>(door, t =>
+			{
+				t.playerEnter = new PlayerEvent(); t.playerStay = new PlayerEvent(); t.playerExit = new PlayerEvent();
+				t.landerEnter = new LunarLanderEvent(); t.landerStay = new LunarLanderEvent(); t.landerExit = new LunarLanderEvent();
+				t.playerStay.AddListener(lander.RequestControl);
+			});
+			return lander;
+		}
+
+		static UIPanel Panel(string name, Transform parent, bool active, UIPanel.UISide side = UIPanel.UISide.Top)
+		{
+			GameObject go = Obj(name, parent);
+			Add<RectTransform>(go, r => r.sizeDelta = new Vector2(400f, 300f));
+			return Add<UIPanel>(go, p =>
+			{
+				p.stateAtStart = active ? UIPanel.UIState.Active : UIPanel.UIState.Inactive;
+				p.side = side;
+				p.OnShow = new UIPanelEvent();
+				p.OnHide = new UIPanelEvent();
+			});
+		}
+
+		static Text Label(string name, Transform parent, string text)
+		{
+			GameObject go = Obj(name, parent);
+			go.AddComponent<RectTransform>();
+			return Add<Text>(go, t => t.text = text);
+		}
+
+		static UIButton Button(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
+		{
+			GameObject go = Obj(name, parent);
+			go.AddComponent<RectTransform>();
+			Image image = Add<Image>(go, i => i.sprite = Sprite());
+			return Add<UIButton>(go, b =>
+			{
+				b.targetGraphic = image;
+				b.additionalGraphics = new UIButton.UIButtonGraphic[0];
+				b.onClick.AddListener(onClick);
+			});
+		}
+
+		static UITouchAction[] Actions(params UITouchAction.TouchActionId[] ids)
+		{
+			return ids.Select(id => new UITouchAction { actionId = id, defaultSprite = Sprite(), pressedSprite = Sprite() }).ToArray();
+		}
+
+		static UIManager MakeUI(Transform parent)
+		{
+			GameObject go = Obj("UI", parent);
+			go.AddComponent<RectTransform>();
+			go.AddComponent<Canvas>();
+			var ui = go.AddComponent<UIManager>();
+			ui.bubbles = Label("Bubbles", go.transform, "0");
+			ui.lives = Label("Lives", go.transform, "0");
+			ui.stars = new RectTransform[3];
+			for (int i = 0; i < 3; i++)
+			{
+				GameObject star = Obj("Star" + i, go.transform);
+				ui.stars[i] = star.AddComponent<RectTransform>();
+				Add<Image>(star, im => im.sprite = Sprite());
+				star.SetActive(false);
+			}
+			ui.inputPanel = Panel("InputPanel", go.transform, true, UIPanel.UISide.Bottom);
+			ui.touchArea = new UITouchArea[5];
+			string[] areaNames = { "TouchLeft", "TouchRight", "TouchJump", "TouchThrow", "TouchInteract" };
+			UITouchAction[][] actions =
+			{
+				Actions(UITouchAction.TouchActionId.None),
+				Actions(UITouchAction.TouchActionId.None),
+				Actions(UITouchAction.TouchActionId.Jump, UITouchAction.TouchActionId.TakeOff),
+				Actions(UITouchAction.TouchActionId.ThrowBubble, UITouchAction.TouchActionId.Land),
+				Actions(UITouchAction.TouchActionId.Interact, UITouchAction.TouchActionId.EnterPipe, UITouchAction.TouchActionId.EnterLander, UITouchAction.TouchActionId.ExitLander, UITouchAction.TouchActionId.Satellite),
+			};
+			for (int i = 0; i < 5; i++)
+			{
+				GameObject area = Obj(areaNames[i], ui.inputPanel.transform);
+				area.AddComponent<RectTransform>();
+				Add<Image>(area, im => im.sprite = Sprite());
+				ui.touchArea[i] = i == 4 ? area.AddComponent<UITouchInteract>() : area.AddComponent<UITouchArea>();
+				ui.touchArea[i].touchActions = actions[i];
+				if (i == 4) area.SetActive(false);
+			}
+			ui.blockInputPanel = Panel("BlockInputPanel", go.transform, false);
+			ui.tutorialPanel = Panel("TutorialPanel", go.transform, false);
+			ui.landerTutorialPanel = Panel("LanderTutorialPanel", go.transform, false);
+			ui.satelliteTutorialPanel = Panel("SatelliteTutorialPanel", go.transform, false);
+			ui.satellitePanel = Panel("SatellitePanel", go.transform, false);
+			ui.pausePanel = Panel("PausePanel", go.transform, false);
+			ui.radarPanel = Panel("RadarPanel", go.transform, false, UIPanel.UISide.Right);
+			ui.adsPanel = Panel("AdsPanel", go.transform, false);
+			ui.gameOverPanel = Panel("GameOverPanel", go.transform, false);
+			ui.mapPanel = Panel("MapPanel", go.transform, true, UIPanel.UISide.Right);
+			foreach (UIPanel p in new[] { ui.tutorialPanel, ui.landerTutorialPanel, ui.satelliteTutorialPanel, ui.satellitePanel, ui.pausePanel, ui.gameOverPanel })
+			{
+				UIPanel panel = p;
+				Button(p.name.Replace("Panel", "Close"), p.transform, () => panel.Activate(false));
+			}
+			Button("PauseButton", ui.inputPanel.transform, () => ui.OpenPanel("Pause"));
+			Button("MapButton", ui.mapPanel.transform, () => GameManager.Instance.OpenUniverseMap());
+			GameObject ads = Button("AdsButton", ui.adsPanel.transform, () => { }).gameObject;
+			Add<UnityAdsButton>(ads, a =>
+			{
+				a.zoneId = "rewardedVideo";
+				a.onAdsFinished = new UnityAdsButton.AdsFinishedvent();
+				a.onAdsFailed = new UnityAdsButton.AdsFinishedvent();
+				a.onAdsFinished.AddListener(() => { PlayerHealth h = GameManager.Instance.player.GetComponent<PlayerHealth>(); h.health += 20; h.UpdateHealthBar(); });
+			});
+			ui.newMap = Obj("NewMap", ui.mapPanel.transform);
+			ui.newMap.SetActive(false);
+			GameObject poi = Obj("RadarPOI", ui.radarPanel.transform);
+			ui.radarPOI = Add<PointOfInterest>(poi, p => p.universeTransform = Obj("POIMarker", poi.transform).transform);
+			return ui;
+		}
+
+		static void MakeConsole(Transform parent)
+		{
+			GameObject root = Obj("Console");
+			root.transform.SetParent(parent, false);
+			root.AddComponent<GConsole>();
+			root.AddComponent<GConsoleLoad>();
+			root.AddComponent<GConsoleQuit>();
+			root.AddComponent<GConsoleReset>();
+			root.AddComponent<GConsoleSettings>();
+			GameObject view = Obj("ConsoleView", root.transform);
+			view.AddComponent<RectTransform>();
+			Text output = Label("Output", view.transform, "");
+			GameObject field = Obj("ConsoleInput", view.transform);
+			field.AddComponent<RectTransform>();
+			Text text = Label("Text", field.transform, "");
+			Add<InputField>(field, f => f.textComponent = text);
+			field.AddComponent<GConsoleuGUIInput>();
+			var slots = new GConsoleuGUISuggestion[4];
+			for (int i = 0; i < slots.Length; i++)
+			{
+				GameObject slot = Obj("Suggestion" + i, field.transform);
+				slot.AddComponent<RectTransform>();
+				Label("Text", slot.transform, "");
+				slots[i] = slot.AddComponent<GConsoleuGUISuggestion>();
+			}
+			var gui = view.AddComponent<GConsoleuGUI>();
+			gui.input = field.GetComponent<InputField>();
+			gui.output = output;
+			gui.suggestions = slots;
+			view.SetActive(false);
+		}
+
+		static UniverseManager MakeUniverse(GameObject go)
+		{
+			var constellations = new Constellation[2];
+			for (int c = 0; c < constellations.Length; c++)
+			{
+				GameObject cg = Obj("Constellation" + c, go.transform);
+				var constellation = Add<Constellation>(cg, k => { k.position = new Vector2(c * 100f, 0f); k.detected = c == 0; });
+				var systems = new List<WorldSystem>();
+				for (int s = 0; s < (c == 0 ? 2 : 1); s++)
+				{
+					GameObject sg = Obj("WorldSystem" + (c * 2 + s + 1), cg.transform, s * 12f, 0f, null, Map);
+					Add<CircleCollider2D>(sg, k => k.radius = 3f);
+					Add<SpriteRenderer>(sg, r => r.sprite = Sprite());
+					int index = c * 2 + s + 1;
+					systems.Add(Add<WorldSystem>(sg, w =>
+					{
+						w.scene = index < 3 ? names[index] : "WorldSystem" + index;
+						w.position = new Vector2(s * 12f, 0f);
+						w.starSprites = new GameObject[0];
+					}));
+				}
+				constellation.worldSystems = systems.ToArray();
+				constellations[c] = constellation;
+				cg.SetActive(false);
+			}
+			GameObject comet = Prefab("Comet");
+			Add<Comet>(comet, k => k.trail = comet.AddComponent<TrailMeshRenderer>());
+			return Add<UniverseManager>(go, u =>
+			{
+				u.constellations = constellations;
+				u.scaleFactor = 0.1f;
+				u.loadingDistance = 6f;
+				u.cometPrefab = comet;
+				u.youAreHere = Obj("YouAreHere", go.transform).transform;
+			});
+		}
+	}
+}

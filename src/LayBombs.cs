@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class LayBombs : MonoBehaviour {
+	public int bombCount = 0;
+}

@@ -1,0 +1,69 @@
+using UnityEngine;
+
+/// <summary>
+/// The player's bubble count, which is also its health. At 0 the player dies: a life is spent and
+/// the level reloads, or the game is over when no life is left.
+/// </summary>
+public class PlayerHealth : MonoBehaviour {
+	public int health = 100;
+	// Damage zones send every physics step, so hits closer together than this are ignored.
+	public float repeatDamageFrequency = 1f;
+
+	int startHealth;
+	Timer lastHitTimer = new Timer();
+
+	void Awake() {
+		startHealth = health;
+	}
+
+	void OnEnable() {
+		Messenger.AddListener<DamageEvent>(gameObject, "Damage", OnTakeDamage);
+		Messenger.AddListener(gameObject, "Resurect", OnResurect);
+	}
+
+	void OnDisable() {
+		Messenger.RemoveListener<DamageEvent>(gameObject, "Damage", OnTakeDamage);
+		Messenger.RemoveListener(gameObject, "Resurect", OnResurect);
+	}
+
+	public void UpdateHealthBar() {
+		UIManager.Instance.SetBubbleCount(health);
+	}
+
+	void OnTakeDamage(DamageEvent damageEvent) {
+		// Already dead and waiting for the reload.
+		if (health <= 0)
+			return;
+		if (lastHitTimer.running && lastHitTimer.elapsed < repeatDamageFrequency)
+			return;
+
+		health = Mathf.Max(health - damageEvent.damageAmount, 0);
+		damageEvent.damageHandled = true;
+		lastHitTimer.Reset();
+		UpdateHealthBar();
+
+		if (health == 0) {
+			Messenger.Broadcast("Death");
+
+			// A life of 0 is the last one, so dying with it ends the game.
+			if (GameManager.Instance.life > 0) {
+				GameManager.Instance.life--;
+				UIManager.Instance.SetLifeCount(GameManager.Instance.life);
+				GameManager.Instance.Reload();
+			}
+			else {
+				UIManager.Instance.OpenPanel(UIManager.UIPanelType.GameOver);
+			}
+		}
+	}
+
+	/// <summary>
+	/// The reload restores health from the save when there is one; this covers a level with no
+	/// save yet, where the player would otherwise stay dead.
+	/// </summary>
+	void OnResurect() {
+		health = startHealth;
+		lastHitTimer.Stop();
+		UpdateHealthBar();
+	}
+}

@@ -1,0 +1,20 @@
+// Stand-in for the TypeReferences library: limits a ClassTypeReference field to subclasses of a type
+// (an inspector hint only).
+using System;
+using UnityEngine;
+
+namespace TypeReferences
+{
+	[AttributeUsage(AttributeTargets.Field, AllowMultiple = false)]
+	public class ClassExtendsAttribute : PropertyAttribute
+	{
+		public ClassExtendsAttribute(Type baseType)
+		{
+			BaseType = baseType;
+		}
+
+		public Type BaseType { get; private set; }
+
+		public ClassGrouping Grouping { get; set; }
+	}
+}

@@ -1,0 +1,105 @@
+// Stand-in for the Unity engine: ParticleSystem and its Particle (Emit adds particles that age each frame; nothing is drawn).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public sealed class ParticleSystem : Component
+	{
+		public struct Particle
+		{
+			public Vector3 position { get; set; }
+			public Vector3 velocity { get; set; }
+			public float remainingLifetime { get; set; }
+			public float startLifetime { get; set; }
+			public float startSize { get; set; }
+			public Color32 startColor { get; set; }
+
+			[Obsolete("Please use Particle.remainingLifetime instead.")]
+			public float lifetime { get { return remainingLifetime; } set { remainingLifetime = value; } }
+		}
+
+		enum State { Stopped, Playing, Paused }
+
+		public bool playOnAwake { get; set; } = true;
+		public int maxParticles { get; set; } = 1000;
+		public float startLifetime { get; set; } = 5f;
+		public float startSpeed { get; set; } = 5f;
+		public float startSize { get; set; } = 1f;
+		public Color startColor { get; set; } = Color.white;
+		bool m_Emission = true;
+		[NonSerialized] List<Particle> m_Particles = new List<Particle>();
+		[NonSerialized] State m_State;
+		[NonSerialized] bool m_Awake;
+
+		[Obsolete("enableEmission property is deprecated. Use emission.enabled instead.")]
+		public bool enableEmission { get { return m_Emission; } set { m_Emission = value; } }
+
+		public bool isPlaying { get { return Wake() == State.Playing; } }
+		public bool isStopped { get { return Wake() == State.Stopped; } }
+		public bool isPaused { get { return Wake() == State.Paused; } }
+		public int particleCount { get { return m_Particles.Count; } }
+
+		State Wake()
+		{
+			if (!m_Awake)
+			{
+				m_Awake = true;
+				if (playOnAwake)
+					m_State = State.Playing;
+			}
+			return m_State;
+		}
+
+		public void Play() { Wake(); m_State = State.Playing; }
+		public void Stop() { Wake(); m_State = State.Stopped; }
+		public void Pause() { Wake(); m_State = State.Paused; }
+		public void Clear() { m_Particles.Clear(); }
+
+		public void Emit(int count)
+		{
+			Vector3 at = transform.position;
+			Vector3 velocity = transform.forward * startSpeed;
+			for (int i = 0; i < count && m_Particles.Count < maxParticles; i++)
+				m_Particles.Add(new Particle { position = at, velocity = velocity, remainingLifetime = startLifetime, startLifetime = startLifetime, startSize = startSize, startColor = startColor });
+		}
+
+		public int GetParticles(Particle[] particles)
+		{
+			int n = Math.Min(particles.Length, m_Particles.Count);
+			m_Particles.CopyTo(0, particles, 0, n);
+			return n;
+		}
+
+		public void SetParticles(Particle[] particles, int size)
+		{
+			m_Particles.Clear();
+			for (int i = 0; i < size && i < particles.Length && m_Particles.Count < maxParticles; i++)
+				if (particles[i].remainingLifetime > 0f)
+					m_Particles.Add(particles[i]);
+		}
+
+		internal static void UpdateAll(float dt)
+		{
+			foreach (ParticleSystem p in new List<ParticleSystem>(Engine.All<ParticleSystem>()))
+				if (p.Wake() != State.Paused && dt > 0f)
+					p.Age(dt);
+		}
+
+		void Age(float dt)
+		{
+			for (int i = m_Particles.Count - 1; i >= 0; i--)
+			{
+				Particle q = m_Particles[i];
+				q.remainingLifetime -= dt;
+				if (q.remainingLifetime <= 0f)
+				{
+					m_Particles.RemoveAt(i);
+					continue;
+				}
+				q.position += q.velocity * dt;
+				m_Particles[i] = q;
+			}
+		}
+	}
+}
