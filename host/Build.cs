@@ -63,7 +63,7 @@ namespace Host
 
 		public static Material Material(string name)
 		{
-			return new Material(Shader.Find("Standard")) { name = name };
+			return new Material(Shader.Find("Standard")) { name = name, mainTexture = new Texture2D(256, 64) };
 		}
 
 		public static AnimationCurve Curve(float from, float to)

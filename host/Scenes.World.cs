@@ -18,9 +18,51 @@ namespace Host
 			scene.playerSpawnPoints = new[] { spawn.transform };
 			scene.landerSpawnPoints = new[] { landerSpawn.transform };
 			World world = Planet("Planet", root.transform, 0f, 0f, Circle(20f, 48));
-			var saved = new List<ObjectUniqueID> { Id(world.gameObject, Guid(index, 1), ObjectUniqueID.SerializableFlags.None) };
-			scene.savedObjects = saved.ToArray();
+			var ws = new WorldScene { name = name, index = index, root = root.transform, planet = world, scene = scene };
+			ws.saved.Add(Id(world.gameObject, Guid(index, 1), ObjectUniqueID.SerializableFlags.None));
+			FurnishHealth(ws);
+			FurnishPlanet(ws);
+			FurnishEnemies(ws);
+			FurnishMechanics(ws);
+			FurnishWater(ws);
+			FurnishScenery(ws);
+			FurnishIntro(ws);
+			scene.savedObjects = ws.saved.ToArray();
 		}
+
+		// What a job adds to a world-system scene: index 1 is the home system, 2 the one with enemies, water and mechanics.
+		public class WorldScene
+		{
+			public string name;
+			public int index;
+			public Transform root;
+			public World planet;
+			public SceneController scene;
+			public List<ObjectUniqueID> saved = new List<ObjectUniqueID>();
+			public int nextId = 2;
+
+			public ObjectUniqueID Save(GameObject go, ObjectUniqueID.SerializableFlags flags = ObjectUniqueID.SerializableFlags.Transform | ObjectUniqueID.SerializableFlags.ActiveSelf)
+			{
+				ObjectUniqueID id = Id(go, Guid(index, nextId++), flags);
+				saved.Add(id);
+				return id;
+			}
+
+			// A point on the planet's surface (radius 20 around the origin) at an angle in degrees, lifted by height.
+			public Vector2 Surface(float degrees, float height = 0f)
+			{
+				float a = degrees * Mathf.Deg2Rad;
+				return new Vector2(Mathf.Cos(a), Mathf.Sin(a)) * (20f + height);
+			}
+		}
+
+		static partial void FurnishHealth(WorldScene ws);
+		static partial void FurnishPlanet(WorldScene ws);
+		static partial void FurnishEnemies(WorldScene ws);
+		static partial void FurnishMechanics(WorldScene ws);
+		static partial void FurnishWater(WorldScene ws);
+		static partial void FurnishScenery(WorldScene ws);
+		static partial void FurnishIntro(WorldScene ws);
 
 		// A planet: PolygonWorld + World from its outline, with its gravity zone; baked once awake.
 		public static World Planet(string name, Transform parent, float x, float y, Vector2[] outline)

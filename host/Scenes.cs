@@ -18,11 +18,23 @@ namespace Host
 			LayerMask.SetLayerName(Enemies, "Enemies");
 			LayerMask.SetLayerName(Terrain, "Ground");
 			LayerMask.SetLayerName(LocalGravityLayer, "LocalGravity");
+			Resources.Register("Main", AudioBank());
 			Engine.RegisterScene(names[0], Boot);
 			Engine.RegisterScene(names[1], () => WorldSystem(names[1], 1));
 			Engine.RegisterScene(names[2], () => WorldSystem(names[2], 2));
 			Engine.RegisterScene(names[3], Inside);
 			Engine.RegisterScene(names[4], EditLevel);
+		}
+
+		// The sound bank asset: each event the scripts play, with a blank clip (there is no sound device).
+		static AudioEventBank AudioBank()
+		{
+			string[] events = { "1DOWN", "1UP", "ALARM", "BOUNCE", "CAT", "COLLECT", "DEATH", "FOOTSTEP", "JETPACK", "JUMP", "JUMPLAND", "LANDER", "POP", "SPAWN", "TELEPORT",
+				"AFRAID_CAT", "STAR_COLLECT", "CATERPILLAR_ATTACK", "SLUG_MOVE", "SLUG_ATTACK", "CHAMELEON_IDLE", "SPIDER_MOVE", "SPIDER_FALL" };
+			var bank = ScriptableObject.CreateInstance<AudioEventBank>();
+			bank.name = "Main";
+			bank.AudioEvents = events.Select(e => new AudioEvent { name = e, clips = new[] { AudioClip.Create(e, 22050, 1, 44100, false) }, loop = e == "JETPACK" || e == "LANDER" || e.EndsWith("_MOVE") }).ToList();
+			return bank;
 		}
 
 		public static IEnumerable<string> Loaded()
