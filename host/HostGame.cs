@@ -155,6 +155,8 @@ namespace Host
 			if (ui != null)
 			{
 				s.Append(" bubbles=").Append(ui.bubbles.text).Append(" lives=").Append(ui.lives.text);
+				// health (issue #9): the counts behind the HUD, PlayerHealth.health and GameManager.life.
+				if (player != null) s.Append(" (health=").Append(player.GetComponent<PlayerHealth>().health).Append(" life=").Append(gm.life).Append(')');
 				s.Append(" stars=").Append(ui.stars.Count(r => r.gameObject.activeSelf));
 				var open = UnityEngine.Object.FindObjectsOfType<UIPanel>().Where(p => p.State == UIPanel.UIState.Active && p.gameObject.activeInHierarchy).Select(p => p.name);
 				s.Append(" panels=[").Append(string.Join(",", open)).Append(']');
@@ -165,9 +167,22 @@ namespace Host
 			{
 				GameObject pilot = gm.lander.GetExternalControled();
 				s.Append(" lander=").Append(V(gm.lander.transform.position)).Append(" pilot=").Append(pilot != null ? pilot.name : "-");
+				// lander (issue #13): where it rests ("on" its ground's name, or flying) and its tilt in degrees from the
+				// nearest planet's up (+ = leaning left).
+				Transform lt = gm.lander.transform;
+				World near = UnityEngine.Object.FindObjectsOfType<World>().OrderBy(w => (w.transform.position - lt.position).sqrMagnitude).FirstOrDefault();
+				Vector2 up = near != null ? ((Vector2)(lt.position - near.transform.position)).normalized : Vector2.up;
+				float tilt = Mathf.Atan2(up.x * lt.up.y - up.y * lt.up.x, Vector2.Dot(up, lt.up)) * Mathf.Rad2Deg;
+				s.Append(lt.parent != null ? " on=" + lt.parent.name : " flying").Append(" tilt=").Append(Mathf.RoundToInt(tilt));
 			}
 			if (GConsole.Instance != null && GConsole.Instance.uGUI != null && GConsole.Instance.uGUI.gameObject.activeInHierarchy)
 				s.Append(" console");
+			// planets (issue #11): the home planet's flowered cells, its achievement, the world system's stars.
+			World world = UnityEngine.Object.FindObjectsOfType<World>().FirstOrDefault(w => w.name == "Planet");
+			if (world != null)
+				s.Append(" flowers=").Append(world.areaCount).Append('/').Append(world.grasslandCount).Append(world.worldAchievement ? " achieved" : "");
+			WorldSystem system = UniverseManager.Instance != null ? UniverseManager.Instance.GetCurrentWorldSystem() : null;
+			if (system != null) s.Append(" systemStars=").Append(system.stars);
 			// ed (issue #20): the runtime level editor's state in the edit scene, from Scenes.Editor.cs.
 			s.Append(Scenes.EditorStatus());
 			return s.ToString();

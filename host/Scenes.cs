@@ -9,7 +9,7 @@ namespace Host
 	// The game's scenes, built in code in place of Unity's scene files (build index order).
 	public static partial class Scenes
 	{
-		public const int Player = 8, Enemies = 9, Projectiles = 10, Terrain = 12, LocalGravityLayer = 13, Map = 21;
+		public const int Player = 8, Enemies = 9, Projectiles = 10, Terrain = 12, LocalGravityLayer = 13, Lander = 15, Map = 21;
 		public static readonly string[] names = { "Preload", "WorldSystem1", "WorldSystem2", "InsidePipe1", "EditLevel" };
 
 		public static void Register()
@@ -18,6 +18,9 @@ namespace Host
 			LayerMask.SetLayerName(Enemies, "Enemies");
 			LayerMask.SetLayerName(Terrain, "Ground");
 			LayerMask.SetLayerName(LocalGravityLayer, "LocalGravity");
+			// The project's collision matrix: the player walks through the lander's body (boarding and leaving happen inside it).
+			LayerMask.SetLayerName(Lander, "Lander");
+			Physics2D.IgnoreLayerCollision(Player, Lander);
 			Resources.Register("Main", AudioBank());
 			Engine.RegisterScene(names[0], Boot);
 			Engine.RegisterScene(names[1], () => WorldSystem(names[1], 1));
@@ -99,6 +102,8 @@ namespace Host
 			GameObject bubble = Prefab("BubblePickup");
 			Add<CircleCollider2D>(bubble, c => { c.radius = 0.5f; c.isTrigger = true; });
 			Add<Rigidbody2D>(bubble, r => r.gravityScale = 0f);
+			// health (issue #9): the pop animation a bubble plays when it bursts uncollected (off until then).
+			Add<Animator>(bubble, a => { a.runtimeAnimatorController = PopAnimation(); a.enabled = false; });
 			var pickup = Add<BubblePickup>(bubble, b => b.healthBonus = 1);
 			bubble.AddComponent<Destroyer>();
 			Add<ObjectPoolManager>(Obj("ObjectPoolManager", parent), m =>
@@ -127,6 +132,8 @@ namespace Host
 			Add<BoxCollider2D>(go, c => { c.size = new Vector2(0.8f, 1.2f); c.offset = new Vector2(0f, 0.9f); });
 			Add<CircleCollider2D>(go, c => { c.radius = 1f; c.offset = new Vector2(0f, 0.8f); c.isTrigger = true; });
 			Add<PlayerHealth>(go);
+			// planets (issue #11): the bomb count a BombPickup raises.
+			go.AddComponent<LayBombs>();
 			Obj("groundCheck", go.transform, 0f, -0.1f);
 			GameObject trail = Obj("trail", go.transform);
 			trail.AddComponent<ParticleSystem>();
@@ -150,8 +157,8 @@ namespace Host
 
 		static LanderControl MakeLander(Transform parent)
 		{
-			GameObject go = Obj("Lander", parent, 6f, 30f, "LunarLander");
-			Add<Rigidbody2D>(go, r => { r.gravityScale = 0f; r.mass = 2f; });
+			GameObject go = Obj("Lander", parent, 6f, 30f, "LunarLander", Lander);
+			Add<Rigidbody2D>(go, r => { r.gravityScale = 0f; r.mass = 2f; r.angularDrag = 4f; });
 			var body = Add<CircleCollider2D>(go, c => { c.radius = 1.2f; c.offset = new Vector2(0f, 1.2f); });
 			Obj("groundCheck", go.transform, 0f, -0.1f);
 			Obj("trail", go.transform).AddComponent<ParticleSystem>();
@@ -159,6 +166,7 @@ namespace Host
 			var lander = Add<LanderControl>(go, l =>
 			{
 				l.bodyColliders = new Collider2D[] { body };
+				l.inertiaFactor = 5f;
 				l.throttleForceBySpeed = Curve(1f, 0.5f);
 			});
 			lander.cameraModifier = new CameraModifierValue { fieldOfView = 20f, distance = 150f, trackTarget = go.transform, blendTime = 1f };

@@ -58,12 +58,13 @@ public class PlayerHealth : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The reload restores health from the save when there is one; this covers a level with no
-	/// save yet, where the player would otherwise stay dead.
+	/// Runs on the reload's "LoadLevel", before the level restores the player from the save, so the
+	/// life spent and the fresh health are saved first (as a gained life is) and not undone.
 	/// </summary>
 	void OnResurect() {
 		health = startHealth;
 		lastHitTimer.Stop();
 		UpdateHealthBar();
+		GameManager.Instance.SavePlayer();
 	}
 }

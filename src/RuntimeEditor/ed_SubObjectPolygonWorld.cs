@@ -310,6 +310,7 @@ namespace RuntimeEditor
 
         void UpdatePolygonMesh()
         {
+            lineMeshRenderer.ClearLine();
             int dummyIndex = 0;
             for (int i = 0; i < polygonWorld.polygonDatas.Count; ++i)
             {

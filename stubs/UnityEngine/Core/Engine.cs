@@ -465,6 +465,9 @@ namespace UnityEngine
 			Resources.Clear();
 			LayerMask.ResetNames();
 			Physics2D.ResetState();
+			UnityEngine.EventSystems.UIInput.Reset();
+			UnityEngine.Advertisements.Advertisement.ready = true;
+			UnityEngine.Advertisements.Advertisement.nextResult = UnityEngine.Advertisements.ShowResult.Finished;
 		}
 	}
 }

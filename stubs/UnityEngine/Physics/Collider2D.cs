@@ -22,6 +22,12 @@ namespace UnityEngine
 			}
 		}
 
+		internal override void OnEngineDestroy()
+		{
+			base.OnEngineDestroy();
+			Physics2D.Forget(this);
+		}
+
 		public Rigidbody2D attachedRigidbody
 		{
 			get { return GetComponentInParent<Rigidbody2D>(); }

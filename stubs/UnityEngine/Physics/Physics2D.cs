@@ -244,11 +244,27 @@ namespace UnityEngine
 					Notify(kv.Value, "Exit", false);
 				}
 			}
-			foreach (KeyValuePair<Pair, Contact> kv in now)
+			foreach (KeyValuePair<Pair, Contact> kv in now.ToList())
 			{
 				Contact k;
-				bool stay = old.TryGetValue(kv.Key, out k) && k.trigger == kv.Value.trigger;
-				Notify(kv.Value, stay ? "Stay" : "Enter", true);
+				if (now.ContainsKey(kv.Key))
+				{
+					bool stay = old.TryGetValue(kv.Key, out k) && k.trigger == kv.Value.trigger;
+					Notify(kv.Value, stay ? "Stay" : "Enter", true);
+				}
+			}
+		}
+
+		// A collider being destroyed: its contacts end now, while it can still be read by the other side.
+		internal static void Forget(Collider2D c)
+		{
+			foreach (KeyValuePair<Pair, Contact> kv in contacts.ToList())
+			{
+				if (ReferenceEquals(kv.Value.a, c) || ReferenceEquals(kv.Value.b, c))
+				{
+					contacts.Remove(kv.Key);
+					Notify(kv.Value, "Exit", false);
+				}
 			}
 		}
 
@@ -268,7 +284,12 @@ namespace UnityEngine
 			{
 				if (c.enabled)
 				{
-					items.Add(new Item { collider = c, body = c.attachedRigidbody, shape = c.WorldShape(), layer = c.gameObject.layer });
+					Rigidbody2D body = c.attachedRigidbody;
+					if (body != null)
+					{
+						body.moved = false;
+					}
+					items.Add(new Item { collider = c, body = body, shape = c.WorldShape(), layer = c.gameObject.layer });
 				}
 			}
 			List<KeyValuePair<Rigidbody2D, Rigidbody2D>> jointed = new List<KeyValuePair<Rigidbody2D, Rigidbody2D>>();
@@ -306,7 +327,9 @@ namespace UnityEngine
 					}
 					Vector2 n, point;
 					float depth;
-					if (!Shape2D.Collide(a.collider.WorldShape(), b.collider.WorldShape(), out n, out depth, out point))
+					Shape2D sa = a.body != null && a.body.moved ? a.collider.WorldShape() : a.shape;
+					Shape2D sb = b.body != null && b.body.moved ? b.collider.WorldShape() : b.shape;
+					if (!Shape2D.Collide(sa, sb, out n, out depth, out point))
 					{
 						continue;
 					}

@@ -22,6 +22,7 @@ namespace UnityEngine
 		[NonSerialized] public float angularVelocity;
 		[NonSerialized] Vector2 force;
 		[NonSerialized] float torque;
+		[NonSerialized] internal bool moved;
 
 		public float mass
 		{
@@ -187,6 +188,7 @@ namespace UnityEngine
 
 		internal void Move(Vector2 delta)
 		{
+			moved = true;
 			Transform t = transform;
 			Vector3 p = t.position;
 			t.position = new Vector3(p.x + delta.x, p.y + delta.y, p.z);

@@ -1,0 +1,125 @@
+using System.Collections.Generic;
+using TypeReferences;
+using UnityEngine;
+using static Host.Build;
+
+namespace Host
+{
+	public static partial class Scenes
+	{
+		// planets (issue #11): the home planet's reward plants and items, a star, plants that bend and give bubbles,
+		// a bubble spawner and a bomb crate. The planet itself is built by Planet() in Scenes.World.cs.
+		static partial void FurnishPlanet(WorldScene ws)
+		{
+			if (ws.index != 1) return;
+			World world = ws.planet;
+
+			// What the world's achievement spawns: hidden until every grassland cell is flowered.
+			var plants = new List<AnimateSpawn>();
+			foreach (float a in new[] { 135f, 165f, 195f, 215f })
+				plants.Add(Reward("RewardPlant", ws, a, 0f));
+			world.plants = plants.ToArray();
+			world.items = new[] { Reward("RewardItem", ws, 180f, 1f) };
+			world.onGrasslandFilled.AddListener(() => Debug.Log("World " + world.name + ": grassland filled"));
+
+			// A star to collect: it flies to the HUD and counts for this world system.
+			GameObject star = OnSurface("Star", ws, 130f, 1.2f);
+			Add<CircleCollider2D>(star, c => { c.radius = 0.6f; c.isTrigger = true; });
+			GameObject starSprite = Obj("StarSprite", star.transform);
+			Add<SpriteRenderer>(starSprite, r => r.sprite = Sprite());
+			Add<OrbitControl>(starSprite, o => o.localAngularSpeed = new Vector3(0f, 90f, 0f));
+			star.AddComponent<StarPickup>();
+			ws.Save(star);
+
+			// Foliage: a quad whose top vertices lean while the player passes through it.
+			GameObject folliage = OnSurface("Folliage", ws, 148f, 0f);
+			folliage.transform.localScale = new Vector3(2f, 2f, 1f);
+			var quad = new Mesh();
+			quad.vertices = new[] { new Vector3(-0.5f, 0f), new Vector3(0.5f, 1f), new Vector3(0.5f, 0f), new Vector3(-0.5f, 1f) };
+			quad.triangles = new[] { 0, 3, 1, 0, 1, 2 };
+			Add<MeshFilter>(folliage, f => f.sharedMesh = quad);
+			Add<MeshRenderer>(folliage, r => r.sharedMaterial = Material("Folliage"));
+			Add<BoxCollider2D>(folliage, c => { c.size = new Vector2(1f, 1f); c.offset = new Vector2(0f, 0.5f); c.isTrigger = true; });
+			Add<Folliage>(folliage, f => f.spring = new PhysicsHelper.Spring());
+
+			// A flower whose stem sways and bends, and that blows a bubble when touched.
+			GameObject flower = OnSurface("FlowerPlant", ws, 158f, 0f);
+			Add<BoxCollider2D>(flower, c => { c.size = new Vector2(1f, 2f); c.offset = new Vector2(0f, 1f); c.isTrigger = true; });
+			GameObject stem = Obj("Stem", flower.transform);
+			Add<SpriteRenderer>(stem, r => r.sprite = Sprite());
+			var sway = Add<AnimateTransform>(stem, t =>
+			{
+				t.scaleAnimation = new AnimationCurve();
+				t.rotateAnimation = Curve(0f, 0f);
+				t.rotationAxis = Vector3.forward;
+			});
+			Add<FlowerPlant>(flower, f => { f.spring = new PhysicsHelper.Spring(); f.animateTransform = sway; f.spawnerPosition = new Vector3(0f, 2f, 0f); });
+
+			// A tree of three bones that bends and showers a ring of bubbles.
+			GameObject tree = OnSurface("TreePlant", ws, 170f, 0f);
+			Add<BoxCollider2D>(tree, c => { c.size = new Vector2(1.5f, 6f); c.offset = new Vector2(0f, 3f); c.isTrigger = true; });
+			var bones = new Transform[3];
+			Transform parent = tree.transform;
+			for (int i = 0; i < bones.Length; i++)
+			{
+				GameObject bone = Obj("Bone" + i, parent, 0f, i == 0 ? 0f : 2.5f);
+				Add<SpriteRenderer>(bone, r => r.sprite = Sprite());
+				bones[i] = bone.transform;
+				parent = bone.transform;
+			}
+			Add<TreePlant>(tree, t => { t.spring = new PhysicsHelper.Spring(); t.bones = bones; t.bendFactor = new[] { 0.3f, 0.6f, 1f }; });
+
+			// A spawner that keeps between one and three bubbles coming from the bubble pool.
+			GameObject spawner = OnSurface("BubbleSpawner", ws, 200f, 3f);
+			var config = ScriptableObject.CreateInstance<BubbleSpawnerScriptConfig>();
+			config.name = "BubbleSpawnerScript";
+			Add<Spawner>(spawner, s =>
+			{
+				s.spawnMaxLimit = 3;
+				s.spawnMinLimit = 1;
+				s.spawnTime = 2f;
+				s.spawnDelay = 1f;
+				s.prefabs = new GameObject[0];
+				s.objectPoolType = new ClassTypeReference(typeof(BubblePickup));
+				s.spawnerScriptConfig = config;
+			});
+
+			// The bomb crate (legacy sample): a parachute root with the crate under it. Picking the crate up destroys
+			// its root, so the crate is a root of its own, hovering clear of the ground.
+			Vector2 at = ws.Surface(220f, 1.6f);
+			GameObject crateRoot = Obj("BombCrate", null, at.x, at.y);
+			crateRoot.transform.rotation = Quaternion.Euler(0f, 0f, 220f - 90f);
+			crateRoot.AddComponent<Animator>();
+			GameObject crate = Obj("Crate", crateRoot.transform, 0f, 0f, "BombPickup");
+			Add<CircleCollider2D>(crate, c => { c.radius = 0.5f; c.isTrigger = true; });
+			Add<SpriteRenderer>(crate, r => r.sprite = Sprite());
+			crate.AddComponent<BombPickup>();
+			Add<Bomb>(crate, b => b.explosion = Explosion());
+		}
+
+		// An object standing on the home planet at an angle, its up pointing away from the centre.
+		static GameObject OnSurface(string name, WorldScene ws, float degrees, float height)
+		{
+			Vector2 p = ws.Surface(degrees, height);
+			GameObject go = Obj(name, ws.root, p.x, p.y);
+			go.transform.localRotation = Quaternion.Euler(0f, 0f, degrees - 90f);
+			return go;
+		}
+
+		static AnimateSpawn Reward(string name, WorldScene ws, float degrees, float height)
+		{
+			GameObject go = OnSurface(name, ws, degrees, height);
+			Add<SpriteRenderer>(go, r => r.sprite = Sprite());
+			var spawn = Add<AnimateSpawn>(go, s => { s.spawnAnimation = Curve(0f, 1f); s.onSpawnFinished = new AnimateSpawn.SpawnFinishedEvent(); });
+			go.SetActive(false);
+			return spawn;
+		}
+
+		static GameObject Explosion()
+		{
+			GameObject go = Prefab("Explosion");
+			Add<Destroyer>(go, d => { d.destroyOnEnable = true; d.destroyDelay = 1f; });
+			return go;
+		}
+	}
+}
