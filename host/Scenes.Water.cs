@@ -6,49 +6,52 @@ namespace Host
 {
 	public static partial class Scenes
 	{
-		// water (issue #8): in the home system a body of water on the planet between 15° and 42°: shallow at its
-		// edges (the player walks in and out), 3.5 deep in the middle (the player swims). Its surface follows a
-		// spline whose nodes run clockwise, so the wave's up (left of the tangent) points away from the planet.
+		// water (issue #8): in the home system a pool of water on the planet between 15° and 42°, shallow at its edges
+		// (the player walks in and out) and 4 deep in the middle (the player swims). Wave clips bodies against its
+		// collider one edge at a time, which holds only for a convex outline, so the surface is a dome: a circular
+		// arc through the edges 0.3 above the ground and the top. The spline is the water's bottom line, an arc
+		// `bottom` below the surface round the same centre; its nodes run clockwise so that the wave's up (left of
+		// the tangent) points out of the planet.
 		static partial void FurnishWater(WorldScene ws)
 		{
 			if (ws.index != 1) return;
-			const float from = 42f, to = 15f, depth = 4f;
-			GameObject water = Obj("Water", ws.root, 0f, 0f, "Water");
-			water.transform.localPosition = ws.Surface(28.5f);
-			water.transform.localRotation = Quaternion.Euler(0f, 0f, 28.5f - 90f);
-			// The spline's nodes sit on the water's bottom line, `depth` below the surface; node.up is the tangent.
+			const float left = 42f, right = 15f, edge = 0.3f, top = 4f, bottom = 3f;
+			Vector2 a = ws.Surface(left, edge), b = ws.Surface(right, edge);
+			Vector2 up = ws.Surface((left + right) * 0.5f).normalized;
+			// The dome's centre on the middle radius: as far from the edges as from the top.
+			float r = a.magnitude, cos = Vector2.Dot(a.normalized, up), peak = 20f + top;
+			float c = (peak * peak - r * r) / (2f * (peak - r * cos));
+			Vector2 centre = up * c;
+			float radius = peak - c;
+
+			GameObject water = Obj("Water", ws.root, centre.x, centre.y, "Water");
+			water.transform.localRotation = Quaternion.Euler(0f, 0f, (left + right) * 0.5f - 90f);
 			var nodes = new List<Transform>();
-			for (int i = 0; i <= 6; i++)
+			float from = Mathf.Atan2((a - centre).y, (a - centre).x), to = Mathf.Atan2((b - centre).y, (b - centre).x);
+			const int count = 12;
+			for (int i = 0; i <= count; i++)
 			{
-				float a = Mathf.Lerp(from, to, i / 6f);
-				Vector2 p = WaterBottom(ws, a, depth), q = WaterBottom(ws, a - 0.1f, depth);
+				float angle = Mathf.Lerp(from, to, i / (float)count);
+				var dir = new Vector2(Mathf.Cos(angle), Mathf.Sin(angle));
 				GameObject node = Obj("Node" + i, water.transform);
-				node.transform.position = p;
-				node.transform.rotation = Quaternion.FromToRotation(Vector3.up, q - p);
+				node.transform.position = centre + dir * (radius - bottom);
+				node.transform.rotation = Quaternion.FromToRotation(Vector3.up, new Vector2(dir.y, -dir.x));
 				nodes.Add(node.transform);
 			}
-			Add<Spline>(water, s => s.nodes = nodes);
+			// A third of the node gap as control arm follows a circular arc closely.
+			Add<Spline>(water, s => { s.nodes = nodes; s.bezierCPOffset = 1f / 3f; });
 			Add<MeshFilter>(water, f => f.sharedMesh = new Mesh());
-			Add<MeshRenderer>(water, r => r.sharedMaterial = Material("Water"));
-			Add<PolygonCollider2D>(water, c => c.isTrigger = true);
+			Add<MeshRenderer>(water, m => m.sharedMaterial = Material("Water"));
+			Add<PolygonCollider2D>(water, p => p.isTrigger = true);
 			Add<Wave>(water, w =>
 			{
 				w.numPoints = 61;
-				w.yOffset = depth;
+				w.yOffset = bottom;
 				w.xOffset = 0.2f;
 				w.numBackgroundWaves = 3;
 				w.backgroundWaveMaxHeight = 0.1f;
 				w.color = new Color(0.2f, 0.4f, 1f, 0.7f);
 			});
-		}
-
-		// The surface height over the planet: 0.3 at the edges, rising smoothly to 3.5 over the middle third.
-		static Vector2 WaterBottom(WorldScene ws, float degrees, float depth)
-		{
-			float edge = Mathf.Min(degrees - 15f, 42f - degrees) / 9f;
-			float s = Mathf.Clamp01(edge);
-			s = s * s * (3f - 2f * s);
-			return ws.Surface(degrees, 0.3f + 3.2f * s - depth);
 		}
 	}
 }

@@ -151,13 +151,14 @@ namespace Host
 				p.bodyColliders = new Collider2D[] { body };
 				p.materials = materials;
 				p.jetpackTrail = jetpackTrail;
-				p.jetPackForceBySpeed = Curve(1f, 0.5f);
+				p.jetPackForceBySpeed = AnimationCurve.Linear(0f, 100f, 10f, 40f);
 			});
 		}
 
 		static LanderControl MakeLander(Transform parent)
 		{
 			GameObject go = Obj("Lander", parent, 6f, 30f, "LunarLander", Lander);
+			// Angular drag and inertiaFactor (below) let a side thruster turn it some 20° in 2/3 s and Land level it without spinning.
 			Add<Rigidbody2D>(go, r => { r.gravityScale = 0f; r.mass = 2f; r.angularDrag = 4f; });
 			var body = Add<CircleCollider2D>(go, c => { c.radius = 1.2f; c.offset = new Vector2(0f, 1.2f); });
 			Obj("groundCheck", go.transform, 0f, -0.1f);

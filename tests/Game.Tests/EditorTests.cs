@@ -13,7 +13,7 @@ namespace Game.Tests
 		static string OpenEditor()
 		{
 			Start.Boot();
-			Start.Run("key Escape", "type load 4", "key Escape", "wait 2s");
+			Start.Run("key Escape", "button ConsoleInput", "type load 4", "key Escape", "wait 2s");
 			string status = HostGame.Status();
 			Assert.Contains("scene=EditLevel", status);
 			return status;
@@ -44,6 +44,14 @@ namespace Game.Tests
 			return Enumerable.Range(0, c.pathCount).SelectMany(i => c.GetPath(i)).Any(q => (q - p).magnitude < 0.05f);
 		}
 
+		// A key with Ctrl held (the host's key line presses one key): Ctrl+Z undoes, Ctrl+Y redoes.
+		static void Ctrl(string key)
+		{
+			Input.SetKey(KeyCode.LeftControl, true);
+			Start.Run("key " + key);
+			Input.SetKey(KeyCode.LeftControl, false);
+		}
+
 		// Selects the planet with a click and turns part editing on.
 		static void EditParts()
 		{
@@ -70,11 +78,13 @@ namespace Game.Tests
 			Start.Run("button DeleteButton");
 			Assert.Contains("sel=[] undo=1/0", HostGame.Status());
 			Assert.DoesNotContain("Planet=", HostGame.Status());
-			Start.Run("button UndoButton");
-			Assert.Contains("sel=[Planet(0.0,0.0)] undo=0/1 Planet=16pts", HostGame.Status());
-			Start.Run("button RedoButton");
+			Ctrl("Z");
+			Assert.Contains("sel=[Planet(0.0,0.0)] undo=0/1 Planet=16pts collider=1x16", HostGame.Status());
+			Ctrl("Y");
 			Assert.Contains("sel=[] undo=1/0", HostGame.Status());
 			Assert.DoesNotContain("Planet=", HostGame.Status());
+			Start.Run("button UndoButton");
+			Assert.Contains("sel=[Planet(0.0,0.0)] undo=0/1 Planet=16pts", HostGame.Status());
 		}
 
 		[Fact]
@@ -125,7 +135,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void DeletingPointsIsUndoneAndTheUndoneOutlineIsRebuilt()
+		public void DeletingPointsIsUndoneRedoneAndRebuildsThePlanet()
 		{
 			EditParts();
 			// A rectangle from empty sky over the three top points (k = 3, 4, 5).
@@ -138,9 +148,9 @@ namespace Game.Tests
 			Assert.Contains("undo=0/1 Planet=16pts", HostGame.Status());
 			Start.Run("button RedoButton");
 			Assert.Contains("sel=[] undo=1/0 Planet=13pts", HostGame.Status());
-			Start.Run("button UndoButton", "button SubObjectButton");
-			Assert.Contains(" ed=ObjectEditor sel=[Planet(0.0,0.0)] undo=0/0 Planet=16pts collider=1x16", HostGame.Status());
-			Assert.True(ColliderHas(Point(4)));
+			Start.Run("button SubObjectButton");
+			Assert.Contains(" ed=ObjectEditor sel=[Planet(0.0,0.0)] undo=0/0 Planet=13pts collider=1x13", HostGame.Status());
+			Assert.False(ColliderHas(Point(4)));
 		}
 	}
 }

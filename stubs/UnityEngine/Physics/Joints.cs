@@ -9,6 +9,7 @@ namespace UnityEngine
 		public float max;
 	}
 
+	[RequireComponent(typeof(Rigidbody2D))]
 	public abstract class Joint2D : Behaviour
 	{
 		public Rigidbody2D connectedBody;

@@ -104,11 +104,6 @@ namespace UnityEngine
 			return Overlap(Shape2D.Circle(point, radius), layerMask).ToArray();
 		}
 
-		public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers)
-		{
-			return OverlapPointAll(point, layerMask).FirstOrDefault();
-		}
-
 		public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = DefaultRaycastLayers)
 		{
 			List<Collider2D> found = new List<Collider2D>();

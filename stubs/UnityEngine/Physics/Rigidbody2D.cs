@@ -58,11 +58,6 @@ namespace UnityEngine
 			}
 		}
 
-		internal bool IsDynamic
-		{
-			get { return !isKinematic; }
-		}
-
 		internal float InverseMass
 		{
 			get { return isKinematic ? 0f : 1f / m_Mass; }
