@@ -150,6 +150,9 @@ namespace Host
 				Transform t = player.transform;
 				s.Append(" player=").Append(V(t.position)).Append(' ').Append(player.state).Append(player.IsFacingRight() ? " right" : " left");
 				s.Append(" parent=").Append(t.parent != null ? t.parent.name : "-");
+				// player (issue #8): the fly gauge while jetpack time is used up.
+				if (player.flyGauge != null && player.flyGauge.fillAmount < 1f)
+					s.Append(" fly=").Append(player.flyGauge.fillAmount.ToString("0.00", CultureInfo.InvariantCulture));
 			}
 			UIManager ui = UIManager.Instance;
 			if (ui != null)
@@ -175,14 +178,20 @@ namespace Host
 				float tilt = Mathf.Atan2(up.x * lt.up.y - up.y * lt.up.x, Vector2.Dot(up, lt.up)) * Mathf.Rad2Deg;
 				s.Append(lt.parent != null ? " on=" + lt.parent.name : " flying").Append(" tilt=").Append(Mathf.RoundToInt(tilt));
 			}
+			// console (issue #16): open, with the commands its suggestion slots show for the typed text.
 			if (GConsole.Instance != null && GConsole.Instance.uGUI != null && GConsole.Instance.uGUI.gameObject.activeInHierarchy)
-				s.Append(" console");
+				s.Append(" console:[").Append(string.Join(",", GConsole.Instance.uGUI.suggestions.Where(x => x.gameObject.activeSelf && x.consoleItem.Raw != null).Select(x => x.consoleItem.Raw))).Append(']');
 			// planets (issue #11): the home planet's flowered cells, its achievement, the world system's stars.
 			World world = UnityEngine.Object.FindObjectsOfType<World>().FirstOrDefault(w => w.name == "Planet");
 			if (world != null)
-				s.Append(" flowers=").Append(world.areaCount).Append('/').Append(world.grasslandCount).Append(world.worldAchievement ? " achieved" : "");
+				s.Append(" flowers=").Append(world.areaCount).Append('/').Append(world.grasslandCount).Append(world.worldAchievement ? " achieved spawned=" + world.plants.Concat(world.items).Count(a => a.gameObject.activeSelf) : "");
 			WorldSystem system = UniverseManager.Instance != null ? UniverseManager.Instance.GetCurrentWorldSystem() : null;
 			if (system != null) s.Append(" systemStars=").Append(system.stars);
+			s.Append(Scenes.PlanetStatus());
+			// enemies (issue #12): each enemy's archetype:state@angle and the buddy's, from Scenes.Enemies.cs.
+			s.Append(Scenes.EnemiesStatus());
+			// camera (issue #19): camera position and field of view, nearest parallax layer, player's shadow, from Scenes.Scenery.cs.
+			s.Append(Scenes.CameraStatus());
 			// ed (issue #20): the runtime level editor's state in the edit scene, from Scenes.Editor.cs.
 			s.Append(Scenes.EditorStatus());
 			return s.ToString();

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using TypeReferences;
 using UnityEngine;
 using static Host.Build;
@@ -21,6 +23,24 @@ namespace Host
 			world.plants = plants.ToArray();
 			world.items = new[] { Reward("RewardItem", ws, 180f, 1f) };
 			world.onGrasslandFilled.AddListener(() => Debug.Log("World " + world.name + ": grassland filled"));
+			// The cells the achievement asks for, as the scene's author counts them once the planet is baked: those
+			// with grass outside the water (15-45°) and the thorns (230-250°), which the player can't flower on foot.
+			AfterAwake(world.gameObject, () =>
+			{
+				world.grasslandCount = 0;
+				foreach (var cell in world.grasslandMap.Values)
+				{
+					foreach (var edge in cell.grasslandAreas)
+					{
+						float a = Mathf.Repeat(Mathf.Atan2(edge.position.y, edge.position.x) * Mathf.Rad2Deg, 360f);
+						if ((a < 15f || a > 45f) && (a < 230f || a > 250f))
+						{
+							world.grasslandCount++;
+							break;
+						}
+					}
+				}
+			});
 
 			// A star to collect: it flies to the HUD and counts for this world system.
 			GameObject star = OnSurface("Star", ws, 130f, 1.2f);
@@ -113,6 +133,29 @@ namespace Host
 			var spawn = Add<AnimateSpawn>(go, s => { s.spawnAnimation = Curve(0f, 1f); s.onSpawnFinished = new AnimateSpawn.SpawnFinishedEvent(); });
 			go.SetActive(false);
 			return spawn;
+		}
+
+		// For the status line: each plant ("bent" while it leans, then the bubbles it gave that are still about), the
+		// objects the spawner keeps and the player's bombs.
+		public static string PlanetStatus()
+		{
+			var parts = new List<string>();
+			foreach (MonoBehaviour p in Object.FindObjectsOfType<MonoBehaviour>().Where(b => b is Folliage || b is FlowerPlant || b is TreePlant))
+			{
+				bool bent = p is Folliage ? Mathf.Abs(p.GetComponent<MeshFilter>().sharedMesh.vertices[1].x - 0.5f) > 0.01f
+					: p is FlowerPlant ? Quaternion.Angle(((FlowerPlant)p).animateTransform.transform.localRotation, Quaternion.identity) > 0.5f
+					: ((TreePlant)p).bones.Any(b => Quaternion.Angle(b.localRotation, Quaternion.identity) > 0.5f);
+				int given = p.GetComponentsInChildren<BubblePickup>().Length;
+				parts.Add(p.name + (bent ? " bent" : "") + (given > 0 ? " " + given : ""));
+			}
+			string s = parts.Count > 0 ? " plants=[" + string.Join(",", parts) + "]" : "";
+			FieldInfo spawned = typeof(Spawner).GetField("spawnedObjects", BindingFlags.Instance | BindingFlags.NonPublic);
+			foreach (Spawner spawner in Object.FindObjectsOfType<Spawner>())
+				s += " spawner=" + ((List<GameObject>)spawned.GetValue(spawner)).Count(o => o != null && o.activeSelf);
+			LayBombs bombs = GameManager.Instance != null && GameManager.Instance.player != null ? GameManager.Instance.player.GetComponent<LayBombs>() : null;
+			if (bombs != null && bombs.bombCount > 0)
+				s += " bombs=" + bombs.bombCount;
+			return s;
 		}
 
 		static GameObject Explosion()

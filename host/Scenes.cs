@@ -144,6 +144,18 @@ namespace Host
 			Add<SpriteRenderer>(art, r => { r.sharedMaterial = materials[0]; r.sprite = Sprite(); });
 			Add<Animator>(art, a => a.runtimeAnimatorController = Animations.Player());
 			art.AddComponent<AnimEventListener>();
+			// The fly gauge (issue #8): a world-space bar over the player, the jetpack time left.
+			GameObject gauge = Obj("FlyGauge", go.transform, 0f, 2f);
+			Add<RectTransform>(gauge, r => r.sizeDelta = new Vector2(1f, 0.15f));
+			Add<Canvas>(gauge, c => c.renderMode = RenderMode.WorldSpace);
+			Image flyGauge = Add<Image>(gauge, i => { i.sprite = Sprite(); i.raycastTarget = false; });
+			// camera and scenery (issue #19): the shadow cast along the player's gravity; sparkles drawn to its middle.
+			GameObject shadow = Obj("Shadow", go.transform, 0f, 0.5f);
+			Add<SpriteRenderer>(shadow, r => { r.sprite = Sprite(); r.color = new Color(0f, 0f, 0f, 0.5f); });
+			Add<Shadow2D>(shadow, s => s.ownerObject = go.transform);
+			GameObject sparkles = Obj("Sparkles", go.transform, 0f, 2f);
+			var sparkleSystem = Add<ParticleSystem>(sparkles, p => { p.startSpeed = 0.5f; p.startLifetime = 2f; p.emissionRate = 5f; });
+			Add<ParticlesAttractor>(Obj("Attractor", go.transform, 0f, 0.8f), a => { a.pSys = sparkleSystem; a.attractionTime = 0.3f; a.attraction = 3f; a.worldSpaceParticles = true; });
 			GameObject gun = Obj("Gun", art.transform, 0.6f, 0.8f);
 			Add<Gun>(gun, g => { g.rocket = MakeProjectile("BubbleProjectile").GetComponent<Rigidbody2D>(); g.audioEvent = "POP"; });
 			return Add<PlayerControl>(go, p =>
@@ -151,7 +163,9 @@ namespace Host
 				p.bodyColliders = new Collider2D[] { body };
 				p.materials = materials;
 				p.jetpackTrail = jetpackTrail;
+				// Jetpack thrust by upward speed: lifts from rest, holds about 8 up.
 				p.jetPackForceBySpeed = AnimationCurve.Linear(0f, 100f, 10f, 40f);
+				p.flyGauge = flyGauge;
 			});
 		}
 
@@ -284,6 +298,14 @@ namespace Host
 			});
 			ui.newMap = Obj("NewMap", ui.mapPanel.transform);
 			ui.newMap.SetActive(false);
+			// camera and scenery (issue #19): the HUD font drawn unfiltered; the radar's sweep turning while the panel shows.
+			ui.bubbles.font = new Font("PixelFont");
+			ui.bubbles.gameObject.AddComponent<FontFilterModePoint>();
+			GameObject radarView = Obj("RadarView", ui.radarPanel.transform);
+			radarView.AddComponent<RectTransform>();
+			GameObject sweep = Obj("RadarSweep", radarView.transform);
+			sweep.AddComponent<RectTransform>();
+			Add<Radar>(ui.radarPanel.gameObject, r => { r.rawImage = radarView.AddComponent<RawImage>(); r.sweepImage = Add<Image>(sweep, i => i.sprite = Sprite()); r.sweepSpeed = 90f; });
 			GameObject poi = Obj("RadarPOI", ui.radarPanel.transform);
 			ui.radarPOI = Add<PointOfInterest>(poi, p => p.universeTransform = Obj("POIMarker", poi.transform).transform);
 			return ui;
@@ -293,7 +315,7 @@ namespace Host
 		{
 			GameObject root = Obj("Console");
 			root.transform.SetParent(parent, false);
-			root.AddComponent<GConsole>();
+			var console = root.AddComponent<GConsole>();
 			root.AddComponent<GConsoleLoad>();
 			root.AddComponent<GConsoleQuit>();
 			root.AddComponent<GConsoleReset>();
@@ -318,6 +340,7 @@ namespace Host
 			gui.input = field.GetComponent<InputField>();
 			gui.output = output;
 			gui.suggestions = slots;
+			console.uGUI = gui;
 			view.SetActive(false);
 		}
 

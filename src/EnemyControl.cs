@@ -198,8 +198,8 @@ public class EnemyControl : MonoBehaviour, ICharacterControl
             else
             {
                 targetNode = path.GetPathEnumerator(transform.position, true, 1);
-                currentNode = targetNode.Current;
                 targetNode.MoveNext();
+                currentNode = targetNode.Current;
             }
         }
         pathPosition = transform.position;

@@ -25,6 +25,8 @@ public class GConsoleSettings : MonoBehaviour {
         if (float.TryParse(param, out val))
         {
             Camera.main.fieldOfView = val;
+            // CameraControl sets the FOV from its default modifier every frame.
+            Camera.main.GetComponent<CameraControl>().defaultModifier.fieldOfView = val;
             return "The camera Field Of View is now " + val;
         }
         return "Didn't understand your input, remember to enter a value after camera_fov!";

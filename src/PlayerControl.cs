@@ -398,7 +398,7 @@ public class PlayerControl : MonoBehaviour, ICharacterControl
                 jetpackTrail.enableEmission = false;
             }
         }
-        else if(jetPack && jetPackTime < GameplaySettings.Instance.jetpackkTime)
+        else if(jetPack && (jetPackTime < GameplaySettings.Instance.jetpackkTime || GameplaySettings.Instance.jetpackkTime < 0f))
         {
 			if(jetpackTrail.enableEmission == false)
 			{

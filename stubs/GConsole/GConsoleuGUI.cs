@@ -16,6 +16,13 @@ public class GConsoleuGUI : MonoBehaviour
 		LinkInputs();
 	}
 
+	// An opened console takes the keyboard: its field gets the focus.
+	void OnEnable()
+	{
+		if (input != null)
+			input.ActivateInputField();
+	}
+
 	// GConsoleuGUIInput.uGUI is hidden in the inspector: point it here before its first Update.
 	internal void LinkInputs()
 	{

@@ -38,16 +38,6 @@ namespace RuntimeEditor
 			get { return current.redo.Count; }
 		}
 
-		public static string lastMessage
-		{
-			get { return current.undo.Count > 0 ? current.undo[current.undo.Count - 1].message : null; }
-		}
-
-		public static void RegisterState(IUndo target, string message)
-		{
-			RegisterStates(new[] { target }, message);
-		}
-
 		// Each target records its state now; that is what an undo of this step brings back. Clears redo.
 		public static void RegisterStates(IEnumerable<IUndo> targets, string message)
 		{

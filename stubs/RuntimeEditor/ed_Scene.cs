@@ -27,7 +27,7 @@ namespace RuntimeEditor
 		}
 
 		// A copy under the scene root without the editor-only components, announced to the listeners.
-		public static new GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation)
+		public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation)
 		{
 			GameObject go = (GameObject)Object.Instantiate(original, position, rotation);
 			go.name = original.name;

@@ -46,20 +46,6 @@ namespace RuntimeEditor
 			Changed(added);
 		}
 
-		public static void AddToSelection(GameObject go)
-		{
-			if (go == null || selection.Contains(go))
-				return;
-			selection.Add(go);
-			Changed(new List<GameObject> { go });
-		}
-
-		public static void RemoveFromSelection(GameObject go)
-		{
-			if (selection.Remove(go))
-				Changed(null);
-		}
-
 		public static void Clear()
 		{
 			selection.Clear();

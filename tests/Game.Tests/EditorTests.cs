@@ -13,7 +13,7 @@ namespace Game.Tests
 		static string OpenEditor()
 		{
 			Start.Boot();
-			Start.Run("key Escape", "button ConsoleInput", "type load 4", "key Escape", "wait 2s");
+			Start.Run("key Escape", "type load 4", "key Escape", "wait 2s");
 			string status = HostGame.Status();
 			Assert.Contains("scene=EditLevel", status);
 			return status;

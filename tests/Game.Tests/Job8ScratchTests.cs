@@ -30,6 +30,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void Audio()
+		{
+			Start.Boot();
+			PlayerControl p = GameManager.Instance.player;
+			Animator anim = p.GetComponentInChildren<Animator>();
+			string[] lines = { "press right", "wait 30", "wait 30", "wait 30", "wait 30", "wait 30", "wait 30", "wait 30", "wait 30", "release right", "tap jump", "wait 12", "press jump", "wait 30", "wait 30", "release jump", "wait 60", "wait 60" };
+			foreach (string l in lines)
+			{
+				Start.Run(l);
+				var names = AudioManager.Instance.transform.Cast<Transform>().Select(t => t.name).ToList();
+				o.WriteLine(l + ": " + HostGame.V(p.transform.position) + " " + p.state + " anim=" + anim.GetInteger("state") + "/" + anim.GetInteger("subState") + " audio=" + string.Join(",", names) + " trail=" + p.jetpackTrail.enableEmission);
+			}
+		}
+
+		[Fact]
 		public void Explore()
 		{
 			Start.Boot();

@@ -329,6 +329,8 @@ namespace UnityEngine
 			float dt = frameTime * Time.scale;
 			Time.dt = dt;
 			Time.t += dt;
+			// Behaviours enabled last frame start before this frame's input, as Unity starts them before the EventSystem's Update.
+			RunStarts();
 			if (FrameStart != null)
 			{
 				try

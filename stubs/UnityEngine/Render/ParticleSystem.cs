@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: ParticleSystem and its Particle (Emit adds particles that age each frame; nothing is drawn).
+// Stand-in for the Unity engine: ParticleSystem and its Particle (Emit and the emission rate add particles that age each frame; nothing is drawn).
 using System;
 using System.Collections.Generic;
 
@@ -27,7 +27,9 @@ namespace UnityEngine
 		public float startSpeed { get; set; } = 5f;
 		public float startSize { get; set; } = 1f;
 		public Color startColor { get; set; } = Color.white;
+		public float emissionRate { get; set; } = 10f;
 		bool m_Emission = true;
+		[NonSerialized] float m_EmitDue;
 		[NonSerialized] List<Particle> m_Particles = new List<Particle>();
 		[NonSerialized] State m_State;
 		[NonSerialized] bool m_Awake;
@@ -83,7 +85,19 @@ namespace UnityEngine
 		{
 			foreach (ParticleSystem p in new List<ParticleSystem>(Engine.All<ParticleSystem>()))
 				if (p.Wake() != State.Paused && dt > 0f)
+				{
 					p.Age(dt);
+					if (p.m_State == State.Playing && p.m_Emission)
+						p.EmitOverTime(dt);
+				}
+		}
+
+		void EmitOverTime(float dt)
+		{
+			m_EmitDue += emissionRate * dt;
+			int n = (int)m_EmitDue;
+			m_EmitDue -= n;
+			Emit(n);
 		}
 
 		void Age(float dt)

@@ -1,0 +1,296 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using static Host.Build;
+
+namespace Host
+{
+	// enemies (issue #12): in the enemy system one enemy of each archetype and the buddy, placed around the planet
+	// (counter-clockwise from the spawn at 90°): fixed caterpillar 185°, hanging spider 195°, caterpillar 200°-222°,
+	// fixed chameleon 232°, spider 245°-268°, piranha plant 280°, a pool of water 305°-335° with a fish and a
+	// jellyfish, chameleon 340°-358°, buddy 0°-12°, slug 20°-38°. A walker's right is clockwise (towards the spawn
+	// from the left side), so the ones the player meets first face it.
+	public static partial class Scenes
+	{
+		static partial void FurnishEnemies(WorldScene ws)
+		{
+			if (ws.index != 2) return;
+			Walker(ws, "Slug", EnemyControl.Archetype.Slug, 20f, 38f, e => { e.health = 25f; e.repeatDamageFrequency = 0.5f; });
+			Walker(ws, "Caterpillar", EnemyControl.Archetype.Caterpillar, 222f, 200f, e => e.runSpeed = 2.5f);
+			Walker(ws, "Spider", EnemyControl.Archetype.Spider, 268f, 245f, e => e.runSpeed = 3f);
+			Walker(ws, "Chameleon", EnemyControl.Archetype.Chameleon, 358f, 340f, e => { });
+			Shooter(ws, "FixedCaterpillar", EnemyControl.Archetype.FixedCaterpillar, 185f);
+			EnemyControl chameleon = Shooter(ws, "FixedChameleon", EnemyControl.Archetype.FixedChameleon, 232f);
+			Tongue(chameleon);
+			HangingSpider(ws, 195f);
+			PiranhaPlant(ws, 280f);
+			EnemyPool(ws, 305f, 335f, 3.5f);
+			Swimmer(ws, "Fish", EnemyControl.Archetype.Fish, PathDefinition.ePathType.Polygon, new[] { 312f, 328f, 328f, 312f }, new[] { 1.2f, 1.2f, 2.4f, 2.4f });
+			Swimmer(ws, "JellyFish", EnemyControl.Archetype.JellyFish, PathDefinition.ePathType.Bezier, new[] { 316f, 324f }, new[] { 1.6f, 2.6f });
+			Buddy(ws, 0f, 12f);
+		}
+
+		// The states the scripts set by "state", with the lengths their normalizedTime waits need; a shooter's attack
+		// fires on its "Shoot" event, a repeated bite or aim restarts the attack on "transitionToSelf".
+		public static AnimatorController EnemyAnimations(bool shooter)
+		{
+			var c = new AnimatorController { defaultState = "Idle" };
+			c.AddState("Idle").EnterWhen("state", (int)EnemyControl.State.Idle);
+			c.AddState("Walk").EnterWhen("state", (int)EnemyControl.State.Walk);
+			c.AddState("Run", 0.5f).EnterWhen("state", (int)EnemyControl.State.Run);
+			c.AddState("Detect", 0.6f, false).EnterWhen("state", (int)EnemyControl.State.Detect);
+			c.AddState("Search", 1.5f, false).EnterWhen("state", (int)EnemyControl.State.Search);
+			AnimatorState attack = c.AddState("Attack", 0.8f).EnterWhen("state", (int)EnemyControl.State.Attack);
+			if (shooter) attack.Event(0.5f, "OnAnimEvent", "Shoot");
+			c.AddTransition("Attack", "Attack").OnTrigger("transitionToSelf");
+			c.AddState("Dead", 1f, false).EnterWhen("state", (int)EnemyControl.State.Dead);
+			c.AddState("Climb").EnterWhen("state", (int)EnemyControl.State.Climb);
+			c.AddState("Stun", 1.5f, false).EnterWhen("state", (int)EnemyControl.State.Stun);
+			return c;
+		}
+
+		static AnimatorController BuddyAnimations()
+		{
+			var c = new AnimatorController { defaultState = "Idle" };
+			c.AddState("Idle").EnterWhen("state", (int)BuddyControl.State.Idle);
+			c.AddState("Walk").EnterWhen("state", (int)BuddyControl.State.Walk);
+			c.AddState("Run", 0.5f).EnterWhen("state", (int)BuddyControl.State.Run);
+			return c;
+		}
+
+		// An enemy as its prefab holds it: tag, layer, body and sight colliders and the body on the root, "frontCheck",
+		// the art with its Animator, materials (alive, dead) and empty spine lists.
+		static EnemyControl Enemy(WorldScene ws, string name, EnemyControl.Archetype archetype, Vector2 at, float degrees, bool shooter, float sight)
+		{
+			GameObject go = Obj(name, ws.root, at.x, at.y, "Enemy", Enemies);
+			go.transform.localRotation = Quaternion.Euler(0f, 0f, degrees - 90f);
+			Add<Rigidbody2D>(go, r => { r.gravityScale = 0f; r.freezeRotation = true; });
+			// The pivot sits 0.8 above the ground (see Walker).
+			Add<CircleCollider2D>(go, c => { c.radius = 0.6f; c.offset = new Vector2(0f, -0.2f); });
+			Add<CircleCollider2D>(go, c => { c.radius = sight; c.isTrigger = true; });
+			Obj("frontCheck", go.transform, 0.8f, 0f);
+			Material[] materials = { Material(name), Material(name + "Dead") };
+			GameObject art = Obj("Art", go.transform);
+			Add<SpriteRenderer>(art, r => { r.sharedMaterial = materials[0]; r.sprite = Sprite(); });
+			Add<Animator>(art, a => a.runtimeAnimatorController = EnemyAnimations(shooter));
+			art.AddComponent<AnimEventListener>();
+			return Add<EnemyControl>(go, e =>
+			{
+				e.archetype = archetype;
+				e.materials = materials;
+				e.facing = EnemyControl.Facing.Right;
+				e.spineIK = new Transform[0];
+				e.snapSpineIK = new SnapSpineIK[0];
+			});
+		}
+
+		static PathDefinition EnemyPath(string name, Transform parent, PathDefinition.ePathType type, IEnumerable<Vector2> points)
+		{
+			GameObject go = Obj(name, parent);
+			var nodes = new List<Transform>();
+			foreach (Vector2 p in points)
+			{
+				GameObject node = Obj("Node" + nodes.Count, go.transform);
+				node.transform.position = p;
+				nodes.Add(node.transform);
+			}
+			return Add<PathDefinition>(go, p => { p.pathType = type; p.nodes = nodes.ToArray(); });
+		}
+
+		// A walker patrols a line path between two angles, starting halfway, and bites what it sees in front. Its pivot
+		// sits 0.8 above the ground: the planet's collider runs clockwise, and there PhysicsHelper's incremental
+		// nearest-point search (GetNearestColliderPointFromPath) finds no edge facing a point that high and falls back
+		// to the planet's centre; from lower down it picks a far vertex of the 48-gon and gravity swings sideways.
+		static EnemyControl Walker(WorldScene ws, string name, EnemyControl.Archetype archetype, float from, float to, System.Action<EnemyControl> init)
+		{
+			float mid = (from + to) / 2f;
+			EnemyControl e = Enemy(ws, name, archetype, ws.Surface(mid, 0.8f), mid, false, 4f);
+			e.path = EnemyPath(name + "Path", ws.root, PathDefinition.ePathType.Line, new[] { ws.Surface(from, 0.8f), ws.Surface(to, 0.8f) });
+			e.idleTime = 1f;
+			e.moveForce = 60f;
+			init(e);
+			return e;
+		}
+
+		// A fixed shooter: a kinematic body that fires its Gun on the attack's "Shoot" event, every few seconds.
+		static EnemyControl Shooter(WorldScene ws, string name, EnemyControl.Archetype archetype, float degrees)
+		{
+			EnemyControl e = Enemy(ws, name, archetype, ws.Surface(degrees, 0.8f), degrees, true, 4f);
+			e.GetComponent<Rigidbody2D>().isKinematic = true;
+			e.idleTime = 1.5f;
+			e.attackTime = 1.5f;
+			GameObject gun = Obj("Gun", e.transform, 0.7f, 0f);
+			Add<Gun>(gun, g => { g.rocket = EnemyShot(name + "Shot"); g.speed = 8f; g.audioEvent = ""; });
+			return e;
+		}
+
+		// A shot that flies straight (no gravity), hurts the player once and is gone, or is gone after 3 s.
+		static Rigidbody2D EnemyShot(string name)
+		{
+			GameObject go = Prefab(name, "Bullet", Projectiles);
+			Add<CircleCollider2D>(go, c => { c.radius = 0.3f; c.isTrigger = true; });
+			var body = Add<Rigidbody2D>(go, r => r.gravityScale = 0f);
+			Add<Projectile>(go, p => { p.damageAmount = 10; p.destroyDelay = 0f; });
+			Add<Destroyer>(go, d => { d.destroyOnEnable = true; d.destroyDelay = 3f; });
+			return body;
+		}
+
+		// The chameleon's tongue: a platform (a body of its own, so standing on it does not hurt) from the mouth to
+		// the tongue's bone, and the damaging tip on the chameleon's body.
+		static void Tongue(EnemyControl chameleon)
+		{
+			Transform t = chameleon.transform;
+			GameObject bone = Obj("TongueBone", t.Find("Art"), 2.5f, 0.4f);
+			GameObject platform = Obj("TonguePlatform", t, 0f, 0.4f, "Platform", Terrain);
+			Add<Rigidbody2D>(platform, r => { r.isKinematic = true; r.gravityScale = 0f; });
+			var box = Add<BoxCollider2D>(platform, c => c.size = new Vector2(2.5f, 0.2f));
+			var tip = Add<CircleCollider2D>(Obj("TongueTip", t, 2.5f, 0.7f), c => c.radius = 0.25f);
+			GameObject sprite = Obj("TongueSprite", t, 2.5f, 0.8f);
+			Add<SpriteRenderer>(sprite, r => r.sprite = Sprite());
+			Add<ChameleonScript>(t.gameObject, s =>
+			{
+				s.scriptConfig = ScriptableObject.CreateInstance<EnemyScriptConfig>();
+				s.enemyControl = chameleon;
+				s.tonguePlatformCollider = box;
+				s.tongueDamageCollider = tip;
+				s.tongueDamageSprite = sprite.transform;
+				s.tongueBone = bone.transform;
+			});
+		}
+
+		// A spider hanging on its thread from an anchor 8 above the ground: the thread (a DistanceJoint2D on the
+		// anchor) shortens by 2 and lengthens again in turn. The engine's gravity pulls it, so it hangs world-down.
+		static void HangingSpider(WorldScene ws, float degrees)
+		{
+			Vector2 top = ws.Surface(degrees, 8f);
+			EnemyControl e = Enemy(ws, "FixedSpider", EnemyControl.Archetype.FixedSpider, top + Vector2.down * 4f, 90f, false, 2f);
+			GameObject anchor = Obj("SpiderAnchor", ws.root, top.x, top.y);
+			Add<Rigidbody2D>(anchor, r => { r.isKinematic = true; r.gravityScale = 0f; });
+			Add<DistanceJoint2D>(anchor, j => j.connectedBody = e.GetComponent<Rigidbody2D>());
+			Add<LineRenderer>(anchor, l => { l.useWorldSpace = false; l.positionCount = 2; });
+			Add<SpiderScript>(e.gameObject, s =>
+			{
+				s.scriptConfig = ScriptableObject.CreateInstance<SpiderScriptConfig>();
+				s.enemyControl = e;
+				s.anchor = anchor.transform;
+				s.anchorMoveDistance = 2f;
+				s.anchorSynchros = new[]
+				{
+					new SpiderScript.AnchorSynchro { synchroTime = 1f, anchorMoveState = SpiderScript.AnchorMoveState.IdleDown },
+					new SpiderScript.AnchorSynchro { synchroTime = 1.5f, anchorMoveState = SpiderScript.AnchorMoveState.MoveUp },
+					new SpiderScript.AnchorSynchro { synchroTime = 1f, anchorMoveState = SpiderScript.AnchorMoveState.IdleUp },
+					new SpiderScript.AnchorSynchro { synchroTime = 1.5f, anchorMoveState = SpiderScript.AnchorMoveState.MoveDown },
+				};
+			});
+		}
+
+		// A plant on a 4 high stem: it sees all around from its head, aims (attackDirX/Y) and bites again while the
+		// player stays within reach. Its head collider follows the head bone (SnapSpineIK).
+		static void PiranhaPlant(WorldScene ws, float degrees)
+		{
+			EnemyControl e = Enemy(ws, "PiranhaPlant", EnemyControl.Archetype.PiranhaPlant, ws.Surface(degrees, 0.8f), degrees, false, 6f);
+			e.GetComponent<Rigidbody2D>().isKinematic = true;
+			e.attackDistance = 6f;
+			GameObject head = Obj("Head", e.transform.Find("Art"), 0f, 3.5f);
+			var headCollider = Add<CircleCollider2D>(e.gameObject, c => c.radius = 0.8f);
+			e.spineIK = new[] { head.transform };
+			e.snapSpineIK = new[] { new SnapSpineIK { collider = headCollider, spineIndex = 0 } };
+		}
+
+		static void Swimmer(WorldScene ws, string name, EnemyControl.Archetype archetype, PathDefinition.ePathType type, float[] degrees, float[] heights)
+		{
+			EnemyControl e = Enemy(ws, name, archetype, ws.Surface(degrees[0], heights[0]), degrees[0], false, 1f);
+			e.path = EnemyPath(name + "Path", ws.root, type, degrees.Select((d, i) => ws.Surface(d, heights[i])));
+			e.maxSpeed = 1.5f;
+			e.moveForce = 40f;
+			CircleCollider2D body = e.GetComponent<CircleCollider2D>();
+			body.radius = 0.4f;
+			body.offset = Vector2.zero;
+		}
+
+		// A pool of water on the surface between two angles: shallow at its edges, `depth` deep over its middle third.
+		static void EnemyPool(WorldScene ws, float from, float to, float depth)
+		{
+			float mid = (from + to) / 2f;
+			GameObject water = Obj("Water", ws.root, 0f, 0f, "Water");
+			water.transform.localPosition = ws.Surface(mid);
+			water.transform.localRotation = Quaternion.Euler(0f, 0f, mid - 90f);
+			var nodes = new List<Transform>();
+			for (int i = 0; i <= 6; i++)
+			{
+				float a = Mathf.Lerp(to, from, i / 6f);
+				Vector2 p = PoolBottom(ws, a, from, to, depth), q = PoolBottom(ws, a - 0.1f, from, to, depth);
+				GameObject node = Obj("Node" + i, water.transform);
+				node.transform.position = p;
+				node.transform.rotation = Quaternion.FromToRotation(Vector3.up, q - p);
+				nodes.Add(node.transform);
+			}
+			Add<Spline>(water, s => s.nodes = nodes);
+			Add<MeshFilter>(water, f => f.sharedMesh = new Mesh());
+			Add<MeshRenderer>(water, r => r.sharedMaterial = Material("Water"));
+			Add<PolygonCollider2D>(water, c => c.isTrigger = true);
+			Add<Wave>(water, w =>
+			{
+				w.numPoints = 61;
+				w.yOffset = depth + 0.5f;
+				w.xOffset = 0.2f;
+				w.numBackgroundWaves = 3;
+				w.backgroundWaveMaxHeight = 0.1f;
+				w.color = new Color(0.2f, 0.4f, 1f, 0.7f);
+			});
+		}
+
+		// The line the pool's surface rests on, `depth` + 0.5 above it: 0.3 above the ground at the edges, rising
+		// smoothly to depth over the middle third.
+		static Vector2 PoolBottom(WorldScene ws, float degrees, float from, float to, float depth)
+		{
+			float s = Mathf.Clamp01(Mathf.Min(degrees - from, to - degrees) / ((to - from) / 3f));
+			s = s * s * (3f - 2f * s);
+			return ws.Surface(degrees, 0.3f + (depth - 0.3f) * s - depth - 0.5f);
+		}
+
+		// The buddy walks its line path between two angles (once the player is away), on the planet's gravity.
+		static void Buddy(WorldScene ws, float from, float to)
+		{
+			Vector2 at = ws.Surface(from, 0.8f);
+			GameObject go = Obj("Buddy", ws.root, at.x, at.y);
+			go.transform.localRotation = Quaternion.Euler(0f, 0f, from - 90f);
+			Add<Rigidbody2D>(go, r => { r.gravityScale = 0f; r.freezeRotation = true; });
+			Add<CircleCollider2D>(go, c => { c.radius = 0.4f; c.offset = new Vector2(0f, -0.4f); });
+			Material material = Material("Buddy");
+			GameObject art = Obj("Art", go.transform);
+			Add<SpriteRenderer>(art, r => { r.sharedMaterial = material; r.sprite = Sprite(); });
+			Add<Animator>(art, a => a.runtimeAnimatorController = BuddyAnimations());
+			art.AddComponent<AnimEventListener>();
+			Add<BuddyControl>(go, b =>
+			{
+				b.path = EnemyPath("BuddyPath", ws.root, PathDefinition.ePathType.Line, new[] { ws.Surface(from, 0.8f), ws.Surface(to, 0.8f) });
+				b.materials = new[] { material };
+				b.facing = BuddyControl.Facing.Left;
+				b.maxSpeed = 1.5f;
+				b.moveForce = 60f;
+			});
+		}
+
+		// The status block: each enemy's archetype, state and angle on the planet (the hanging spider its thread's
+		// length), and the buddy's.
+		public static string EnemiesStatus()
+		{
+			var enemies = Object.FindObjectsOfType<EnemyControl>();
+			BuddyControl buddy = Object.FindObjectOfType<BuddyControl>();
+			if (enemies.Length == 0 && buddy == null) return "";
+			var parts = enemies.Select(e =>
+			{
+				SpiderScript spider = e.GetComponent<SpiderScript>();
+				DistanceJoint2D thread = spider != null && spider.anchor != null ? spider.anchor.GetComponent<DistanceJoint2D>() : null;
+				return e.archetype + ":" + e.state + (thread != null ? "~" + thread.distance.ToString("0.0", System.Globalization.CultureInfo.InvariantCulture) : "@" + Angle(e.transform));
+			});
+			return " enemies=[" + string.Join(",", parts) + "]" + (buddy != null ? " buddy=" + buddy.state + "@" + Angle(buddy.transform) : "");
+		}
+
+		static int Angle(Transform t)
+		{
+			return Mathf.RoundToInt(Mathf.Repeat(Mathf.Atan2(t.position.y, t.position.x) * Mathf.Rad2Deg, 360f));
+		}
+	}
+}
