@@ -69,11 +69,17 @@ namespace Host
 					Frame();
 					return null;
 				case "key":
-					KeyCode key;
-					if (w.Length < 2 || !Enum.TryParse(w[1], true, out key)) return "key <KeyCode>";
-					atFrameStart.Add(() => Input.SetKey(key, true));
+					// Keys joined by '+' are held together, e.g. key LeftControl+Z.
+					var keys = new List<KeyCode>();
+					foreach (string name in (w.Length > 1 ? w[1] : "").Split('+'))
+					{
+						KeyCode key;
+						if (!Enum.TryParse(name, true, out key)) return "key <KeyCode>[+<KeyCode>...]";
+						keys.Add(key);
+					}
+					atFrameStart.Add(() => keys.ForEach(k => Input.SetKey(k, true)));
 					Frame();
-					atFrameStart.Add(() => Input.SetKey(key, false));
+					atFrameStart.Add(() => keys.ForEach(k => Input.SetKey(k, false)));
 					Frame();
 					return null;
 				case "click":
@@ -181,12 +187,7 @@ namespace Host
 			// console (issue #16): open, with the commands its suggestion slots show for the typed text.
 			if (GConsole.Instance != null && GConsole.Instance.uGUI != null && GConsole.Instance.uGUI.gameObject.activeInHierarchy)
 				s.Append(" console:[").Append(string.Join(",", GConsole.Instance.uGUI.suggestions.Where(x => x.gameObject.activeSelf && x.consoleItem.Raw != null).Select(x => x.consoleItem.Raw))).Append(']');
-			// planets (issue #11): the home planet's flowered cells, its achievement, the world system's stars.
-			World world = UnityEngine.Object.FindObjectsOfType<World>().FirstOrDefault(w => w.name == "Planet");
-			if (world != null)
-				s.Append(" flowers=").Append(world.areaCount).Append('/').Append(world.grasslandCount).Append(world.worldAchievement ? " achieved spawned=" + world.plants.Concat(world.items).Count(a => a.gameObject.activeSelf) : "");
-			WorldSystem system = UniverseManager.Instance != null ? UniverseManager.Instance.GetCurrentWorldSystem() : null;
-			if (system != null) s.Append(" systemStars=").Append(system.stars);
+			// planets (issue #11): the home planet's flowered cells and achievement, the system's stars, plants, spawner, bombs.
 			s.Append(Scenes.PlanetStatus());
 			// enemies (issue #12): each enemy's archetype:state@angle and the buddy's, from Scenes.Enemies.cs.
 			s.Append(Scenes.EnemiesStatus());

@@ -135,10 +135,22 @@ namespace Host
 			return spawn;
 		}
 
-		// For the status line: each plant ("bent" while it leans, then the bubbles it gave that are still about), the
-		// objects the spawner keeps and the player's bombs.
+		// For the status line: the planet's flowered cells of those the achievement asks for, the bubbles its flowered
+		// cells hold out, once achieved how many plants and items spawned; the world system's stars; each plant
+		// ("bent" while it leans, then the bubbles it gave that are still about); the spawner's objects; the bombs.
 		public static string PlanetStatus()
 		{
+			string s = "";
+			World world = Object.FindObjectsOfType<World>().FirstOrDefault(w => w.name == "Planet");
+			if (world != null)
+			{
+				s += " flowers=" + world.areaCount + "/" + world.grasslandCount + " cellBubbles=" + world.bubbleAreas.Count(a => a.bubble != null && a.bubble.activeSelf);
+				if (world.worldAchievement)
+					s += " achieved spawned=" + world.plants.Concat(world.items).Count(a => a.gameObject.activeSelf);
+			}
+			WorldSystem system = UniverseManager.Instance != null ? UniverseManager.Instance.GetCurrentWorldSystem() : null;
+			if (system != null)
+				s += " systemStars=" + system.stars;
 			var parts = new List<string>();
 			foreach (MonoBehaviour p in Object.FindObjectsOfType<MonoBehaviour>().Where(b => b is Folliage || b is FlowerPlant || b is TreePlant))
 			{
@@ -148,7 +160,8 @@ namespace Host
 				int given = p.GetComponentsInChildren<BubblePickup>().Length;
 				parts.Add(p.name + (bent ? " bent" : "") + (given > 0 ? " " + given : ""));
 			}
-			string s = parts.Count > 0 ? " plants=[" + string.Join(",", parts) + "]" : "";
+			if (parts.Count > 0)
+				s += " plants=[" + string.Join(",", parts) + "]";
 			FieldInfo spawned = typeof(Spawner).GetField("spawnedObjects", BindingFlags.Instance | BindingFlags.NonPublic);
 			foreach (Spawner spawner in Object.FindObjectsOfType<Spawner>())
 				s += " spawner=" + ((List<GameObject>)spawned.GetValue(spawner)).Count(o => o != null && o.activeSelf);

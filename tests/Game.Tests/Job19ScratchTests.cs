@@ -14,9 +14,9 @@ namespace Game.Tests
 		public void Scratch()
 		{
 			Start.Boot();
-			Start.Run("press right", "wait 1s", "release right", "wait 1s");
+			Start.Run("press right", "wait 1s", "wait 1s", "release right", "wait 1s");
 			var p = GameManager.Instance.player;
-			for (int i = 0; i < 12; i++)
+			for (int i = 0; i < 40; i++)
 			{
 				HostGame.Frame();
 				o.WriteLine(Time.frameCount + " pos=" + p.transform.position.ToString("F3") + " |p|=" + p.transform.position.magnitude.ToString("F3") + " g=" + p.gravityDir.ToString("F3") + " " + Scenes.CameraStatus());
