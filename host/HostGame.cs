@@ -189,12 +189,18 @@ namespace Host
 				s.Append(" console:[").Append(string.Join(",", GConsole.Instance.uGUI.suggestions.Where(x => x.gameObject.activeSelf && x.consoleItem.Raw != null).Select(x => x.consoleItem.Raw))).Append(']');
 			// planets (issue #11): the home planet's flowered cells and achievement, the system's stars, plants, spawner, bombs.
 			s.Append(Scenes.PlanetStatus());
+			// save (issue #17): star pickups still waiting in the loaded scenes (a collected one stays gone in later runs).
+			s.Append(" starPickups=").Append(UnityEngine.Object.FindObjectsOfType<StarPickup>().Length);
 			// enemies (issue #12): each enemy's archetype:state@angle and the buddy's, from Scenes.Enemies.cs.
 			s.Append(Scenes.EnemiesStatus());
 			// camera (issue #19): camera position and field of view, nearest parallax layer, player's shadow, from Scenes.Scenery.cs.
 			s.Append(Scenes.CameraStatus());
+			// throwing (issue #10): live projectiles (+ the enemy a bubble holds) and the objects the two pools keep, from Scenes.Throwing.cs.
+			s.Append(Scenes.ThrowingStatus());
 			// ed (issue #20): the runtime level editor's state in the edit scene, from Scenes.Editor.cs.
 			s.Append(Scenes.EditorStatus());
+			// universe (issue #15): current world system and its offset, target, the map's constellations, from Scenes.Universe.cs.
+			s.Append(Scenes.UniverseStatus());
 			return s.ToString();
 		}
 

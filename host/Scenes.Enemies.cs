@@ -6,24 +6,24 @@ using static Host.Build;
 namespace Host
 {
 	// enemies (issue #12): in the enemy system one enemy of each archetype and the buddy, placed around the planet
-	// (counter-clockwise from the spawn at 90°): fixed caterpillar 185°, hanging spider 195°, caterpillar 200°-222°,
-	// fixed chameleon 232°, spider 245°-268°, piranha plant 280°, a pool of water 305°-335° with a fish and a
-	// jellyfish, chameleon 340°-358°, buddy 0°-12°, slug 20°-38°. A walker's right is clockwise (towards the spawn
-	// from the left side), so the ones the player meets first face it.
+	// (counter-clockwise from the spawn at 90°): fixed caterpillar 184°, caterpillar 196°-214°, hanging spider 222°,
+	// fixed chameleon 235°, spider 248°-268°, piranha plant 282°, a pool of water 305°-335° with a fish and a
+	// jellyfish, chameleon 340°-358°, buddy 0°-12°, slug 20°-38°. An enemy's right is clockwise, so the fixed
+	// shooters, which face right, aim at the player coming from the spawn.
 	public static partial class Scenes
 	{
 		static partial void FurnishEnemies(WorldScene ws)
 		{
 			if (ws.index != 2) return;
 			Walker(ws, "Slug", EnemyControl.Archetype.Slug, 20f, 38f, e => { e.health = 25f; e.repeatDamageFrequency = 0.5f; });
-			Walker(ws, "Caterpillar", EnemyControl.Archetype.Caterpillar, 222f, 200f, e => e.runSpeed = 2.5f);
-			Walker(ws, "Spider", EnemyControl.Archetype.Spider, 268f, 245f, e => e.runSpeed = 3f);
+			Walker(ws, "Caterpillar", EnemyControl.Archetype.Caterpillar, 214f, 196f, e => e.runSpeed = 2.5f);
+			Walker(ws, "Spider", EnemyControl.Archetype.Spider, 268f, 248f, e => e.runSpeed = 3f);
 			Walker(ws, "Chameleon", EnemyControl.Archetype.Chameleon, 358f, 340f, e => { });
-			Shooter(ws, "FixedCaterpillar", EnemyControl.Archetype.FixedCaterpillar, 185f);
-			EnemyControl chameleon = Shooter(ws, "FixedChameleon", EnemyControl.Archetype.FixedChameleon, 232f);
+			Shooter(ws, "FixedCaterpillar", EnemyControl.Archetype.FixedCaterpillar, 184f);
+			EnemyControl chameleon = Shooter(ws, "FixedChameleon", EnemyControl.Archetype.FixedChameleon, 235f);
 			Tongue(chameleon);
-			HangingSpider(ws, 195f);
-			PiranhaPlant(ws, 280f);
+			HangingSpider(ws, 222f);
+			PiranhaPlant(ws, 282f);
 			EnemyPool(ws, 305f, 335f, 3.5f);
 			Swimmer(ws, "Fish", EnemyControl.Archetype.Fish, PathDefinition.ePathType.Polygon, new[] { 312f, 328f, 328f, 312f }, new[] { 1.2f, 1.2f, 2.4f, 2.4f });
 			Swimmer(ws, "JellyFish", EnemyControl.Archetype.JellyFish, PathDefinition.ePathType.Bezier, new[] { 316f, 324f }, new[] { 1.6f, 2.6f });
@@ -65,8 +65,8 @@ namespace Host
 			GameObject go = Obj(name, ws.root, at.x, at.y, "Enemy", Enemies);
 			go.transform.localRotation = Quaternion.Euler(0f, 0f, degrees - 90f);
 			Add<Rigidbody2D>(go, r => { r.gravityScale = 0f; r.freezeRotation = true; });
-			// The pivot sits 0.8 above the ground (see Walker).
-			Add<CircleCollider2D>(go, c => { c.radius = 0.6f; c.offset = new Vector2(0f, -0.2f); });
+			// The pivot sits 1 above the ground (see Walker).
+			Add<CircleCollider2D>(go, c => { c.radius = 0.6f; c.offset = new Vector2(0f, -0.4f); });
 			Add<CircleCollider2D>(go, c => { c.radius = sight; c.isTrigger = true; });
 			Obj("frontCheck", go.transform, 0.8f, 0f);
 			Material[] materials = { Material(name), Material(name + "Dead") };
@@ -98,14 +98,14 @@ namespace Host
 		}
 
 		// A walker patrols a line path between two angles, starting halfway, and bites what it sees in front. Its pivot
-		// sits 0.8 above the ground: the planet's collider runs clockwise, and there PhysicsHelper's incremental
+		// sits 1 above the ground: the planet's collider runs clockwise, and there PhysicsHelper's incremental
 		// nearest-point search (GetNearestColliderPointFromPath) finds no edge facing a point that high and falls back
 		// to the planet's centre; from lower down it picks a far vertex of the 48-gon and gravity swings sideways.
 		static EnemyControl Walker(WorldScene ws, string name, EnemyControl.Archetype archetype, float from, float to, System.Action<EnemyControl> init)
 		{
 			float mid = (from + to) / 2f;
-			EnemyControl e = Enemy(ws, name, archetype, ws.Surface(mid, 0.8f), mid, false, 4f);
-			e.path = EnemyPath(name + "Path", ws.root, PathDefinition.ePathType.Line, new[] { ws.Surface(from, 0.8f), ws.Surface(to, 0.8f) });
+			EnemyControl e = Enemy(ws, name, archetype, ws.Surface(mid, 1f), mid, false, 5f);
+			e.path = EnemyPath(name + "Path", ws.root, PathDefinition.ePathType.Line, new[] { ws.Surface(from, 1f), ws.Surface(to, 1f) });
 			e.idleTime = 1f;
 			e.moveForce = 60f;
 			init(e);
@@ -115,7 +115,7 @@ namespace Host
 		// A fixed shooter: a kinematic body that fires its Gun on the attack's "Shoot" event, every few seconds.
 		static EnemyControl Shooter(WorldScene ws, string name, EnemyControl.Archetype archetype, float degrees)
 		{
-			EnemyControl e = Enemy(ws, name, archetype, ws.Surface(degrees, 0.8f), degrees, true, 4f);
+			EnemyControl e = Enemy(ws, name, archetype, ws.Surface(degrees, 1f), degrees, true, 4f);
 			e.GetComponent<Rigidbody2D>().isKinematic = true;
 			e.idleTime = 1.5f;
 			e.attackTime = 1.5f;
@@ -124,12 +124,13 @@ namespace Host
 			return e;
 		}
 
-		// A shot that flies straight (no gravity), hurts the player once and is gone, or is gone after 3 s.
+		// A shot that falls a little (Projectile pulls it along the shooter's down), hurts the player once and is gone, or is
+		// gone after 3 s.
 		static Rigidbody2D EnemyShot(string name)
 		{
 			GameObject go = Prefab(name, "Bullet", Projectiles);
 			Add<CircleCollider2D>(go, c => { c.radius = 0.3f; c.isTrigger = true; });
-			var body = Add<Rigidbody2D>(go, r => r.gravityScale = 0f);
+			var body = Add<Rigidbody2D>(go, r => r.gravityScale = 0.25f);
 			Add<Projectile>(go, p => { p.damageAmount = 10; p.destroyDelay = 0f; });
 			Add<Destroyer>(go, d => { d.destroyOnEnable = true; d.destroyDelay = 3f; });
 			return body;
@@ -188,7 +189,7 @@ namespace Host
 		// player stays within reach. Its head collider follows the head bone (SnapSpineIK).
 		static void PiranhaPlant(WorldScene ws, float degrees)
 		{
-			EnemyControl e = Enemy(ws, "PiranhaPlant", EnemyControl.Archetype.PiranhaPlant, ws.Surface(degrees, 0.8f), degrees, false, 6f);
+			EnemyControl e = Enemy(ws, "PiranhaPlant", EnemyControl.Archetype.PiranhaPlant, ws.Surface(degrees, 1f), degrees, false, 6f);
 			e.GetComponent<Rigidbody2D>().isKinematic = true;
 			e.attackDistance = 6f;
 			GameObject head = Obj("Head", e.transform.Find("Art"), 0f, 3.5f);
@@ -252,11 +253,11 @@ namespace Host
 		// The buddy walks its line path between two angles (once the player is away), on the planet's gravity.
 		static void Buddy(WorldScene ws, float from, float to)
 		{
-			Vector2 at = ws.Surface(from, 0.8f);
+			Vector2 at = ws.Surface(from, 1f);
 			GameObject go = Obj("Buddy", ws.root, at.x, at.y);
 			go.transform.localRotation = Quaternion.Euler(0f, 0f, from - 90f);
 			Add<Rigidbody2D>(go, r => { r.gravityScale = 0f; r.freezeRotation = true; });
-			Add<CircleCollider2D>(go, c => { c.radius = 0.4f; c.offset = new Vector2(0f, -0.4f); });
+			Add<CircleCollider2D>(go, c => { c.radius = 0.4f; c.offset = new Vector2(0f, -0.6f); });
 			Material material = Material("Buddy");
 			GameObject art = Obj("Art", go.transform);
 			Add<SpriteRenderer>(art, r => { r.sharedMaterial = material; r.sprite = Sprite(); });
@@ -264,7 +265,7 @@ namespace Host
 			art.AddComponent<AnimEventListener>();
 			Add<BuddyControl>(go, b =>
 			{
-				b.path = EnemyPath("BuddyPath", ws.root, PathDefinition.ePathType.Line, new[] { ws.Surface(from, 0.8f), ws.Surface(to, 0.8f) });
+				b.path = EnemyPath("BuddyPath", ws.root, PathDefinition.ePathType.Line, new[] { ws.Surface(from, 1f), ws.Surface(to, 1f) });
 				b.materials = new[] { material };
 				b.facing = BuddyControl.Facing.Left;
 				b.maxSpeed = 1.5f;

@@ -105,7 +105,7 @@ namespace Host
 			});
 
 			// The bomb crate (legacy sample): a parachute root with the crate under it. Picking the crate up destroys
-			// its root, so the crate is a root of its own, hovering clear of the ground.
+			// its root, so the crate is a root of its own, hovering clear of the ground; it leaves with the scene.
 			Vector2 at = ws.Surface(220f, 1.6f);
 			GameObject crateRoot = Obj("BombCrate", null, at.x, at.y);
 			crateRoot.transform.rotation = Quaternion.Euler(0f, 0f, 220f - 90f);
@@ -115,6 +115,7 @@ namespace Host
 			Add<SpriteRenderer>(crate, r => r.sprite = Sprite());
 			crate.AddComponent<BombPickup>();
 			Add<Bomb>(crate, b => b.explosion = Explosion());
+			Add<SceneMember>(Obj("BombCrateAnchor", ws.root), m => m.member = crateRoot);
 		}
 
 		// An object standing on the home planet at an angle, its up pointing away from the centre.
@@ -176,6 +177,18 @@ namespace Host
 			GameObject go = Prefab("Explosion");
 			Add<Destroyer>(go, d => { d.destroyOnEnable = true; d.destroyDelay = 1f; });
 			return go;
+		}
+	}
+
+	// A root object that belongs to a scene: it goes when the scene's root does (GameManager destroys a system's
+	// root when another is loaded additively).
+	public class SceneMember : MonoBehaviour
+	{
+		public GameObject member;
+
+		void OnDestroy()
+		{
+			if (member != null) Destroy(member);
 		}
 	}
 }

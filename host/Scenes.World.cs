@@ -27,6 +27,7 @@ namespace Host
 			FurnishWater(ws);
 			FurnishScenery(ws);
 			FurnishIntro(ws);
+			FurnishThrowing(ws);
 			scene.savedObjects = ws.saved.ToArray();
 		}
 
@@ -63,6 +64,7 @@ namespace Host
 		static partial void FurnishWater(WorldScene ws);
 		static partial void FurnishScenery(WorldScene ws);
 		static partial void FurnishIntro(WorldScene ws);
+		static partial void FurnishThrowing(WorldScene ws);
 
 		// A planet: PolygonWorld + World from its outline, with its gravity zone; baked once awake.
 		public static World Planet(string name, Transform parent, float x, float y, Vector2[] outline)

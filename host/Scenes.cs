@@ -85,7 +85,7 @@ namespace Host
 				g.lander = lander;
 				g.mainCamera = main;
 				g.backgroundCamera = background;
-				g.cameraModifierUniverseMap = new CameraModifierValue { fieldOfView = 30f, distance = 10000f, trackMode = CameraModifierValue.TrackMode.None, blendTime = 1f, unscaledTime = true };
+				g.cameraModifierUniverseMap = new CameraModifierValue { fieldOfView = 10f, distance = 10000f, trackMode = CameraModifierValue.TrackMode.None, blendTime = 1f, unscaledTime = true };
 				g.sceneInfos = new SceneInfoMap();
 				for (int i = 0; i < names.Length; i++)
 					g.sceneInfos.Add(names[i], new SceneInfo { sceneBuildId = i });
@@ -103,7 +103,8 @@ namespace Host
 			Add<CircleCollider2D>(bubble, c => { c.radius = 0.5f; c.isTrigger = true; });
 			Add<Rigidbody2D>(bubble, r => r.gravityScale = 0f);
 			// health (issue #9): the pop animation a bubble plays when it bursts uncollected (off until then).
-			Add<Animator>(bubble, a => { a.runtimeAnimatorController = PopAnimation(); a.enabled = false; });
+			// throwing (issue #10): the pop's last frame hands the bubble back to its pool.
+			Add<Animator>(bubble, a => { a.runtimeAnimatorController = PopThenDestroy(); a.enabled = false; });
 			var pickup = Add<BubblePickup>(bubble, b => b.healthBonus = 1);
 			bubble.AddComponent<Destroyer>();
 			Add<ObjectPoolManager>(Obj("ObjectPoolManager", parent), m =>
@@ -113,14 +114,30 @@ namespace Host
 			});
 		}
 
+		// throwing (issue #10): a bubble projectile. Its solid circle bounces on the ground and hits enemies (the
+		// body's gravity scale is folded into the Projectile's own pull); a trigger child on the bubble-collider layer
+		// lets the player pick a settled bubble up again. It pops through its Animator, whose last frame calls
+		// Destroyer.DestroyGameObject: back into its pool, or destroyed when no pool made it.
 		public static Projectile MakeProjectile(string name, bool health = false)
 		{
 			GameObject go = Prefab(name, "Bullet", Projectiles);
-			Add<CircleCollider2D>(go, c => { c.radius = 0.5f; c.isTrigger = true; });
-			Add<Rigidbody2D>(go, r => r.gravityScale = 0f);
-			var p = go.AddComponent<Projectile>();
-			Add<Destroyer>(go);
+			Add<CircleCollider2D>(go, c => c.radius = 0.4f);
+			Add<Rigidbody2D>(go, r => { r.gravityScale = 1f; r.drag = 0.2f; r.freezeRotation = true; });
+			Add<SpriteRenderer>(go, r => r.sprite = Sprite());
+			Add<Animator>(go, a => { a.runtimeAnimatorController = PopThenDestroy(); a.enabled = false; });
+			Add<BubblePickup>(go, b => b.healthBonus = health ? 5 : 1);
+			var p = Add<Projectile>(go, x => { x.projectileType = Projectile.ProjectileType.Bubble; x.reboundCount = 3; x.destroyDelay = 3f; });
+			go.AddComponent<Destroyer>();
+			Add<CircleCollider2D>(Obj("PickupTrigger", go.transform, 0f, 0f, null, BubbleColliders), c => { c.radius = 0.5f; c.isTrigger = true; });
 			return p;
+		}
+
+		// The pop animation with the event its clip ends on.
+		static AnimatorController PopThenDestroy()
+		{
+			AnimatorController pop = PopAnimation();
+			pop.FindState("Pop").Event(1f, "DestroyGameObject");
+			return pop;
 		}
 
 		static PlayerControl MakePlayer(Transform parent)
@@ -150,13 +167,14 @@ namespace Host
 			Add<Canvas>(gauge, c => c.renderMode = RenderMode.WorldSpace);
 			Image flyGauge = Add<Image>(gauge, i => { i.sprite = Sprite(); i.raycastTarget = false; });
 			// camera and scenery (issue #19): the shadow cast along the player's gravity; sparkles drawn to its middle.
-			GameObject shadow = Obj("Shadow", go.transform, 0f, 0.5f);
+			GameObject shadow = Obj("Shadow", go.transform);
 			Add<SpriteRenderer>(shadow, r => { r.sprite = Sprite(); r.color = new Color(0f, 0f, 0f, 0.5f); });
 			Add<Shadow2D>(shadow, s => s.ownerObject = go.transform);
 			GameObject sparkles = Obj("Sparkles", go.transform, 0f, 2f);
 			var sparkleSystem = Add<ParticleSystem>(sparkles, p => { p.startSpeed = 0.5f; p.startLifetime = 2f; p.emissionRate = 5f; });
 			Add<ParticlesAttractor>(Obj("Attractor", go.transform, 0f, 0.8f), a => { a.pSys = sparkleSystem; a.attractionTime = 0.3f; a.attraction = 3f; a.worldSpaceParticles = true; });
-			GameObject gun = Obj("Gun", art.transform, 0.6f, 0.8f);
+			// throwing (issue #10): the muzzle sits clear of the body colliders, so a thrown bubble does not push the player.
+			GameObject gun = Obj("Gun", art.transform, 0.9f, 0.9f);
 			Add<Gun>(gun, g => { g.rocket = MakeProjectile("BubbleProjectile").GetComponent<Rigidbody2D>(); g.audioEvent = "POP"; });
 			return Add<PlayerControl>(go, p =>
 			{
@@ -344,40 +362,66 @@ namespace Host
 			view.SetActive(false);
 		}
 
+		// universe (issue #15): two constellations on the map, drawn by the background camera while the map is open. Map units:
+		// the first (detected) holds WorldSystem1 at (0,0) and WorldSystem2 at (12,0) — scaleFactor 0.1, so 120 world units
+		// apart; the second, far right, holds WorldSystem3 (no scene of its own: it reuses WorldSystem1's). Constellation
+		// scaleFactor 10 (= 1 / 0.1) sizes a constellation so a map unit spans 10 world units as the main camera sees them.
 		static UniverseManager MakeUniverse(GameObject go)
 		{
+			const float scale = 0.1f;
 			var constellations = new Constellation[2];
+			Transform youAreHere = null, tuto = null;
 			for (int c = 0; c < constellations.Length; c++)
 			{
 				GameObject cg = Obj("Constellation" + c, go.transform);
-				var constellation = Add<Constellation>(cg, k => { k.position = new Vector2(c * 100f, 0f); k.detected = c == 0; });
+				var constellation = Add<Constellation>(cg, k => { k.position = new Vector2(c * 100f, 0f); k.detected = c == 0; k.scaleFactor = 1f / scale; });
 				var systems = new List<WorldSystem>();
 				for (int s = 0; s < (c == 0 ? 2 : 1); s++)
 				{
-					GameObject sg = Obj("WorldSystem" + (c * 2 + s + 1), cg.transform, s * 12f, 0f, null, Map);
+					int index = c * 2 + s + 1;
+					GameObject sg = Obj("WorldSystem" + index, cg.transform, s * 12f, 0f, null, Map);
 					Add<CircleCollider2D>(sg, k => k.radius = 3f);
 					Add<SpriteRenderer>(sg, r => r.sprite = Sprite());
-					int index = c * 2 + s + 1;
+					var stars = new GameObject[3];
+					for (int i = 0; i < stars.Length; i++)
+					{
+						stars[i] = Obj("Star" + i, sg.transform, i - 1f, 1.5f);
+						Add<SpriteRenderer>(stars[i], r => r.sprite = Sprite());
+						stars[i].SetActive(false);
+					}
 					systems.Add(Add<WorldSystem>(sg, w =>
 					{
-						w.scene = index < 3 ? names[index] : "WorldSystem" + index;
+						w.scene = names[index < 3 ? index : 1];
 						w.position = new Vector2(s * 12f, 0f);
-						w.starSprites = new GameObject[0];
+						w.starSprites = stars;
 					}));
 				}
+				// The lines joining the constellation's systems.
+				GameObject lines = Obj("Lines", cg.transform);
+				Add<MeshFilter>(lines, f => f.sharedMesh = new Mesh());
+				Add<MeshRenderer>(lines, r => r.sharedMaterial = Material("ConstellationLines"));
 				constellation.worldSystems = systems.ToArray();
 				constellations[c] = constellation;
+				if (c == 0)
+				{
+					// The markers sit in map units under the first constellation (at the map's origin).
+					youAreHere = Obj("YouAreHere", cg.transform).transform;
+					Add<SpriteRenderer>(youAreHere.gameObject, r => r.sprite = Sprite());
+					tuto = Obj("TutoTarget", cg.transform, 12f, 0f).transform;
+					Add<SpriteRenderer>(tuto.gameObject, r => r.sprite = Sprite());
+				}
 				cg.SetActive(false);
 			}
 			GameObject comet = Prefab("Comet");
-			Add<Comet>(comet, k => k.trail = comet.AddComponent<TrailMeshRenderer>());
+			Add<Comet>(comet, k => k.trail = Add<TrailMeshRenderer>(comet, t => t.material = Material("CometTrail")));
 			return Add<UniverseManager>(go, u =>
 			{
 				u.constellations = constellations;
-				u.scaleFactor = 0.1f;
+				u.scaleFactor = scale;
 				u.loadingDistance = 6f;
 				u.cometPrefab = comet;
-				u.youAreHere = Obj("YouAreHere", go.transform).transform;
+				u.youAreHere = youAreHere;
+				u.pointOfInterestTuto = tuto;
 			});
 		}
 	}

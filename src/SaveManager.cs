@@ -374,7 +374,7 @@ public class SaveManager : MonoBehaviour
 
     public T DeserializeFromArray<T>(ref List<byte[]> array, ref int index)
     {
-        if (array.Count > 0)
+        if (index < array.Count)
         {
             BinaryFormatter formatter = new BinaryFormatter();
             MemoryStream memoryStream = new MemoryStream(array[index]);

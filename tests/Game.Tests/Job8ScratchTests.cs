@@ -44,6 +44,48 @@ namespace Game.Tests
 			}
 		}
 
+		static object F(object o, string n) { var f = o.GetType().GetField(n, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public); var v = f.GetValue(o); if (v is Timer t) return t.running ? t.elapsed.ToString("0.00") : "off"; return v; }
+
+		[Theory]
+		[InlineData(240, 0)]
+		[InlineData(240, 60)]
+		[InlineData(60, 0)]
+		public void JumpAfterRun(int run, int rest)
+		{
+			Start.Boot();
+			PlayerControl p = GameManager.Instance.player;
+			Rigidbody2D rb = p.GetComponent<Rigidbody2D>();
+			Start.Run("press right", "wait " + run, "release right", "wait " + (rest + 1));
+			HostGame.Apply("tap jump");
+			for (int i = 0; i < 12; i++)
+			{
+				o.WriteLine(run + "/" + rest + " " + i + " " + HostGame.V(p.transform.position) + " r=" + p.transform.position.magnitude.ToString("0.00") + " " + p.state + " v=" + HostGame.V(rb.velocity) + " kin=" + rb.isKinematic + " g=" + F(p, "groundCollider") + " gc=" + F(p, "groundCheckCollider") + " stick=" + F(p, "stickToGround") + " jt=" + F(p, "jumpTimer") + " up=" + F(p, "localGravityDefaultDir") + " parent=" + (p.transform.parent ? p.transform.parent.name : "-") + " canUpd=" + F(p, "canUpdate") + " inp=" + F(p, "canInputControl"));
+				Start.Run("wait 1");
+			}
+		}
+
+		[Fact]
+		public void Flips()
+		{
+			Start.Boot();
+			PlayerControl p = GameManager.Instance.player;
+			PolygonCollider2D planet = GameObject.Find("Planet").GetComponent<PolygonCollider2D>();
+			string[] lines = { "press right", "wait 240", "release right", "wait 60", "press left", "wait 120", "release left", "wait 60", "press left", "wait 60", "release left", "wait 60", "tap jump", "wait 90", "press right", "wait 30", "release right", "wait 60" };
+			foreach (string l in lines)
+			{
+				HostGame.Apply(l.StartsWith("wait") ? "show" : l);
+				int n = l.StartsWith("wait") ? int.Parse(l.Substring(5)) : 0, flips = 0, inside = 0;
+				for (int i = 0; i < n; i++)
+				{
+					Start.Run("wait 1");
+					Vector2 d = (Vector2)F(p, "localGravityDefaultDir");
+					if (Vector2.Dot(d, p.transform.position) > 0f) flips++;
+					if (Physics2D.OverlapPointAll(p.transform.position, 1 << 12).Contains(planet)) inside++;
+				}
+				o.WriteLine(l + " " + HostGame.V(p.transform.position) + " " + p.state + " flips=" + flips + " inside=" + inside);
+			}
+		}
+
 		[Fact]
 		public void Explore()
 		{

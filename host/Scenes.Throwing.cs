@@ -1,0 +1,70 @@
+using System.Collections;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using static Host.Build;
+
+namespace Host
+{
+	// throwing (issue #10): in the home system, between 300° and 340°, a caterpillar to throw bubbles at (315°-335°)
+	// and a vent (ProjectileSpawner, 305°) puffing bubbles straight up into a skimmer (Remover) that takes them away.
+	public static partial class Scenes
+	{
+		const int BubbleColliders = 16;
+
+		static partial void FurnishThrowing(WorldScene ws)
+		{
+			if (ws.index != 1) return;
+			Walker(ws, "Caterpillar", EnemyControl.Archetype.Caterpillar, 335f, 315f, e => e.runSpeed = 2.5f);
+
+			GameObject vent = Upright("BubbleVent", ws, 305f, 0.5f);
+			Add<SpriteRenderer>(vent, r => r.sprite = Sprite());
+			Add<ProjectileSpawner>(vent, s =>
+			{
+				s.projectiles = new[] { MakeProjectile("VentBubble") };
+				s.spawnDelay = 2f;
+				s.spawnTime = 3f;
+				s.spawnLimit = 2;
+				s.speed = 10f;
+				s.localGravity = ws.planet.localGravityArea;
+			});
+
+			GameObject skimmer = Upright("Skimmer", ws, 305f, 4f);
+			Add<CircleCollider2D>(skimmer, c => { c.radius = 0.8f; c.isTrigger = true; });
+			Add<SpriteRenderer>(skimmer, r => r.sprite = Sprite());
+			GameObject splash = Prefab("Splash");
+			Add<ParticleSystem>(splash);
+			Add<Destroyer>(splash, d => { d.destroyOnEnable = true; d.destroyDelay = 1f; });
+			Add<Remover>(skimmer, r => r.splash = splash);
+		}
+
+		static GameObject Upright(string name, WorldScene ws, float degrees, float height)
+		{
+			Vector2 p = ws.Surface(degrees, height);
+			GameObject go = Obj(name, ws.root, p.x, p.y);
+			go.transform.localRotation = Quaternion.Euler(0f, 0f, degrees - 90f);
+			return go;
+		}
+
+		// For the status line: each live projectile (with the enemy it holds) and the objects each pool keeps.
+		public static string ThrowingStatus()
+		{
+			var shots = Object.FindObjectsOfType<Projectile>().Select(p =>
+			{
+				EnemyControl held = p.GetComponentInChildren<EnemyControl>();
+				return HostGame.V(p.transform.position) + (held != null ? "+" + held.name : "");
+			}).ToList();
+			string s = shots.Count > 0 ? " shots=[" + string.Join(",", shots) + "]" : "";
+			ObjectPoolManager pools = Object.FindObjectOfType<ObjectPoolManager>();
+			if (pools != null && pools.bubblePickupPool.objectPool != null)
+				s += " pooled=" + Stored(pools.bubblePickupPool.objectPool) + "/" + Stored(pools.healthBubblePool.objectPool);
+			return s;
+		}
+
+		static int Stored(object pool)
+		{
+			return ((ICollection)pool.GetType().GetField("objectStack", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pool)).Count;
+		}
+	}
+}

@@ -1,0 +1,25 @@
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+
+namespace Host
+{
+	public static partial class Scenes
+	{
+		// universe (issue #15): the current world system and its universe position (the offset applied), "+additive" when
+		// its scene came by an additive load, the target world system, and while the map is open its shown constellations.
+		public static string UniverseStatus()
+		{
+			UniverseManager u = UniverseManager.Instance;
+			GameManager gm = GameManager.Instance;
+			if (u == null || gm == null)
+				return "";
+			WorldSystem current = u.GetCurrentWorldSystem(), target = u.constellations[u.TargetConstellationId].worldSystems[u.TargetWorldSystemId];
+			string s = " ws=" + (current != null ? current.name : "-") + "@" + HostGame.V(u.GetCurrentWorldSystemPosition()) + (gm.isLoadedLevelAdditive ? "+additive" : "");
+			s += " target=" + target.name;
+			if (gm.isUniverseMapOpen)
+				s += " map=[" + string.Join(",", u.constellations.Where(c => c.gameObject.activeInHierarchy).Select(c => c.name)) + "]";
+			return s;
+		}
+	}
+}
