@@ -7,7 +7,7 @@ namespace Host
 {
 	// enemies (issue #12): in the enemy system one enemy of each archetype and the buddy, placed around the planet
 	// (counter-clockwise from the spawn at 90°): fixed caterpillar 184°, caterpillar 196°-214°, hanging spider 222°,
-	// fixed chameleon 235°, spider 248°-268°, piranha plant 282°, a pool of water 305°-335° with a fish and a
+	// fixed chameleon 235°, spider 248°-268°, piranha plant 282°, a pool of water 296°-326° with a fish and a
 	// jellyfish, chameleon 340°-358°, buddy 0°-12°, slug 20°-38°. An enemy's right is clockwise, so the fixed
 	// shooters, which face right, aim at the player coming from the spawn.
 	public static partial class Scenes
@@ -24,9 +24,9 @@ namespace Host
 			Tongue(chameleon);
 			HangingSpider(ws, 222f);
 			PiranhaPlant(ws, 282f);
-			EnemyPool(ws, 305f, 335f, 3.5f);
-			Swimmer(ws, "Fish", EnemyControl.Archetype.Fish, PathDefinition.ePathType.Polygon, new[] { 312f, 328f, 328f, 312f }, new[] { 1.2f, 1.2f, 2.4f, 2.4f });
-			Swimmer(ws, "JellyFish", EnemyControl.Archetype.JellyFish, PathDefinition.ePathType.Bezier, new[] { 316f, 324f }, new[] { 1.6f, 2.6f });
+			EnemyPool(ws, 296f, 326f, 3.5f);
+			Swimmer(ws, "Fish", EnemyControl.Archetype.Fish, PathDefinition.ePathType.Polygon, new[] { 303f, 319f, 319f, 303f }, new[] { 1.2f, 1.2f, 2.4f, 2.4f });
+			Swimmer(ws, "JellyFish", EnemyControl.Archetype.JellyFish, PathDefinition.ePathType.Bezier, new[] { 307f, 315f }, new[] { 1.6f, 2.6f });
 			Buddy(ws, 0f, 12f);
 		}
 
@@ -58,8 +58,8 @@ namespace Host
 			return c;
 		}
 
-		// An enemy as its prefab holds it: tag, layer, body and sight colliders and the body on the root, "frontCheck",
-		// the art with its Animator, materials (alive, dead) and empty spine lists.
+		// An enemy as its prefab holds it: tag, layer, body collider and Rigidbody2D on the root, a sight trigger,
+		// "frontCheck", the art with its Animator, materials (alive, dead) and empty spine lists.
 		static EnemyControl Enemy(WorldScene ws, string name, EnemyControl.Archetype archetype, Vector2 at, float degrees, bool shooter, float sight)
 		{
 			GameObject go = Obj(name, ws.root, at.x, at.y, "Enemy", Enemies);
@@ -67,7 +67,9 @@ namespace Host
 			Add<Rigidbody2D>(go, r => { r.gravityScale = 0f; r.freezeRotation = true; });
 			// The pivot sits 1 above the ground (see Walker).
 			Add<CircleCollider2D>(go, c => { c.radius = 0.6f; c.offset = new Vector2(0f, -0.4f); });
-			Add<CircleCollider2D>(go, c => { c.radius = sight; c.isTrigger = true; });
+			// The sight trigger is on a child off the "Enemies" layer: its trigger messages reach EnemyControl through
+			// the body, and a player falling inside it is no stomp (PlayerControl's stomp overlaps that layer, triggers too).
+			Add<CircleCollider2D>(Obj("Sight", go.transform), c => { c.radius = sight; c.isTrigger = true; });
 			Obj("frontCheck", go.transform, 0.8f, 0f);
 			Material[] materials = { Material(name), Material(name + "Dead") };
 			GameObject art = Obj("Art", go.transform);

@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
@@ -7,7 +6,8 @@ namespace Host
 	public static partial class Scenes
 	{
 		// universe (issue #15): the current world system and its universe position (the offset applied), "+additive" when
-		// its scene came by an additive load, the target world system, and while the map is open its shown constellations.
+		// its scene came by an additive load, the target world system, comets about, and while the map is open its shown
+		// constellations.
 		public static string UniverseStatus()
 		{
 			UniverseManager u = UniverseManager.Instance;
@@ -17,6 +17,9 @@ namespace Host
 			WorldSystem current = u.GetCurrentWorldSystem(), target = u.constellations[u.TargetConstellationId].worldSystems[u.TargetWorldSystemId];
 			string s = " ws=" + (current != null ? current.name : "-") + "@" + HostGame.V(u.GetCurrentWorldSystemPosition()) + (gm.isLoadedLevelAdditive ? "+additive" : "");
 			s += " target=" + target.name;
+			int comets = Object.FindObjectsOfType<Comet>().Length;
+			if (comets > 0)
+				s += " comets=" + comets;
 			if (gm.isUniverseMapOpen)
 				s += " map=[" + string.Join(",", u.constellations.Where(c => c.gameObject.activeInHierarchy).Select(c => c.name)) + "]";
 			return s;

@@ -125,7 +125,7 @@ namespace Host
 			Add<Rigidbody2D>(go, r => { r.gravityScale = 1f; r.drag = 0.2f; r.freezeRotation = true; });
 			Add<SpriteRenderer>(go, r => r.sprite = Sprite());
 			Add<Animator>(go, a => { a.runtimeAnimatorController = PopThenDestroy(); a.enabled = false; });
-			Add<BubblePickup>(go, b => b.healthBonus = health ? 5 : 1);
+			Add<BubblePickup>(go, b => { b.healthBonus = health ? 5 : 1; b.canMerge = false; });
 			var p = Add<Projectile>(go, x => { x.projectileType = Projectile.ProjectileType.Bubble; x.reboundCount = 3; x.destroyDelay = 3f; });
 			go.AddComponent<Destroyer>();
 			Add<CircleCollider2D>(Obj("PickupTrigger", go.transform, 0f, 0f, null, BubbleColliders), c => { c.radius = 0.5f; c.isTrigger = true; });
@@ -173,8 +173,9 @@ namespace Host
 			GameObject sparkles = Obj("Sparkles", go.transform, 0f, 2f);
 			var sparkleSystem = Add<ParticleSystem>(sparkles, p => { p.startSpeed = 0.5f; p.startLifetime = 2f; p.emissionRate = 5f; });
 			Add<ParticlesAttractor>(Obj("Attractor", go.transform, 0f, 0.8f), a => { a.pSys = sparkleSystem; a.attractionTime = 0.3f; a.attraction = 3f; a.worldSpaceParticles = true; });
-			// throwing (issue #10): the muzzle sits clear of the body colliders, so a thrown bubble does not push the player.
-			GameObject gun = Obj("Gun", art.transform, 0.9f, 0.9f);
+			// throwing (issue #10): the Gun hangs on the player's root (Flip mirrors its x, the Art turns on its own), its
+			// muzzle clear of the body colliders so a thrown bubble does not push the player.
+			GameObject gun = Obj("Gun", go.transform, 0.9f, 0.9f);
 			Add<Gun>(gun, g => { g.rocket = MakeProjectile("BubbleProjectile").GetComponent<Rigidbody2D>(); g.audioEvent = "POP"; });
 			return Add<PlayerControl>(go, p =>
 			{
@@ -413,7 +414,8 @@ namespace Host
 				cg.SetActive(false);
 			}
 			GameObject comet = Prefab("Comet");
-			Add<Comet>(comet, k => k.trail = Add<TrailMeshRenderer>(comet, t => t.material = Material("CometTrail")));
+			// Acceleration 40 against friction 0.9 gives a top speed of some 17 units/s: it catches up with a cruising lander.
+			Add<Comet>(comet, k => { k.trail = Add<TrailMeshRenderer>(comet, t => t.material = Material("CometTrail")); k.acceleration = 40f; });
 			return Add<UniverseManager>(go, u =>
 			{
 				u.constellations = constellations;

@@ -7,6 +7,14 @@ using Xunit.Abstractions;
 
 namespace Game.Tests
 {
+	public class Spy : MonoBehaviour
+	{
+		public static ITestOutputHelper o;
+		void OnCollisionEnter2D(Collision2D c) { o.WriteLine("  coll " + c.collider.name + " n=" + c.contacts[0].normal + " rv=" + c.relativeVelocity + " v=" + GetComponent<Rigidbody2D>().velocity); }
+		void OnTriggerEnter2D(Collider2D c) { o.WriteLine("  trig " + c.name); }
+		void FixedUpdate() { o.WriteLine("  fixed v=" + GetComponent<Rigidbody2D>().velocity); }
+	}
+
 	public class Job10ScratchTests
 	{
 		readonly ITestOutputHelper o;
@@ -22,8 +30,10 @@ namespace Game.Tests
 			var pc = GameObject.Find("Planet").GetComponent<PolygonCollider2D>();
 			var path = pc.GetPath(0); o.WriteLine("pathlen " + path.Length + " pos " + pc.transform.position + " scale " + pc.transform.lossyScale);
 			for (int k = 30; k < 38; k++) o.WriteLine("v" + k + " " + path[k] + " r=" + path[k].magnitude);
-			Start.Run("tap throw");
-			for (int i = 0; i < 40; i++)
+			GameManager.Instance.player.GetComponentInChildren<Gun>().rocket.gameObject.AddComponent<Spy>();
+			Spy.o = o;
+			Start.Run("tap left", "tap throw");
+			for (int i = 0; i < 400; i++)
 			{
 				var p = UnityEngine.Object.FindObjectsOfType<Projectile>().FirstOrDefault();
 				if (p == null) { o.WriteLine(i + " none"); break; }

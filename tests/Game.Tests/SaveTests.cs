@@ -19,6 +19,9 @@ namespace Game.Tests
 			return GameManager.Instance.sceneInfos[scene].sceneController.savedObjects.Select(id => id.GetComponent<T>()).First(c => c != null);
 		}
 
+		// A first run collects the star, flowers cells and leaves the lander in the second system; a second run on the same
+		// folder starts there with the same lives and bubbles, and the home system comes back without its star and with
+		// its cells; `reset` wipes the saves and the next run starts new.
 		[Fact]
 		public void ASecondRunContinuesWhereTheFirstLeftAndResetStartsNew()
 		{
