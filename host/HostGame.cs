@@ -199,8 +199,12 @@ namespace Host
 			s.Append(Scenes.ThrowingStatus());
 			// ed (issue #20): the runtime level editor's state in the edit scene, from Scenes.Editor.cs.
 			s.Append(Scenes.EditorStatus());
+			// intro (issue #18): the home system's cutscene, ready, playing or done, from Scenes.Intro.cs.
+			s.Append(Scenes.IntroStatus());
 			// universe (issue #15): current world system and its offset, target, the map's constellations, from Scenes.Universe.cs.
 			s.Append(Scenes.UniverseStatus());
+			// mechanics (issue #14): switches, floating and falling bodies, movers, from Scenes.Mechanics.cs.
+			s.Append(Scenes.MechanicsStatus());
 			return s.ToString();
 		}
 

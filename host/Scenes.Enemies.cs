@@ -100,9 +100,7 @@ namespace Host
 		}
 
 		// A walker patrols a line path between two angles, starting halfway, and bites what it sees in front. Its pivot
-		// sits 1 above the ground: the planet's collider runs clockwise, and there PhysicsHelper's incremental
-		// nearest-point search (GetNearestColliderPointFromPath) finds no edge facing a point that high and falls back
-		// to the planet's centre; from lower down it picks a far vertex of the 48-gon and gravity swings sideways.
+		// sits 1 above the ground, where its sight ray to the player's feet clears the planet's curve for some 6 units.
 		static EnemyControl Walker(WorldScene ws, string name, EnemyControl.Archetype archetype, float from, float to, System.Action<EnemyControl> init)
 		{
 			float mid = (from + to) / 2f;

@@ -14,13 +14,13 @@ namespace Host
 			Transform root = ws.root;
 			GameManager gm = GameManager.Instance;
 
-			// A lookout at 290° in the home system: walking into it frames a point in the sky and widens the view.
+			// A lookout at 285° in the home system: walking into it frames a point in the sky and widens the view.
 			if (ws.index == 1)
 			{
-				Vector2 at = ws.Surface(290f, 1f);
+				Vector2 at = ws.Surface(285f, 1f);
 				GameObject zone = Obj("LookoutZone", root, at.x, at.y);
 				Add<CircleCollider2D>(zone, c => { c.radius = 3f; c.isTrigger = true; });
-				Vector2 sky = ws.Surface(290f, 12f);
+				Vector2 sky = ws.Surface(285f, 12f);
 				GameObject lookout = Obj("Lookout", root, sky.x, sky.y);
 				Add<CameraTarget>(lookout, t =>
 				{
@@ -91,7 +91,7 @@ namespace Host
 			Add<SpriteRenderer>(moon, r => r.sprite = Sprite());
 			Add<AnimateTransform>(moon, a =>
 			{
-				a.scaleAnimation = AnimationCurve.Linear(0f, 0.5f, 30f, 1f);
+				a.scaleAnimation = AnimationCurve.Linear(0f, 0.5f, 10f, 1f);
 				a.rotateAnimation = new AnimationCurve();
 				a.rotationSpeed = 30f;
 				a.rotationAxis = Vector3.forward;

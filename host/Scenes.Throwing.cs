@@ -1,5 +1,4 @@
 using System.Collections;
-using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -7,8 +6,8 @@ using static Host.Build;
 
 namespace Host
 {
-	// throwing (issue #10): in the home system, between 300° and 340°, a caterpillar to throw bubbles at (315°-335°)
-	// and a vent (ProjectileSpawner, 305°) puffing bubbles straight up into a skimmer (Remover) that takes them away.
+	// throwing (issue #10): in the home system, between 300° and 340°, a caterpillar to throw bubbles at (322°-338°) and
+	// a vent (ProjectileSpawner, 302°) puffing bubbles that hop, settle (the player may pick them up) and pop.
 	public static partial class Scenes
 	{
 		const int BubbleColliders = 16;
@@ -16,9 +15,9 @@ namespace Host
 		static partial void FurnishThrowing(WorldScene ws)
 		{
 			if (ws.index != 1) return;
-			Walker(ws, "Caterpillar", EnemyControl.Archetype.Caterpillar, 335f, 315f, e => e.runSpeed = 2.5f);
+			Walker(ws, "Caterpillar", EnemyControl.Archetype.Caterpillar, 338f, 322f, e => e.runSpeed = 2.5f);
 
-			GameObject vent = Upright("BubbleVent", ws, 305f, 0.5f);
+			GameObject vent = Upright("BubbleVent", ws, 302f, 0.5f);
 			Add<SpriteRenderer>(vent, r => r.sprite = Sprite());
 			Add<ProjectileSpawner>(vent, s =>
 			{
@@ -26,17 +25,9 @@ namespace Host
 				s.spawnDelay = 2f;
 				s.spawnTime = 3f;
 				s.spawnLimit = 2;
-				s.speed = 10f;
+				s.speed = 3f;
 				s.localGravity = ws.planet.localGravityArea;
 			});
-
-			GameObject skimmer = Upright("Skimmer", ws, 305f, 4f);
-			Add<CircleCollider2D>(skimmer, c => { c.radius = 0.8f; c.isTrigger = true; });
-			Add<SpriteRenderer>(skimmer, r => r.sprite = Sprite());
-			GameObject splash = Prefab("Splash");
-			Add<ParticleSystem>(splash);
-			Add<Destroyer>(splash, d => { d.destroyOnEnable = true; d.destroyDelay = 1f; });
-			Add<Remover>(skimmer, r => r.splash = splash);
 		}
 
 		static GameObject Upright(string name, WorldScene ws, float degrees, float height)

@@ -7,7 +7,7 @@ namespace Host
 	{
 		// universe (issue #15): the current world system and its universe position (the offset applied), "+additive" when
 		// its scene came by an additive load, the target world system, comets about, and while the map is open its shown
-		// constellations.
+		// constellations with their world systems' screen pixels (where a click picks them).
 		public static string UniverseStatus()
 		{
 			UniverseManager u = UniverseManager.Instance;
@@ -21,8 +21,13 @@ namespace Host
 			if (comets > 0)
 				s += " comets=" + comets;
 			if (gm.isUniverseMapOpen)
-				s += " map=[" + string.Join(",", u.constellations.Where(c => c.gameObject.activeInHierarchy).Select(c => c.name)) + "]";
+				s += " map=[" + string.Join(",", u.constellations.Where(c => c.gameObject.activeInHierarchy).Select(c => c.name + ":" + string.Join("+", c.worldSystems.Select(w => w.name + Pixel(gm.backgroundCamera.WorldToScreenPoint(w.transform.position)))))) + "]";
 			return s;
+		}
+
+		static string Pixel(Vector3 p)
+		{
+			return "(" + Mathf.RoundToInt(p.x) + "," + Mathf.RoundToInt(p.y) + ")";
 		}
 	}
 }

@@ -17,14 +17,15 @@ namespace Host
 			if (ws.index != 1) return;
 			const float left = 42f, right = 15f, edge = 0.3f, top = 4f, bottom = 3f;
 			Vector2 a = ws.Surface(left, edge), b = ws.Surface(right, edge);
-			Vector2 up = ws.Surface((left + right) * 0.5f).normalized;
+			Vector2 at = ws.Surface((left + right) * 0.5f), up = at.normalized;
 			// The dome's centre on the middle radius: as far from the edges as from the top.
 			float r = a.magnitude, cos = Vector2.Dot(a.normalized, up), peak = 20f + top;
 			float c = (peak * peak - r * r) / (2f * (peak - r * cos));
 			Vector2 centre = up * c;
 			float radius = peak - c;
 
-			GameObject water = Obj("Water", ws.root, centre.x, centre.y, "Water");
+			// The water object stands on the ground in the middle of the pool, up along the planet's radius.
+			GameObject water = Obj("Water", ws.root, at.x, at.y, "Water");
 			water.transform.localRotation = Quaternion.Euler(0f, 0f, (left + right) * 0.5f - 90f);
 			var nodes = new List<Transform>();
 			float from = Mathf.Atan2((a - centre).y, (a - centre).x), to = Mathf.Atan2((b - centre).y, (b - centre).x);

@@ -96,15 +96,5 @@ namespace Host
 			});
 			return world;
 		}
-
-		static void Inside()
-		{
-			GameObject root = Obj(names[3]);
-			var scene = Add<SceneController>(root, c => { c.scene = names[3]; c.teleportPipes = new TeleportPipe[0]; c.landerAllowed = false; });
-			scene.playerSpawnPoints = new[] { Obj("PlayerSpawn", root.transform, 0f, 20.6f).transform };
-			scene.disablePoint = Obj("LanderPark", root.transform, 0f, -500f).transform;
-			Planet("Cave", root.transform, 0f, 0f, Circle(20f, 32));
-			scene.savedObjects = new ObjectUniqueID[0];
-		}
 	}
 }

@@ -21,6 +21,8 @@ namespace Host
 			// The project's collision matrix: the player walks through the lander's body (boarding and leaving happen inside it).
 			LayerMask.SetLayerName(Lander, "Lander");
 			Physics2D.IgnoreLayerCollision(Player, Lander);
+			// mechanics (issue #14): rockets blow up on what they meet, not on the gravity zones they fly in.
+			Physics2D.IgnoreLayerCollision(Rockets, LocalGravityLayer);
 			Resources.Register("Main", AudioBank());
 			Engine.RegisterScene(names[0], Boot);
 			Engine.RegisterScene(names[1], () => WorldSystem(names[1], 1));
@@ -65,6 +67,8 @@ namespace Host
 				a.onAdsFailed = new AdsManager.AdsFinishedvent();
 			});
 			Pools(root.transform);
+			// panels (issue #18): P toggles the game's pause.
+			Obj("Pauser", root.transform).AddComponent<Pauser>();
 
 			PlayerControl player = MakePlayer(root.transform);
 			LanderControl lander = MakeLander(root.transform);
@@ -305,7 +309,21 @@ namespace Host
 				UIPanel panel = p;
 				Button(p.name.Replace("Panel", "Close"), p.transform, () => panel.Activate(false));
 			}
-			Button("PauseButton", ui.inputPanel.transform, () => ui.OpenPanel("Pause"));
+			// panels (issue #18): the pause button's icon sinks and swaps while pressed; the pause panel's sound toggle
+			// swaps its on/off sprites.
+			UIButton pause = Button("PauseButton", ui.inputPanel.transform, () => ui.OpenPanel("Pause"));
+			GameObject icon = Obj("Icon", pause.transform);
+			icon.AddComponent<RectTransform>();
+			pause.additionalGraphics = new[] { new UIButton.UIButtonGraphic { targetGraphic = Add<Image>(icon, i => i.sprite = Sprite()), pressedSprite = Sprite(), pressedOffset = new Vector2(0f, -4f) } };
+			GameObject sound = Obj("SoundToggle", ui.pausePanel.transform);
+			sound.AddComponent<RectTransform>();
+			Image soundImage = Add<Image>(sound, i => i.sprite = Sprite());
+			Toggle soundToggle = Add<Toggle>(sound, t => { t.targetGraphic = soundImage; t.isOn = true; });
+			Add<UIToggle>(sound, t =>
+			{
+				t.targetToggle = soundToggle;
+				t.toggleSprites = new[] { new UIToggle.UIToggleGraphic { defaultSprite = soundImage.sprite, pressedSprite = Sprite() }, new UIToggle.UIToggleGraphic { defaultSprite = Sprite(), pressedSprite = Sprite() } };
+			});
 			Button("MapButton", ui.mapPanel.transform, () => GameManager.Instance.OpenUniverseMap());
 			GameObject ads = Button("AdsButton", ui.adsPanel.transform, () => { }).gameObject;
 			Add<UnityAdsButton>(ads, a =>
@@ -314,6 +332,8 @@ namespace Host
 				a.onAdsFinished = new UnityAdsButton.AdsFinishedvent();
 				a.onAdsFailed = new UnityAdsButton.AdsFinishedvent();
 				a.onAdsFinished.AddListener(() => { PlayerHealth h = GameManager.Instance.player.GetComponent<PlayerHealth>(); h.health += 20; h.UpdateHealthBar(); });
+				// panels (issue #18): the reward is reported to analytics.
+				a.onAdsFinished.AddListener(() => AdsManager.Instance.AnalyticsEvent("RewardedVideo"));
 			});
 			ui.newMap = Obj("NewMap", ui.mapPanel.transform);
 			ui.newMap.SetActive(false);

@@ -29,8 +29,8 @@ public class GravityControl : MonoBehaviour
         bool calcGravity = true;
 
         // Full gravity search runs on roughly one physics step in 30 per object, spread out by
-        // instance id; other steps reuse the last area found.
-        if((uint)transform.GetInstanceID() % 30 != (uint)Time.frameCount % 30)
+        // instance id, and whenever no area is held yet; other steps reuse the last area found.
+        if(localGravityCurrent != null && (uint)transform.GetInstanceID() % 30 != (uint)Time.frameCount % 30)
         {
             calcGravity = false;
         }

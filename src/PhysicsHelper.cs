@@ -272,11 +272,11 @@ public class PhysicsHelper
                 float crtProjSqrMagnitude = projToPoint.sqrMagnitude;
                 if (crtProjSqrMagnitude < closestSqrMagnitude)
                 {
-                    // A projection counts only when the point lies on the side that the segment's
-                    // right perpendicular faces.
+                    // A projection counts only when the way from the point to it runs along the
+                    // segment's right perpendicular: the point lies outside a clockwise outline.
                     Vector2 normal = MathHelper.Vector2GetRightPerp(segmentEnd - segmentStart);
                     // Detect if normal and projection on segment are in the same direction
-                    if(Vector2.Dot(normal, projToPoint) < 0f)
+                    if(Vector2.Dot(normal, projToPoint) > 0f)
                     {
                         closestSqrMagnitude = crtProjSqrMagnitude;
                         closestIndex = currInd;

@@ -83,6 +83,8 @@ public class UIManager : MonoBehaviour {
 		pausePanel.OnHide.AddListener(OnHidePanel);
 		gameOverPanel.OnShow.AddListener(OnShowPanel);
 		gameOverPanel.OnHide.AddListener(OnHidePanel);
+		blockInputPanel.OnShow.AddListener(OnShowPanel);
+		blockInputPanel.OnHide.AddListener(OnHidePanel);
 	}
 
 	void OnEnable() {

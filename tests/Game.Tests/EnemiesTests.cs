@@ -28,6 +28,14 @@ namespace Game.Tests
 
 		static int Bubbles { get { return int.Parse(UIManager.Instance.bubbles.text); } }
 
+		// Puts the player on the planet at an angle (the walks that would take it there depend on its run speed).
+		static void Place(float degrees)
+		{
+			Transform player = GameManager.Instance.player.transform;
+			player.position = new Vector2(Mathf.Cos(degrees * Mathf.Deg2Rad), Mathf.Sin(degrees * Mathf.Deg2Rad)) * 20.2f;
+			player.rotation = Quaternion.Euler(0f, 0f, degrees - 90f);
+		}
+
 		// Runs `seconds` in steps of 5 frames, calling `each` after every step; returns the enemy's states in order.
 		static List<EnemyControl.State> Watch(EnemyControl enemy, float seconds, System.Action each = null)
 		{
@@ -46,8 +54,8 @@ namespace Game.Tests
 			Messenger.Send<DamageEvent>(enemy.gameObject, "Damage", new DamageEvent { damageAmount = amount, damageType = type, damageSender = GameManager.Instance.player.gameObject });
 		}
 
-		// The player walks up to the slug's patrol: it sees the player, runs up and bites, then searches and walks
-		// again once the player has run off. Meanwhile the spider's thread cycles, the swimmers and the buddy move.
+		// The player stands beyond the slug's patrol: it sees the player, runs up and bites, then searches and walks
+		// again once the player has gone. Meanwhile the spider's thread cycles, the swimmers and the buddy move.
 		[Fact]
 		public void TheSlugHuntsBitesAndGivesUpWhileTheOthersGoOnMoving()
 		{
@@ -64,21 +72,21 @@ namespace Game.Tests
 				foreach (var a in angles) a.Value.Add(Angle(a.Key));
 			};
 
-			Start.Run("press right", "wait 1.35s", "release right");
+			Place(46f);
 			List<EnemyControl.State> hunt = Watch(slug, 8f, sample);
 			Assert.Equal(new[] { EnemyControl.State.Walk, EnemyControl.State.Detect, EnemyControl.State.Run, EnemyControl.State.Attack }, hunt.Take(4));
 			Assert.Equal(80, Bubbles);
 			Assert.Contains("Slug:Attack@", HostGame.Status());
 
-			Start.Run("press left", "wait 3s", "release left");
-			List<EnemyControl.State> search = Watch(slug, 8f, sample);
+			Place(120f);
+			List<EnemyControl.State> search = Watch(slug, 9f, sample);
 			Assert.Equal(new[] { EnemyControl.State.Search, EnemyControl.State.Walk }, search.SkipWhile(s => s != EnemyControl.State.Search));
 
 			Assert.InRange(threadMin, 1.9f, 2.1f);
 			Assert.InRange(threadMax, 3.9f, 4.1f);
-			Assert.InRange(angles[fish].Max() - angles[fish].Min(), 10f, 16f);
-			Assert.InRange(angles[jelly].Max() - angles[jelly].Min(), 5f, 9f);
-			Assert.True(angles[fish].Concat(angles[jelly]).All(a => a > 305f && a < 335f), "the swimmers stay in the pool");
+			Assert.InRange(angles[fish].Max() - angles[fish].Min(), 12f, 18f);
+			Assert.InRange(angles[jelly].Max() - angles[jelly].Min(), 5f, 10f);
+			Assert.True(angles[fish].Concat(angles[jelly]).All(a => a > 296f && a < 326f), "the swimmers stay in the pool");
 			List<float> walk = angles[buddy].Select(a => Mathf.DeltaAngle(0f, a)).ToList();
 			Assert.InRange(walk.Max() - walk.Min(), 8f, 13f);
 		}
@@ -119,10 +127,7 @@ namespace Game.Tests
 		public void TheFixedChameleonsShotsHitThePlayer()
 		{
 			LoadEnemySystem();
-			Transform player = GameManager.Instance.player.transform;
-			Vector2 at = new Vector2(Mathf.Cos(226f * Mathf.Deg2Rad), Mathf.Sin(226f * Mathf.Deg2Rad)) * 20.2f;
-			player.position = at;
-			player.rotation = Quaternion.Euler(0f, 0f, 226f - 90f);
+			Place(226f);
 			List<EnemyControl.State> states = Watch(Enemy("FixedChameleon"), 6f);
 			Assert.Equal(new[] { EnemyControl.State.Idle, EnemyControl.State.Attack, EnemyControl.State.Idle, EnemyControl.State.Attack }, states.Take(4));
 			Assert.InRange(Bubbles, 50, 90);
@@ -136,17 +141,11 @@ namespace Game.Tests
 		{
 			LoadEnemySystem();
 			EnemyControl plant = Enemy("PiranhaPlant");
-			Transform player = GameManager.Instance.player.transform;
-			System.Action<float> place = degrees =>
-			{
-				player.position = new Vector2(Mathf.Cos(degrees * Mathf.Deg2Rad), Mathf.Sin(degrees * Mathf.Deg2Rad)) * 20.2f;
-				player.rotation = Quaternion.Euler(0f, 0f, degrees - 90f);
-			};
-			place(276f);
+			Place(276f);
 			Start.Run("wait 1s");
 			Assert.Equal(EnemyControl.State.Attack, plant.state);
 			Assert.NotEqual(0f, plant.GetComponentInChildren<Animator>().GetFloat("attackDirX"));
-			place(298f);
+			Place(298f);
 			Assert.Contains(EnemyControl.State.Idle, Watch(plant, 2f));
 		}
 	}

@@ -7,40 +7,35 @@ using Xunit.Abstractions;
 
 namespace Game.Tests
 {
-	public class Spy : MonoBehaviour
-	{
-		public static ITestOutputHelper o;
-		void OnCollisionEnter2D(Collision2D c) { o.WriteLine("  coll " + c.collider.name + " n=" + c.contacts[0].normal + " rv=" + c.relativeVelocity + " v=" + GetComponent<Rigidbody2D>().velocity); }
-		void OnTriggerEnter2D(Collider2D c) { o.WriteLine("  trig " + c.name); }
-		void FixedUpdate() { o.WriteLine("  fixed v=" + GetComponent<Rigidbody2D>().velocity); }
-	}
-
 	public class Job10ScratchTests
 	{
 		readonly ITestOutputHelper o;
 		public Job10ScratchTests(ITestOutputHelper o) { this.o = o; }
+		static float Angle(Transform t) { return Mathf.Repeat(Mathf.Atan2(t.position.y, t.position.x) * Mathf.Rad2Deg, 360f); }
 
-		static object F(object o, string n) { return o.GetType().GetField(n, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(o); }
-
-		[Fact]
-		public void Trace()
+		[Theory]
+		[InlineData(353f, false)]
+		[InlineData(351f, false)]
+		[InlineData(351f, true)]
+		public void Trace(float jumpAt, bool throwFirst)
 		{
 			Start.Boot();
-			foreach (var c in Physics2D.OverlapCircleAll(new Vector2(2.5f, 20.2f), 0.6f)) o.WriteLine("near: " + c.name + " " + c.GetType().Name + " trig=" + c.isTrigger + " layer=" + c.gameObject.layer);
-			var pc = GameObject.Find("Planet").GetComponent<PolygonCollider2D>();
-			var path = pc.GetPath(0); o.WriteLine("pathlen " + path.Length + " pos " + pc.transform.position + " scale " + pc.transform.lossyScale);
-			for (int k = 30; k < 38; k++) o.WriteLine("v" + k + " " + path[k] + " r=" + path[k].magnitude);
-			GameManager.Instance.player.GetComponentInChildren<Gun>().rocket.gameObject.AddComponent<Spy>();
-			Spy.o = o;
-			Start.Run("tap left", "tap throw");
-			for (int i = 0; i < 400; i++)
+			var player = GameManager.Instance.player;
+			var cat = UnityEngine.Object.FindObjectOfType<EnemyControl>();
+			var block = GameObject.Find("Block").transform;
+			if (throwFirst) Start.Run("tap left", "tap throw", "wait 3s");
+			Start.Run("press right");
+			bool jumped = false;
+			for (int i = 0; i < 600; i++)
 			{
-				var p = UnityEngine.Object.FindObjectsOfType<Projectile>().FirstOrDefault();
-				if (p == null) { o.WriteLine(i + " none"); break; }
-				var rb = p.GetComponent<Rigidbody2D>();
-				o.WriteLine(i + " " + p.transform.position + " v=" + rb.velocity + " drag=" + rb.drag + " reb=" + p.reboundCount + " anim=" + p.GetComponent<Animator>().enabled + " g=" + F(p, "gravityDir") + " h=" + F(p, "horizontalDir") + " id=" + p.colliderPathId + "/" + p.colliderPointId + " gc=" + F(p, "groundCollider"));
-				HostGame.Frame();
+				float a = Angle(player.transform);
+				if (!jumped && a <= jumpAt && a > 300f) { Start.Run("press jump", "wait 0.3s", "release jump"); jumped = true; }
+				if (a <= 342f && a > 300f) break;
+				if (a < 358f && a > 300f && i % 3 == 0) o.WriteLine(i + " p=" + a.ToString("0.0") + " " + player.state + " cat=" + Angle(cat.transform).ToString("0.0") + " " + cat.state + " block=" + Angle(block).ToString("0.0"));
+				Start.Run("wait 1");
 			}
+			Start.Run("release right");
+			for (int i = 0; i < 20; i++) { o.WriteLine("after p=" + Angle(player.transform).ToString("0.0") + " " + player.state + " cat=" + Angle(cat.transform).ToString("0.0") + " " + cat.state + " block=" + Angle(block).ToString("0.0")); Start.Run("wait 6"); }
 		}
 	}
 }

@@ -57,19 +57,20 @@ namespace Game.Tests
 
 			int flowered = world.areaCount;
 			var bent = new HashSet<string>();
-			Start.Run("press left");
+			// The vent at 305° lifts a player it catches into its skimmer (a kill zone): start between its puffs.
+			Start.Run("wait 1s", "press left");
 			for (int i = 0; i < 60; i++)
 			{
 				Start.Run("wait 5");
 				foreach (Match m in Regex.Matches(HostGame.Status(), "(\\w+) bent"))
 					bent.Add(m.Groups[1].Value);
 			}
-			Assert.Equal(new[] { "Folliage", "FlowerPlant", "TreePlant" }, bent.OrderBy(n => n, System.StringComparer.Ordinal));
+			Assert.Equal(new[] { "FlowerPlant", "Folliage", "TreePlant" }, bent.OrderBy(n => n, System.StringComparer.Ordinal));
 			Assert.Matches(" systemStars=1 plants=\\[Folliage( bent)?,FlowerPlant( bent)? 1,TreePlant( bent)? 10\\] ", HostGame.Status());
 			Assert.True(world.areaCount > flowered + 10);
 
 			Start.Run("wait 12s");
-			Assert.True(world.areaCount >= world.grasslandCount);
+			Assert.True(world.areaCount >= world.grasslandCount, HostGame.Status());
 			Assert.Matches(" stars=1 .* flowers=\\d+/\\d+ cellBubbles=[1-9]\\d* achieved spawned=5 systemStars=1 .* spawner=[123] bombs=1 ", HostGame.Status());
 			Assert.Null(GameObject.Find("BombCrate"));
 		}

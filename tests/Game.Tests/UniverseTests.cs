@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Host;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 
 namespace Game.Tests
@@ -55,7 +56,7 @@ namespace Game.Tests
 
 			// The map: paused, the detected constellation shown, the camera far out; a drag pans it.
 			Start.Run("release jump", "button MapButton", "wait 2s");
-			Assert.True(gm.isUniverseMapOpen && Time.timeScale == 0f);
+			Assert.True(gm.isUniverseMapOpen && Time.timeScale == 0f, HostGame.Status());
 			Assert.True(universe.constellations[0].gameObject.activeSelf && !universe.constellations[1].gameObject.activeSelf);
 			Assert.True(gm.mainCamera.transform.position.z < -5000f);
 			float x = gm.mainCamera.transform.position.x;
@@ -91,8 +92,11 @@ namespace Game.Tests
 			Start.Run("button MapButton", "wait 2s");
 			Assert.True(universe.constellations[1].gameObject.activeSelf);
 			Assert.False(UIManager.Instance.newMap.activeSelf);
+			SceneController home = Object.FindObjectsOfType<SceneController>().Single(c => !c.dontDestroyOnLoad);
 			Start.Run(Click(universe.constellations[1].worldSystems[0]), "button MapButton", "wait 1", "key Escape", "type teleport", "wait 2s");
-			Assert.Equal(new[] { "WorldSystem1" }, Scenes.Loaded().ToArray());
+			SceneController loaded = Object.FindObjectsOfType<SceneController>().Single(c => !c.dontDestroyOnLoad);
+			Assert.NotSame(home, loaded);
+			Assert.Equal("WorldSystem1", loaded.scene);
 			Assert.Same(universe.constellations[1].worldSystems[0], universe.GetCurrentWorldSystem());
 			Assert.Equal(new Vector2(1000f, 0f), universe.GetCurrentWorldSystemPosition());
 		}

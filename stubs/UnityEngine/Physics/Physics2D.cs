@@ -12,7 +12,6 @@ namespace UnityEngine
 		public const int AllLayers = ~0;
 		const float Slop = 0.005f;
 		const float Friction = 0.4f;
-		const float ContactOffset = 0.01f;
 
 		public static Vector2 gravity { get; set; }
 		public static bool queriesStartInColliders { get; set; }
@@ -285,7 +284,7 @@ namespace UnityEngine
 					{
 						body.moved = false;
 					}
-					items.Add(new Item { collider = c, body = body, shape = Skinned(c), layer = c.gameObject.layer });
+					items.Add(new Item { collider = c, body = body, shape = c.WorldShape(), layer = c.gameObject.layer });
 				}
 			}
 			List<KeyValuePair<Rigidbody2D, Rigidbody2D>> jointed = new List<KeyValuePair<Rigidbody2D, Rigidbody2D>>();
@@ -323,8 +322,8 @@ namespace UnityEngine
 					}
 					Vector2 n, point;
 					float depth;
-					Shape2D sa = a.body != null && a.body.moved ? Skinned(a.collider) : a.shape;
-					Shape2D sb = b.body != null && b.body.moved ? Skinned(b.collider) : b.shape;
+					Shape2D sa = a.body != null && a.body.moved ? a.collider.WorldShape() : a.shape;
+					Shape2D sb = b.body != null && b.body.moved ? b.collider.WorldShape() : b.shape;
 					if (!Shape2D.Collide(sa, sb, out n, out depth, out point))
 					{
 						continue;
@@ -339,14 +338,6 @@ namespace UnityEngine
 				}
 			}
 			return found;
-		}
-
-		// Box2D keeps a skin of the contact offset round polygons, so a circle rests just off a polygon's edge, not in it
-		// (a body's foot point stays outside the ground); here circles carry that skin in the contact pass.
-		static Shape2D Skinned(Collider2D c)
-		{
-			Shape2D s = c.WorldShape();
-			return s.circle ? Shape2D.Circle(s.center, s.radius + ContactOffset) : s;
 		}
 
 		// Pushes the dynamic side(s) out along n (from a toward b), keeping a small overlap so resting

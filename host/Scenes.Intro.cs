@@ -1,0 +1,110 @@
+using System.Reflection;
+using UnityEngine;
+using static Host.Build;
+
+namespace Host
+{
+	// intro (issue #18): the one-time cutscene in the home system at 270°. The kitten (a buddy cat) walks by its home
+	// there; the trigger floats 5 above the ground (the player flies up into it, so runs round the planet pass under
+	// it). The cutscene takes the kitten over, swaps the game world for the animated one (an asteroid falls in), moves
+	// the camera along its curves on unscaled time while the game is paused, and at its end shows the crater and hides
+	// the animated world. Its played flag is saved: a later start shows the crater at once, the spawn at 84°.
+	public static partial class Scenes
+	{
+		static partial void FurnishIntro(WorldScene ws)
+		{
+			if (ws.index != 1) return;
+			GameObject intro = Obj("CinematicIntro", ws.root);
+			// The animated world: shown only while the cutscene runs.
+			GameObject worldAnim = Obj("IntroWorldAnim", intro.transform);
+			Vector2 sky = ws.Surface(270f, 10f);
+			Add<SpriteRenderer>(Obj("Asteroid", worldAnim.transform, sky.x, sky.y), r => r.sprite = Sprite());
+			worldAnim.SetActive(false);
+			// The game world before the cutscene: the kitten's home, its bed (which the animation uses too), the trigger.
+			GameObject worldGame = Obj("IntroWorldGame", intro.transform);
+			GameObject home = Upright("KittenHome", ws, 276f, 0.5f);
+			home.transform.SetParent(worldGame.transform, true);
+			Add<SpriteRenderer>(home, r => r.sprite = Sprite());
+			GameObject bed = Upright("KittenBed", ws, 264f, 0.2f);
+			bed.transform.SetParent(worldGame.transform, true);
+			Add<SpriteRenderer>(bed, r => r.sprite = Sprite());
+			GameObject meteors = Obj("Meteors", intro.transform, sky.x, sky.y);
+			meteors.AddComponent<ParticleSystem>();
+			meteors.SetActive(false);
+			GameObject crater = Upright("Crater", ws, 270f, 0f);
+			crater.transform.SetParent(intro.transform, true);
+			Add<SpriteRenderer>(crater, r => r.sprite = Sprite());
+			crater.SetActive(false);
+			BuddyControl kitten = Kitten(ws, worldGame.transform);
+			// Where the player and the lander start once the intro has played.
+			GameObject playerSpawn = Upright("PlayerSpawnAfterIntro", ws, 84f, 0.6f);
+			playerSpawn.transform.SetParent(intro.transform, true);
+			GameObject landerSpawn = Upright("LanderSpawnAfterIntro", ws, 70f, 0.62f);
+			landerSpawn.transform.SetParent(intro.transform, true);
+
+			// The cutscene's animation (about 4 s, on unscaled time): halfway it puts the lander back at its spawn.
+			var clip = new AnimatorController { defaultState = "Intro" };
+			clip.AddState("Intro", 4f, false).Event(0.5f, "ResetLanderPosition");
+			Add<Animator>(intro, a => { a.runtimeAnimatorController = clip; a.updateMode = AnimatorUpdateMode.UnscaledTime; a.enabled = false; });
+			var cinematic = Add<CinematicIntro>(intro, c =>
+			{
+				c.cameraModifier = new CameraModifierValue { fieldOfView = 15f, distance = 100f, trackTarget = kitten.transform, blendTime = 1f, unscaledTime = true };
+				c.cameraFovAnim = new AnimationCurve(new Keyframe(0f, 15f), new Keyframe(3f, 30f), new Keyframe(7f, 20f));
+				c.cameraDistanceAnim = new AnimationCurve(new Keyframe(0f, 100f), new Keyframe(3f, 150f), new Keyframe(7f, 120f));
+				c.kitten = kitten.transform;
+				c.worldGame = worldGame.transform;
+				c.worldAnim = worldAnim.transform;
+				c.worldAnimChilds = new[] { bed.transform };
+				c.extraAnims = new[] { meteors.transform };
+				c.activateOnFinish = new[] { crater.transform };
+				c.deactivateOnFinish = new[] { worldAnim.transform, meteors.transform };
+				c.spawnPoints = new[] { playerSpawn.transform, landerSpawn.transform };
+			});
+			ws.Save(intro, ObjectUniqueID.SerializableFlags.None);
+
+			// The trigger: a zone floating 5 above the ground at 270°; the player entering it plays the intro.
+			Vector2 at = ws.Surface(270f, 5f);
+			GameObject zone = Obj("IntroTrigger", worldGame.transform, at.x, at.y);
+			Add<CircleCollider2D>(zone, c => { c.radius = 2f; c.isTrigger = true; });
+			Add<Rigidbody2D>(zone, r => { r.isKinematic = true; r.gravityScale = 0f; });
+			Add<Trigger>(zone, t =>
+			{
+				t.playerEnter = new PlayerEvent(); t.playerStay = new PlayerEvent(); t.playerExit = new PlayerEvent();
+				t.landerEnter = new LunarLanderEvent(); t.landerStay = new LunarLanderEvent(); t.landerExit = new LunarLanderEvent();
+				t.playerEnter.AddListener(_ => cinematic.Play());
+			});
+		}
+
+		// The kitten: a buddy cat walking a short line by its home (266°-274°).
+		static BuddyControl Kitten(WorldScene ws, Transform parent)
+		{
+			Vector2 at = ws.Surface(266f, 1f);
+			GameObject go = Obj("Kitten", parent, at.x, at.y);
+			go.transform.localRotation = Quaternion.Euler(0f, 0f, 266f - 90f);
+			Add<Rigidbody2D>(go, r => { r.gravityScale = 0f; r.freezeRotation = true; });
+			Add<CircleCollider2D>(go, c => { c.radius = 0.4f; c.offset = new Vector2(0f, -0.6f); });
+			Material material = Material("Kitten");
+			GameObject art = Obj("Art", go.transform);
+			Add<SpriteRenderer>(art, r => { r.sharedMaterial = material; r.sprite = Sprite(); });
+			Add<Animator>(art, a => a.runtimeAnimatorController = BuddyAnimations());
+			art.AddComponent<AnimEventListener>();
+			return Add<BuddyControl>(go, b =>
+			{
+				b.path = EnemyPath("KittenPath", parent, PathDefinition.ePathType.Line, new[] { ws.Surface(266f, 1f), ws.Surface(274f, 1f) });
+				b.materials = new[] { material };
+				b.facing = BuddyControl.Facing.Left;
+				b.maxSpeed = 1f;
+				b.moveForce = 40f;
+			});
+		}
+
+		// For the status line: the intro's state (ready, playing, done) where there is one.
+		public static string IntroStatus()
+		{
+			CinematicIntro intro = Object.FindObjectOfType<CinematicIntro>();
+			if (intro == null) return "";
+			bool played = (bool)typeof(CinematicIntro).GetField("cinematicPlayed", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(intro);
+			return " intro=" + (!played ? "ready" : intro.worldAnim.gameObject.activeSelf ? "playing" : "done");
+		}
+	}
+}

@@ -1,0 +1,112 @@
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// Throwing bubbles (issue #10): the player's Gun, the bubble projectile, capture, and the pools.
+	public class ThrowingTests
+	{
+		static PlayerControl Player { get { return GameManager.Instance.player; } }
+
+		static Projectile[] Thrown()
+		{
+			return Object.FindObjectsOfType<Projectile>().Where(p => p.name == "BubbleProjectile(Clone)").ToArray();
+		}
+
+		static float Angle(Vector3 p)
+		{
+			return Mathf.Repeat(Mathf.Atan2(p.y, p.x) * Mathf.Rad2Deg, 360f);
+		}
+
+		static void RunRightUntil(float degrees)
+		{
+			for (int i = 0; i < 600 && !(Angle(Player.transform.position) <= degrees && Angle(Player.transform.position) > 300f); i++)
+				Start.Run("wait 1");
+		}
+
+		static bool Within(float seconds, System.Func<bool> done)
+		{
+			for (int i = 0; i < seconds * 60 && !done(); i++)
+				Start.Run("wait 1");
+			return done();
+		}
+
+		[Fact]
+		public void AThrowCostsABubbleFliesOffAndPopsCapturesTheCaterpillarAndNeedsTwoBubbles()
+		{
+			Start.Boot();
+			Start.Run("tap left", "tap throw");
+			Assert.Equal("99", UIManager.Instance.bubbles.text);
+			Projectile bubble = Assert.Single(Thrown());
+			Start.Run("wait 0.2s");
+			Assert.True(Vector2.Distance(bubble.transform.position, Player.transform.position) > 2f);
+			Assert.True(Within(10f, () => bubble == null));
+
+			// Round the planet clockwise, hopping the block at 345°, to stand before the caterpillar (322°-338°).
+			EnemyControl caterpillar = Object.FindObjectOfType<EnemyControl>();
+			Start.Run("press right");
+			RunRightUntil(351f);
+			Start.Run("press jump", "wait 0.3s", "release jump");
+			RunRightUntil(342f);
+			Start.Run("release right", "wait 0.3s", "tap throw");
+			Assert.Equal("98", UIManager.Instance.bubbles.text);
+			bubble = Assert.Single(Thrown());
+			string diag = "player " + Angle(Player.transform.position) + " cat " + Angle(caterpillar.transform.position) + " " + caterpillar.state + " block " + Angle(GameObject.Find("Block").transform.position) + " bubble " + Angle(bubble.transform.position);
+			Start.Run("wait 3");
+			diag += " then bubble " + (bubble == null ? "gone" : Angle(bubble.transform.position) + "");
+			Assert.True(Within(1f, () => caterpillar.transform.parent == bubble.transform), diag);
+			Assert.Equal(EnemyControl.State.Dead, caterpillar.state);
+			Assert.True(Within(5f, () => caterpillar.transform.parent == null));
+			Assert.True(Within(3f, () => caterpillar == null && bubble == null));
+
+			PlayerHealth health = Player.GetComponent<PlayerHealth>();
+			health.health = 1;
+			health.UpdateHealthBar();
+			Start.Run("tap throw", "wait 0.2s");
+			Assert.Equal("1", UIManager.Instance.bubbles.text);
+			Assert.Empty(Thrown());
+		}
+
+		// A pooled bubble that pops is stored once: the pool hands out each of its objects once, all active.
+		[Fact]
+		public void APoppedHealthBubbleGoesBackToItsPoolOnce()
+		{
+			Start.Boot();
+			ObjectPoolManager pools = ObjectPoolManager.Instance;
+			var first = (Projectile)pools.Get(typeof(Projectile), false);
+			first.transform.position = new Vector3(0f, 40f, 0f);
+			Start.Run("wait 1s");
+			Assert.False(first.gameObject.activeSelf);
+			var handed = Enumerable.Range(0, 5).Select(i => (Projectile)pools.Get(typeof(Projectile), false)).ToList();
+			Assert.Null(handed[4]);
+			Assert.Contains(first, handed);
+			Assert.Equal(4, handed.Take(4).Distinct().Count(p => p.gameObject.activeSelf));
+		}
+
+		// Anything pulled toward a planet's surface (projectiles, enemies, the buddy) follows the nearest point found
+		// from the last one; round the home planet, whose outline runs clockwise, it is the true nearest point.
+		[Fact]
+		public void TheIncrementalNearestPointFollowsTheClockwisePlanet()
+		{
+			Start.Boot();
+			Collider2D ground = GameObject.Find("Planet").GetComponent<PolygonCollider2D>();
+			foreach (float height in new[] { 0.3f, 0.6f, 1f })
+				for (float degrees = 0f; degrees < 360f; degrees += 5f)
+				{
+					int path, point;
+					PhysicsHelper.GetNearestColliderPoint(ground, At(degrees, height), out path, out point);
+					Vector2 next = At(degrees - 4f, height);
+					Vector2 found = PhysicsHelper.GetNearestColliderPointFromPath(ground, next, ref path, ref point);
+					Assert.Equal(0f, Vector2.Distance(found, PhysicsHelper.GetNearestColliderPoint(ground, next)), 2);
+				}
+		}
+
+		static Vector2 At(float degrees, float height)
+		{
+			float a = degrees * Mathf.Deg2Rad;
+			return new Vector2(Mathf.Cos(a), Mathf.Sin(a)) * (20f + height);
+		}
+	}
+}
