@@ -67,9 +67,9 @@ namespace Host
 			Add<Rigidbody2D>(go, r => { r.gravityScale = 0f; r.freezeRotation = true; });
 			// The pivot sits 1 above the ground (see Walker).
 			Add<CircleCollider2D>(go, c => { c.radius = 0.6f; c.offset = new Vector2(0f, -0.4f); });
-			// The sight trigger is on a child off the "Enemies" layer: its trigger messages reach EnemyControl through
-			// the body, and a player falling inside it is no stomp (PlayerControl's stomp overlaps that layer, triggers too).
-			Add<CircleCollider2D>(Obj("Sight", go.transform), c => { c.radius = sight; c.isTrigger = true; });
+			// The sight trigger is on a child off the "Enemies" layer: its trigger messages reach EnemyControl through the
+			// body, and a player falling inside it is no stomp (PlayerControl's stomp overlaps that layer, triggers too).
+			Add<CircleCollider2D>(go, c => { c.radius = sight; c.isTrigger = true; });
 			Obj("frontCheck", go.transform, 0.8f, 0f);
 			Material[] materials = { Material(name), Material(name + "Dead") };
 			GameObject art = Obj("Art", go.transform);
@@ -124,8 +124,8 @@ namespace Host
 			return e;
 		}
 
-		// A shot that falls a little (Projectile pulls it along the shooter's down), hurts the player once and is gone, or is
-		// gone after 3 s.
+		// A shot that falls a little (Projectile pulls it along the shooter's down), hurts the player once and is gone,
+		// or is gone after 3 s.
 		static Rigidbody2D EnemyShot(string name)
 		{
 			GameObject go = Prefab(name, "Bullet", Projectiles);
@@ -284,12 +284,12 @@ namespace Host
 			{
 				SpiderScript spider = e.GetComponent<SpiderScript>();
 				DistanceJoint2D thread = spider != null && spider.anchor != null ? spider.anchor.GetComponent<DistanceJoint2D>() : null;
-				return e.archetype + ":" + e.state + (thread != null ? "~" + thread.distance.ToString("0.0", System.Globalization.CultureInfo.InvariantCulture) : "@" + Angle(e.transform));
+				return e.archetype + ":" + e.state + (thread != null ? "~" + thread.distance.ToString("0.0", System.Globalization.CultureInfo.InvariantCulture) : "@" + EnemyAngle(e.transform));
 			});
-			return " enemies=[" + string.Join(",", parts) + "]" + (buddy != null ? " buddy=" + buddy.state + "@" + Angle(buddy.transform) : "");
+			return " enemies=[" + string.Join(",", parts) + "]" + (buddy != null ? " buddy=" + buddy.state + "@" + EnemyAngle(buddy.transform) : "");
 		}
 
-		static int Angle(Transform t)
+		static int EnemyAngle(Transform t)
 		{
 			return Mathf.RoundToInt(Mathf.Repeat(Mathf.Atan2(t.position.y, t.position.x) * Mathf.Rad2Deg, 360f));
 		}

@@ -9,9 +9,9 @@ using static Host.Build;
 namespace Host
 {
 	// mechanics (issue #14): in the home system, on the ground from 340° to 12° (counter-clockwise): a gravity column
-	// with a block (338°-344°) and its GravitySwitch (348°), a TriggerSwitch lighting a lamp (357°), a checkpoint (0°),
+	// under a cap with a block (338°-344°) and its GravitySwitch (348°), a TriggerSwitch lighting a lamp (357°), a checkpoint (0°),
 	// a sign (BasicInteract, 5°), a weight plate (WeightSwitch, 10°); a barrel in the water (28°); a pipe at 255° into
-	// InsidePipe1. Above the ground, out of the way: an orbiting rock with a boulder slice (350°), a swarm (0°),
+	// InsidePipe1. Above the ground, out of the way: an orbiting rock with a boulder slice (355°), a swarm (0°),
 	// a rocket launcher (2°), a plank with two balls, one let through it into a drain (PhysicsController, Remover, 8°),
 	// a firefly following the player and a beacon over the lander.
 	public static partial class Scenes
@@ -28,15 +28,18 @@ namespace Host
 			pipe.teleportToScene = new SceneController.SceneSpawnParam { scene = names[3], teleportPipeId = 0 };
 			ws.scene.teleportPipes = new[] { pipe };
 
-			// A column 8 high of its own gravity, pulling down until the switch turns it round, half as strong (flipping the
-			// controls too): the block in it rises and bobs at its top.
+			// A column of its own gravity under a cap 7 up, pulling down until the switch turns it round (flipping the
+			// controls too): the block in it falls to the cap.
 			GameObject column = Stand("GravityColumn", planet, ws.Surface(341f), 341f, LocalGravityLayer);
-			Add<PolygonCollider2D>(column, c => { c.isTrigger = true; c.points = new[] { new Vector2(-1.2f, -1f), new Vector2(1.2f, -1f), new Vector2(1.2f, 8f), new Vector2(-1.2f, 8f) }; });
+			Add<PolygonCollider2D>(column, c => { c.isTrigger = true; c.points = new[] { new Vector2(-1.2f, -1f), new Vector2(1.2f, -1f), new Vector2(1.2f, 7.5f), new Vector2(-1.2f, 7.5f) }; });
 			var zone = Add<LocalGravity>(column, g => { g.priority = 1; g.gravity = Vector3.down; });
+			GameObject cap = Stand("ColumnCap", root, ws.Surface(341f, 7.2f), 341f);
+			Add<BoxCollider2D>(cap, c => c.size = new Vector2(3f, 0.4f));
+			Add<SpriteRenderer>(cap, r => r.sprite = Sprite());
 			ws.Save(Body("Block", root, ws.Surface(341f, 0.6f), 341f, new Vector2(0.8f, 0.8f), 1f));
 			GameObject gravitySwitch = Stand("GravitySwitch", root, ws.Surface(348f, 0.5f), 348f);
 			Add<SpriteRenderer>(gravitySwitch, r => r.sprite = Sprite());
-			var gs = Add<GravitySwitch>(gravitySwitch, s => s.gravitySwitchParams = new[] { new GravitySwitchParam { localGravity = zone, gravity = 0.5f * Vector3.up, flipInput = true } });
+			var gs = Add<GravitySwitch>(gravitySwitch, s => s.gravitySwitchParams = new[] { new GravitySwitchParam { localGravity = zone, gravity = Vector3.up, flipInput = true } });
 			// Only the switch's state is saved: restoring its flipped scale too would flip it back.
 			ws.Save(gravitySwitch, ObjectUniqueID.SerializableFlags.None);
 			Zone("GravitySwitchReach", root, ws.Surface(348f, 0.8f)).playerStay.AddListener(gs.RequestInteract);
@@ -89,7 +92,7 @@ namespace Host
 			Body("Barrel", root, ws.Surface(28.5f, 6f), 28.5f, new Vector2(1f, 1f), 1f).GetComponent<Rigidbody2D>().drag = 10f;
 
 			// A rock orbiting in a tilted plane; the boulder under it is the slice of a sphere its depth cuts.
-			Vector2 centre = ws.Surface(350f, 10f);
+			Vector2 centre = ws.Surface(355f, 11f);
 			GameObject orbit = Obj("OrbitCentre", root, centre.x, centre.y);
 			GameObject rock = Obj("Rock", root, centre.x + 3f, centre.y);
 			Add<OrbitControl>(rock, o => { o.origin = orbit.transform; o.rotation = new Vector3(70f, 0f, 0f); o.originAngularSpeed = 60f; o.localAngularSpeed = new Vector3(0f, 0f, 45f); });

@@ -57,17 +57,13 @@ namespace Host
 			Add<MeshRenderer>(tileTemplate, r => r.sharedMaterial = Material("Stars"));
 			Add<BackgroundTile>(Obj("StarField", root), t => { t.backgroundTemplate = tileTemplate; t.backgroundCamera = gm.backgroundCamera; t.backgroundOffset = new Vector3(40f, 40f, 300f); });
 
-			// The system's sun: a point light far out, drawn as a disc on the background camera.
-			GameObject sun = Obj("Sun", root, 60f, 40f);
-			Light sunLight = Add<Light>(sun, l => { l.type = LightType.Point; l.color = new Color(1f, 0.9f, 0.7f); });
-			GameObject disc = Obj("SunDisc", sun.transform);
-			Add<SpriteRenderer>(disc, r => r.sprite = Sprite());
-			Add<BackgroundDisc>(disc, d => d.animationCurve = Curve(1f, 0.2f));
-
+			// Lights: a directional light and the system's sun, a point light far out, both under the LightingManager
+			// (it outlives the scene, so its lights go with it); the sun is drawn as a disc through the background camera.
 			GameObject lighting = Obj("LightingManager", root);
 			GameObject directional = Obj("DirectionalLight", lighting.transform);
 			directional.transform.rotation = Quaternion.Euler(50f, -30f, 0f);
 			Light directionalLight = Add<Light>(directional, l => l.type = LightType.Directional);
+			Light sunLight = Add<Light>(Obj("Sun", lighting.transform, 60f, 40f), l => { l.type = LightType.Point; l.color = new Color(1f, 0.9f, 0.7f); });
 			Add<LightingManager>(lighting, m =>
 			{
 				m.defaultAmbientColor = new Color(0.3f, 0.3f, 0.4f);
@@ -76,6 +72,9 @@ namespace Host
 				m.pointSunLight = sunLight;
 				m.sunLightDistanceFactor = AnimationCurve.Linear(0f, 1f, 150f, 0f);
 			});
+			GameObject disc = Obj("SunDisc", root, 60f, 40f);
+			Add<SpriteRenderer>(disc, r => r.sprite = Sprite());
+			Add<BackgroundDisc>(disc, d => d.animationCurve = Curve(1f, 0.2f));
 
 			// A scrolling plane of clouds behind the planet.
 			GameObject clouds = Obj("CloudPlane", root, 0f, 0f);
@@ -97,9 +96,11 @@ namespace Host
 				a.rotationAxis = Vector3.forward;
 			});
 
-			// Lines drawn through one mesh (orbits on the map), sparks sorted in front, a pixelated render target,
+			// An orbit ring drawn as one line mesh, sparks sorted in front, a pixelated render target,
 			// a development marker placed on the background plane.
-			Add<LineMeshRenderer>(Obj("OrbitLines", root), l => l.shader = Shader.Find("Unlit/Transparent"));
+			GameObject orbit = Obj("OrbitLines", root);
+			LineMeshRenderer lines = Add<LineMeshRenderer>(orbit, l => l.shader = Shader.Find("Unlit/Transparent"));
+			AfterAwake(orbit, () => lines.AddPolyLine(Circle(30f, 48).ToList()));
 			GameObject sparks = Obj("Sparks", root, ws.Surface(60f, 3f).x, ws.Surface(60f, 3f).y);
 			sparks.AddComponent<ParticleSystem>();
 			sparks.AddComponent<ParticleSystemRenderer>();

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -103,6 +104,16 @@ namespace Game.Tests
 			Assert.Equal("Foreground", HostGame.FindActive("Sparks").GetComponent<Renderer>().sortingLayerName);
 			Assert.Equal(FilterMode.Point, UIManager.Instance.bubbles.font.material.mainTexture.filterMode);
 			Assert.Equal(9, HostGame.FindActive("StarField").transform.childCount);
+			var orbit = HostGame.FindActive("OrbitLines").GetComponent<LineMeshRenderer>();
+			var mesh = (Mesh)typeof(LineMeshRenderer).GetField("ml", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(orbit);
+			Assert.Equal(48 * 4, mesh.vertices.Length);
+			Assert.Equal(48 * 6, mesh.triangles.Length);
+
+			// The lights live on with the LightingManager: after a death reloads the level, the sun still shines.
+			Messenger.Send<DamageEvent>(GameManager.Instance.player.gameObject, "Damage", new DamageEvent { damageAmount = 150 });
+			Start.Run("wait 1s");
+			Assert.Same(lighting, LightingManager.Instance);
+			Assert.True(lighting.pointSunLight != null && lighting.pointSunLight.intensity > 0f);
 		}
 
 		[Fact]

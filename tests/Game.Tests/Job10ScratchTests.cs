@@ -14,8 +14,6 @@ namespace Game.Tests
 		static float Angle(Transform t) { return Mathf.Repeat(Mathf.Atan2(t.position.y, t.position.x) * Mathf.Rad2Deg, 360f); }
 
 		[Theory]
-		[InlineData(353f, false)]
-		[InlineData(351f, false)]
 		[InlineData(351f, true)]
 		public void Trace(float jumpAt, bool throwFirst)
 		{
@@ -23,7 +21,7 @@ namespace Game.Tests
 			var player = GameManager.Instance.player;
 			var cat = UnityEngine.Object.FindObjectOfType<EnemyControl>();
 			var block = GameObject.Find("Block").transform;
-			if (throwFirst) Start.Run("tap left", "tap throw", "wait 3s");
+			if (throwFirst) { Start.Run("tap left", "tap throw"); var b = UnityEngine.Object.FindObjectsOfType<Projectile>().First(x => x.name.StartsWith("BubbleP")); while (b != null) Start.Run("wait 1"); }
 			Start.Run("press right");
 			bool jumped = false;
 			for (int i = 0; i < 600; i++)
@@ -35,7 +33,10 @@ namespace Game.Tests
 				Start.Run("wait 1");
 			}
 			Start.Run("release right");
-			for (int i = 0; i < 20; i++) { o.WriteLine("after p=" + Angle(player.transform).ToString("0.0") + " " + player.state + " cat=" + Angle(cat.transform).ToString("0.0") + " " + cat.state + " block=" + Angle(block).ToString("0.0")); Start.Run("wait 6"); }
+			Start.Run("wait 0.3s");
+			for (int i = 0; i < 0; i++) { o.WriteLine("rel p=" + Angle(player.transform).ToString("0.0") + " " + player.state + " cat=" + Angle(cat.transform).ToString("0.0") + " " + cat.state + " hp=" + cat.GetHealth()); Start.Run("wait 1"); }
+			Start.Run("tap throw");
+			for (int i = 0; i < 20; i++) { o.WriteLine("after p=" + Angle(player.transform).ToString("0.0") + " " + player.state + " cat=" + Angle(cat.transform).ToString("0.0") + " " + cat.state + " parent=" + (cat.transform.parent == null ? "-" : cat.transform.parent.name) + " hp=" + cat.GetHealth() + " sender=" + typeof(EnemyControl).GetField("damageSender", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(cat) + " shots=" + string.Join(",", UnityEngine.Object.FindObjectsOfType<Projectile>().Select(x => x.name + Angle(x.transform).ToString("0.0") + (x.GetComponent<Animator>().enabled ? "pop" : "")))); Start.Run("wait 1"); }
 		}
 	}
 }

@@ -60,11 +60,10 @@ namespace Game.Tests
 			for (int i = 0; i < 600 && !(Angle(player) > 265f && Angle(player) < 271f); i++)
 				Start.Run("wait 1");
 			Start.Run("release left", "wait 20", "press jump");
-			string dbg = "";
 			for (int i = 0; i < 90 && !HostGame.Status().Contains(" intro=playing"); i++)
-			{ Start.Run("wait 1"); if (i % 10 == 0) dbg += " " + player.position.magnitude + "/" + GameManager.Instance.player.state; }
+				Start.Run("wait 1");
 			Start.Run("release jump", "wait 2.5s");
-			Assert.True(Time.timeScale == 0f, "DEBUG " + dbg + Angle(player) + " " + HostGame.Status());
+			Assert.Equal(0f, Time.timeScale);
 			Assert.InRange(Camera.main.fieldOfView, 24f, 31f);
 			Assert.Null(HostGame.FindActive("IntroWorldGame"));
 			Assert.Equal("IntroWorldAnim", HostGame.FindActive("Kitten").transform.parent.name);

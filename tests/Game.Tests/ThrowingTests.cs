@@ -34,32 +34,29 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AThrowCostsABubbleFliesOffAndPopsCapturesTheCaterpillarAndNeedsTwoBubbles()
+		public void AThrowCostsABubbleCapturesTheCaterpillarFliesOffAndPopsAndNeedsTwoBubbles()
 		{
 			Start.Boot();
-			Start.Run("tap left", "tap throw");
-			Assert.Equal("99", UIManager.Instance.bubbles.text);
-			Projectile bubble = Assert.Single(Thrown());
-			Start.Run("wait 0.2s");
-			Assert.True(Vector2.Distance(bubble.transform.position, Player.transform.position) > 2f);
-			Assert.True(Within(10f, () => bubble == null));
-
-			// Round the planet clockwise, hopping the block at 345°, to stand before the caterpillar (322°-338°).
+			// Round the planet clockwise, hopping the block at 341°, to stand before the caterpillar (322°-338°).
 			EnemyControl caterpillar = Object.FindObjectOfType<EnemyControl>();
 			Start.Run("press right");
 			RunRightUntil(351f);
 			Start.Run("press jump", "wait 0.3s", "release jump");
 			RunRightUntil(342f);
-			Start.Run("release right", "wait 0.3s", "tap throw");
-			Assert.Equal("98", UIManager.Instance.bubbles.text);
-			bubble = Assert.Single(Thrown());
-			string diag = "player " + Angle(Player.transform.position) + " cat " + Angle(caterpillar.transform.position) + " " + caterpillar.state + " block " + Angle(GameObject.Find("Block").transform.position) + " bubble " + Angle(bubble.transform.position);
-			Start.Run("wait 3");
-			diag += " then bubble " + (bubble == null ? "gone" : Angle(bubble.transform.position) + "");
-			Assert.True(Within(1f, () => caterpillar.transform.parent == bubble.transform), diag);
+			Start.Run("release right", "tap throw");
+			Assert.Equal("99", UIManager.Instance.bubbles.text);
+			Projectile bubble = Assert.Single(Thrown());
+			Assert.True(Within(1f, () => caterpillar.transform.parent == bubble.transform));
 			Assert.Equal(EnemyControl.State.Dead, caterpillar.state);
 			Assert.True(Within(5f, () => caterpillar.transform.parent == null));
 			Assert.True(Within(3f, () => caterpillar == null && bubble == null));
+
+			Start.Run("tap throw");
+			Assert.Equal("98", UIManager.Instance.bubbles.text);
+			bubble = Assert.Single(Thrown());
+			Start.Run("wait 0.2s");
+			Assert.True(Vector2.Distance(bubble.transform.position, Player.transform.position) > 2f);
+			Assert.True(Within(10f, () => bubble == null));
 
 			PlayerHealth health = Player.GetComponent<PlayerHealth>();
 			health.health = 1;
