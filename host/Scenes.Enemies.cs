@@ -69,7 +69,7 @@ namespace Host
 			Add<CircleCollider2D>(go, c => { c.radius = 0.6f; c.offset = new Vector2(0f, -0.4f); });
 			// The sight trigger is on a child off the "Enemies" layer: its trigger messages reach EnemyControl through the
 			// body, and a player falling inside it is no stomp (PlayerControl's stomp overlaps that layer, triggers too).
-			Add<CircleCollider2D>(go, c => { c.radius = sight; c.isTrigger = true; });
+			Add<CircleCollider2D>(Obj("Sight", go.transform), c => { c.radius = sight; c.isTrigger = true; });
 			Obj("frontCheck", go.transform, 0.8f, 0f);
 			Material[] materials = { Material(name), Material(name + "Dead") };
 			GameObject art = Obj("Art", go.transform);

@@ -138,7 +138,7 @@ namespace Host
 
 		// For the status line: the planet's flowered cells of those the achievement asks for, the bubbles its flowered
 		// cells hold out, once achieved how many plants and items spawned; the world system's stars; each plant
-		// ("bent" while it leans, then the bubbles it gave that are still about); the spawner's objects; the bombs.
+		// ("bent" while it leans, then the bubbles it gave that are still about); each spawner's objects; the bombs.
 		public static string PlanetStatus()
 		{
 			string s = "";
@@ -165,7 +165,7 @@ namespace Host
 				s += " plants=[" + string.Join(",", parts) + "]";
 			FieldInfo spawned = typeof(Spawner).GetField("spawnedObjects", BindingFlags.Instance | BindingFlags.NonPublic);
 			foreach (Spawner spawner in Object.FindObjectsOfType<Spawner>())
-				s += " spawner=" + ((List<GameObject>)spawned.GetValue(spawner)).Count(o => o != null && o.activeSelf);
+				s += " " + spawner.name + "=" + ((List<GameObject>)spawned.GetValue(spawner)).Count(o => o != null && o.activeSelf);
 			LayBombs bombs = GameManager.Instance != null && GameManager.Instance.player != null ? GameManager.Instance.player.GetComponent<LayBombs>() : null;
 			if (bombs != null && bombs.bombCount > 0)
 				s += " bombs=" + bombs.bombCount;

@@ -14,7 +14,7 @@ namespace Game.Tests
 		static float Angle(Transform t) { return Mathf.Repeat(Mathf.Atan2(t.position.y, t.position.x) * Mathf.Rad2Deg, 360f); }
 
 		[Theory]
-		[InlineData(351f, true)]
+		[InlineData(351f, false)]
 		public void Trace(float jumpAt, bool throwFirst)
 		{
 			Start.Boot();
@@ -33,10 +33,9 @@ namespace Game.Tests
 				Start.Run("wait 1");
 			}
 			Start.Run("release right");
-			Start.Run("wait 0.3s");
 			for (int i = 0; i < 0; i++) { o.WriteLine("rel p=" + Angle(player.transform).ToString("0.0") + " " + player.state + " cat=" + Angle(cat.transform).ToString("0.0") + " " + cat.state + " hp=" + cat.GetHealth()); Start.Run("wait 1"); }
 			Start.Run("tap throw");
-			for (int i = 0; i < 20; i++) { o.WriteLine("after p=" + Angle(player.transform).ToString("0.0") + " " + player.state + " cat=" + Angle(cat.transform).ToString("0.0") + " " + cat.state + " parent=" + (cat.transform.parent == null ? "-" : cat.transform.parent.name) + " hp=" + cat.GetHealth() + " sender=" + typeof(EnemyControl).GetField("damageSender", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(cat) + " shots=" + string.Join(",", UnityEngine.Object.FindObjectsOfType<Projectile>().Select(x => x.name + Angle(x.transform).ToString("0.0") + (x.GetComponent<Animator>().enabled ? "pop" : "")))); Start.Run("wait 1"); }
+			for (int i = 0; i < 20; i++) { o.WriteLine("after p=" + Angle(player.transform).ToString("0.0") + " " + player.state + " cat=" + Angle(cat.transform).ToString("0.0") + " " + cat.state + " parent=" + (cat.transform.parent == null ? "-" : cat.transform.parent.name) + " hp=" + cat.GetHealth() + " sender=" + typeof(EnemyControl).GetField("damageSender", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(cat) + " cath=" + (cat.transform.position.magnitude - 20f).ToString("0.00") + " shots=" + string.Join(",", UnityEngine.Object.FindObjectsOfType<Projectile>().Where(x => x.name.StartsWith("BubbleP")).Select(x => x.name + Angle(x.transform).ToString("0.0") + " h=" + (x.transform.position.magnitude - 20f).ToString("0.00") + " s=" + x.transform.localScale.x.ToString("0.00")))); Start.Run("wait 1"); }
 		}
 	}
 }

@@ -104,6 +104,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void Comet()
+		{
+			Start.Boot();
+			var lander = GameManager.Instance.lander.transform;
+			var comet = UnityEngine.Object.Instantiate(UniverseManager.Instance.cometPrefab);
+			comet.transform.position = lander.position + lander.up * 1.2f + lander.right * 1f;
+			var h = GameManager.Instance.player.GetComponent<PlayerHealth>();
+			for (int i = 0; i < 20; i++)
+			{
+				Start.Run("wait 0.5s");
+				o.WriteLine("comet " + (comet ? HostGame.V(comet.transform.position) : "-") + " lander " + HostGame.V(lander.position) + " health=" + h.health + " " + UIManager.Instance.bubbles.text);
+			}
+		}
+
+		[Fact]
 		public void Bodies()
 		{
 			Start.Boot();

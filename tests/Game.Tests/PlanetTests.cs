@@ -57,8 +57,7 @@ namespace Game.Tests
 
 			int flowered = world.areaCount;
 			var bent = new HashSet<string>();
-			// The vent at 305° lifts a player it catches into its skimmer (a kill zone): start between its puffs.
-			Start.Run("wait 1s", "press left");
+			Start.Run("press left");
 			for (int i = 0; i < 60; i++)
 			{
 				Start.Run("wait 5");
@@ -69,9 +68,12 @@ namespace Game.Tests
 			Assert.Matches(" systemStars=1 plants=\\[Folliage( bent)?,FlowerPlant( bent)? 1,TreePlant( bent)? 10\\] ", HostGame.Status());
 			Assert.True(world.areaCount > flowered + 10);
 
-			Start.Run("wait 12s");
+			// Round and round until the achievement: the vent, water and thorns on the way cost cells each lap.
+			for (int i = 0; i < 90 && !world.worldAchievement; i++)
+				Start.Run("wait 1s");
 			Assert.True(world.areaCount >= world.grasslandCount, HostGame.Status());
-			Assert.Matches(" stars=1 .* flowers=\\d+/\\d+ cellBubbles=[1-9]\\d* achieved spawned=5 systemStars=1 .* spawner=[123] bombs=1 ", HostGame.Status());
+			Start.Run("wait 3s");
+			Assert.Matches(" stars=1 .* flowers=\\d+/\\d+ cellBubbles=[1-9]\\d* achieved spawned=5 systemStars=1 .* BubbleSpawner=[123] .*bombs=1 ", HostGame.Status());
 			Assert.Null(GameObject.Find("BombCrate"));
 		}
 

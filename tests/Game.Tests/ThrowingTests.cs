@@ -43,7 +43,9 @@ namespace Game.Tests
 			RunRightUntil(351f);
 			Start.Run("press jump", "wait 0.3s", "release jump");
 			RunRightUntil(342f);
-			Start.Run("release right", "tap throw");
+			Start.Run("release right", "wait 0.5s");
+			Within(8f, () => Mathf.DeltaAngle(Angle(caterpillar.transform.position), Angle(Player.transform.position)) < 10f);
+			Start.Run("tap throw");
 			Assert.Equal("99", UIManager.Instance.bubbles.text);
 			Projectile bubble = Assert.Single(Thrown());
 			Assert.True(Within(1f, () => caterpillar.transform.parent == bubble.transform));
