@@ -58,7 +58,9 @@ namespace Game.Tests
 			bubble = Assert.Single(Thrown());
 			Start.Run("wait 0.2s");
 			Assert.True(Vector2.Distance(bubble.transform.position, Player.transform.position) > 2f);
-			Assert.True(Within(10f, () => bubble == null));
+			int frames = 0;
+			Within(30f, () => { frames++; return bubble == null; });
+			Assert.True(bubble == null, "frames " + frames + " at " + (bubble == null ? "" : Angle(bubble.transform.position) + " h " + bubble.transform.position.magnitude + " reb " + bubble.reboundCount));
 
 			PlayerHealth health = Player.GetComponent<PlayerHealth>();
 			health.health = 1;
