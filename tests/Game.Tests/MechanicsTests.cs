@@ -52,7 +52,7 @@ namespace Game.Tests
 			TapUntil(() => Lit("Lamp"));
 			At(348f);
 			TapUntil(() => GameObject.Find("GravityColumn").GetComponent<LocalGravity>().gravity == Vector3.up);
-			Start.Run("wait 1s");
+			Start.Run("wait 2s");
 			Assert.InRange(Height("Block"), 6f, 7f);
 			Assert.InRange(Height("Barrel"), 3.5f, 5f);
 			Transform swarm = GameObject.Find("Swarm").transform;

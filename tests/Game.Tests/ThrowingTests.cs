@@ -53,14 +53,13 @@ namespace Game.Tests
 			Assert.True(Within(5f, () => caterpillar.transform.parent == null));
 			Assert.True(Within(3f, () => caterpillar == null && bubble == null));
 
-			Start.Run("tap throw");
+			// A few steps on the ground: the player falls back on the planet's gravity after the column's.
+			Start.Run("press right", "wait 0.5s", "release right", "wait 0.5s", "tap throw");
 			Assert.Equal("98", UIManager.Instance.bubbles.text);
 			bubble = Assert.Single(Thrown());
 			Start.Run("wait 0.2s");
 			Assert.True(Vector2.Distance(bubble.transform.position, Player.transform.position) > 2f);
-			int frames = 0;
-			Within(30f, () => { frames++; return bubble == null; });
-			Assert.True(bubble == null, "frames " + frames + " at " + (bubble == null ? "" : Angle(bubble.transform.position) + " h " + bubble.transform.position.magnitude + " reb " + bubble.reboundCount));
+			Assert.True(Within(15f, () => bubble == null));
 
 			PlayerHealth health = Player.GetComponent<PlayerHealth>();
 			health.health = 1;
