@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Level mechanics (issue #14): pipes, switches, interactions, water, gravity zones and movers in the home system.
+	// Level mechanics (issue #14): pipes, switches, interactions, water, gravity zones, movers and a comet in the home system.
 	public class MechanicsTests
 	{
 		static PlayerControl Player { get { return GameManager.Instance.player; } }
@@ -40,9 +40,14 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void SwitchesSignPlateWaterAndSwarmActAndThePipeLeadsInsideAndBackKeepingTheSwitches()
+		public void CometSwitchesSignPlateWaterAndSwarmActAndThePipeLeadsInsideAndBackKeepingTheSwitches()
 		{
 			Start.Boot();
+			// A comet setting off beside the lander: its trail crosses the lander and gives a bubble.
+			Transform lander = GameManager.Instance.lander.transform;
+			UnityEngine.Object.Instantiate(UniverseManager.Instance.cometPrefab, lander.position + lander.up * 1.2f + lander.right, Quaternion.identity);
+			Start.Run("wait 1.5s");
+			Assert.Equal("101", UIManager.Instance.bubbles.text);
 			At(10f);
 			Assert.True(Lit("PlateLight"));
 			At(5f);
