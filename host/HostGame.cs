@@ -20,6 +20,8 @@ namespace Host
 		public static void Boot(string saveFolder, int width, int height, Action<string> log)
 		{
 			Engine.Reset();
+			// 50 frames a second, one physics step (fixedDeltaTime 0.02) in each, so no frame's input misses the physics messages.
+			Engine.frameTime = 0.02f;
 			Engine.SetLog(log);
 			Engine.persistentDataPath = saveFolder;
 			Screen.SetResolution(width, height, false);

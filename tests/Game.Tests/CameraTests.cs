@@ -33,7 +33,7 @@ namespace Game.Tests
 			Assert.InRange(Vector2.Angle(shadow, Player.position), 0f, 1f);
 
 			Start.Run("scroll 3", "wait 10");
-			AssertView(14.5f, 97.5f);
+			AssertView(14.4f, 97f);
 			Start.Run("click 640 360", "click 640 360", "wait 1s");
 			AssertView(15f, 100f);
 
@@ -99,7 +99,7 @@ namespace Game.Tests
 			float offset = clouds.GetVector("_Offset").x, spin = moon.eulerAngles.z;
 			Start.Run("press left", "wait 1s", "release left");
 			Assert.True(lighting.pointSunLight.intensity < near, "the sun dims as the camera moves away from it");
-			Assert.Equal(offset + 0.05f * 61f / 60f, clouds.GetVector("_Offset").x, 3);
+			Assert.Equal(offset + 0.05f * 52f / 50f, clouds.GetVector("_Offset").x, 3);
 			Assert.InRange(Mathf.DeltaAngle(spin, moon.eulerAngles.z), 29f, 32f);
 			Assert.Equal("Foreground", HostGame.FindActive("Sparks").GetComponent<Renderer>().sortingLayerName);
 			Assert.Equal(FilterMode.Point, UIManager.Instance.bubbles.font.material.mainTexture.filterMode);
@@ -143,7 +143,7 @@ namespace Game.Tests
 			Start.Run("wait 1");
 			var particles = new ParticleSystem.Particle[1];
 			system.GetParticles(particles);
-			Assert.InRange(particles[0].velocity.x, 0.9f * 0.5f * 60f, 0.5f * 60f);
+			Assert.InRange(particles[0].velocity.x, 0.9f * 0.5f * 50f, 0.5f * 50f);
 		}
 	}
 }

@@ -29,7 +29,10 @@ namespace Game.Tests
 			Start.Boot();
 			Start.Run("press left", "wait 1.5s");
 			AssertHud(115, 3);
-			Start.Run("wait 5s", "release left", "wait 1s");
+			// On to the thorns (232°-248°).
+			for (int i = 0; i < 500 && Mathf.Repeat(Vector2.SignedAngle(Vector2.right, GameManager.Instance.player.transform.position), 360f) < 238f; i++)
+				Start.Run("wait 1");
+			Start.Run("release left", "wait 1s");
 			Assert.InRange(Health.health, 1, 105);
 			AssertHud(Health.health, 3);
 			for (int i = 0; i < 20 && GameManager.Instance.life == 3; i++)

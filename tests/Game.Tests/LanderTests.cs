@@ -20,6 +20,15 @@ namespace Game.Tests
 			return Mathf.Atan2(up.x * own.y - up.y * own.x, Vector2.Dot(up, own)) * Mathf.Rad2Deg;
 		}
 
+		// Walks right from the spawn until the interact area offers the lander, and stops there.
+		static void WalkToTheLander()
+		{
+			Start.Run("press right");
+			for (int i = 0; i < 150 && Area(UITouchArea.UIControl.Interact).TouchActionId != UITouchAction.TouchActionId.EnterLander; i++)
+				Start.Run("wait 1");
+			Start.Run("release right", "wait 20");
+		}
+
 		[Fact]
 		public void WalkBoardFlyTurnLandAndLeave()
 		{
@@ -28,7 +37,7 @@ namespace Game.Tests
 			PlayerControl player = GameManager.Instance.player;
 			Vector3 parked = lander.transform.position;
 
-			Start.Run("press right", "wait 1s", "release right", "wait 20");
+			WalkToTheLander();
 			Assert.Equal(UITouchAction.TouchActionId.EnterLander, Area(UITouchArea.UIControl.Interact).TouchActionId);
 			Assert.True((lander.transform.position - parked).magnitude < 0.05f, "the player walks through the lander");
 
@@ -71,7 +80,8 @@ namespace Game.Tests
 			string saves = Start.Boot();
 			UniverseManager universe = UniverseManager.Instance;
 			// Board, lean right, fly off to the second system, level with Land and touch down there.
-			Start.Run("press right", "wait 1s", "release right", "wait 20", "tap interact", "wait 20", "press jump", "wait 1s",
+			WalkToTheLander();
+			Start.Run("tap interact", "wait 20", "press jump", "wait 1s",
 				"press right", "wait 1s", "release right", "wait 8s", "release jump", "press throw", "wait 8s", "release throw", "wait 3s");
 			Assert.Contains("scene=WorldSystem2", HostGame.Status());
 			Assert.Equal("Planet", GameManager.Instance.lander.transform.parent.name);

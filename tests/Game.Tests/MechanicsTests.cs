@@ -21,11 +21,10 @@ namespace Game.Tests
 			Start.Run("wait 0.5s");
 		}
 
-		// A tap is lost when its frame has no physics step (the zones ask for the action from OnTriggerStay2D), so tap again.
-		static void TapUntil(Func<bool> done)
+		// The zones ask for the action from OnTriggerStay2D; every frame has a physics step, so one tap is enough.
+		static void Tap(Func<bool> done)
 		{
-			for (int i = 0; i < 3 && !done(); i++)
-				Start.Run("tap interact", "wait 2");
+			Start.Run("tap interact", "wait 2");
 			Assert.True(done());
 		}
 
@@ -51,12 +50,12 @@ namespace Game.Tests
 			At(10f);
 			Assert.True(Lit("PlateLight"));
 			At(5f);
-			TapUntil(() => UIManager.Instance.tutorialPanel.State == UIPanel.UIState.Active);
+			Tap(() => UIManager.Instance.tutorialPanel.State == UIPanel.UIState.Active);
 			Start.Run("button TutorialClose");
 			At(357f);
-			TapUntil(() => Lit("Lamp"));
+			Tap(() => Lit("Lamp"));
 			At(348f);
-			TapUntil(() => GameObject.Find("GravityColumn").GetComponent<LocalGravity>().gravity == Vector3.up);
+			Tap(() => GameObject.Find("GravityColumn").GetComponent<LocalGravity>().gravity == Vector3.up);
 			Start.Run("wait 2s");
 			Assert.InRange(Height("Block"), 6f, 7f);
 			Assert.InRange(Height("Barrel"), 3.5f, 5f);
@@ -67,17 +66,17 @@ namespace Game.Tests
 			Assert.NotEqual(fly, swarm.GetChild(1).position);
 
 			At(255f);
-			TapUntil(() => Player.state == PlayerControl.State.ExternalControl);
+			Tap(() => Player.state == PlayerControl.State.ExternalControl);
 			Assert.Equal("PathMover", Player.transform.parent.name);
 			Start.Run("wait 3s");
 			Assert.Equal(new[] { "InsidePipe1" }, Scenes.Loaded());
 			Assert.Equal("Cave", Player.transform.parent.name);
 			At(65f);
-			TapUntil(() => Player.state == PlayerControl.State.ExternalControl);
+			Tap(() => Player.state == PlayerControl.State.ExternalControl);
 			Start.Run("wait 3s");
 			Assert.InRange(Vector2.Angle(Vector2.right, Player.transform.position), 112f, 118f);
 			At(90f);
-			TapUntil(() => Player.state == PlayerControl.State.ExternalControl);
+			Tap(() => Player.state == PlayerControl.State.ExternalControl);
 			Start.Run("wait 4s");
 			Assert.Equal(new[] { "WorldSystem1" }, Scenes.Loaded());
 			Assert.InRange(Vector2.SignedAngle(Vector2.right, Player.transform.position) + 360f, 252f, 258f);
@@ -86,8 +85,8 @@ namespace Game.Tests
 			Assert.InRange(Height("Block"), 6f, 7f);
 		}
 
-		// GravityControl searches its zone on one physics step in 30 (by instance id); at 60 frames and 50 steps a second
-		// some ids never get a step on their frame, so a body that has no zone yet searches at once.
+		// GravityControl searches its zone on one frame in 30 (by instance id); where frames and physics steps differ in
+		// rate some ids never get a step on their frame, so a body that has no zone yet searches at once.
 		[Fact]
 		public void EveryGravityControlledBodyFallsFromItsFirstStep()
 		{

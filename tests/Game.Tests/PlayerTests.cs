@@ -25,12 +25,37 @@ namespace Game.Tests
 			return Time.time - t0;
 		}
 
+		// Bodies on the ground keep a small gap to it (the contact offset): running, the feet never sink into the planet,
+		// so the gravity search and the shadow's ray work on every frame, and a jump tap from standing always jumps.
+		[Fact]
+		public void TheFeetStayOutOfThePlanetSoTheShadowHitsAndEveryJumpTapJumps()
+		{
+			Start.Boot();
+			SpriteRenderer shadow = P.transform.Find("Shadow").GetComponent<SpriteRenderer>();
+			Collider2D planet = GameObject.Find("Planet").GetComponent<PolygonCollider2D>();
+			Start.Run("press left");
+			for (int i = 0; i < 80; i++)
+			{
+				Start.Run("wait 1");
+				Assert.True(!Physics2D.OverlapPointAll(P.transform.position).Contains(planet) && shadow.color.a > 0f, "frame " + i + ": r=" + Radius);
+			}
+			Start.Run("release left");
+			for (int k = 0; k < 5; k++)
+			{
+				Start.Run("wait " + (20 + k), "tap jump", "wait 5");
+				Assert.True(P.state == PlayerControl.State.Jump && !P.jetpackTrail.enableEmission, "tap " + k + " jumps");
+				Landed(Time.time);
+			}
+		}
+
 		[Fact]
 		public void RunsRoundThePlanetJumpsFliesTheJetpackAndSwims()
 		{
 			Start.Boot();
 			Animator anim = P.GetComponentInChildren<Animator>();
-			Start.Run("press right", "wait 2s");
+			Start.Run("press right");
+			for (int i = 0; i < 150 && Degrees > 55f; i++)
+				Start.Run("wait 1");
 			Assert.True(Degrees < 60f && Mathf.Abs(Radius - 20f) < 0.3f && P.IsFacingRight(), "ran right along the surface: " + Degrees + "° r=" + Radius);
 			Assert.True(anim.GetInteger("state") == 1 && Playing("FOOTSTEP"), "run animation with footsteps");
 			Start.Run("release right", "press left", "wait 2s", "release left", "wait 30");

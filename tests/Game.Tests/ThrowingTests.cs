@@ -28,7 +28,7 @@ namespace Game.Tests
 
 		static bool Within(float seconds, System.Func<bool> done)
 		{
-			for (int i = 0; i < seconds * 60 && !done(); i++)
+			for (float end = Time.unscaledTime + seconds; Time.unscaledTime < end && !done(); )
 				Start.Run("wait 1");
 			return done();
 		}
@@ -41,7 +41,10 @@ namespace Game.Tests
 			EnemyControl caterpillar = Object.FindObjectOfType<EnemyControl>();
 			Start.Run("press right");
 			RunRightUntil(351f);
-			Start.Run("press jump", "wait 0.3s", "release jump");
+			// Before the block, wait for the caterpillar to walk off toward 322° so the hop does not land on it.
+			Start.Run("release right");
+			Within(8f, () => Angle(caterpillar.transform.position) < 328f);
+			Start.Run("press right", "press jump", "wait 0.3s", "release jump");
 			RunRightUntil(342f);
 			Start.Run("release right", "wait 0.5s");
 			Within(8f, () => Mathf.DeltaAngle(Angle(caterpillar.transform.position), Angle(Player.transform.position)) < 10f);

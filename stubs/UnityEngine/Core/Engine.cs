@@ -464,6 +464,8 @@ namespace UnityEngine
 			nextId = 0;
 			Time.Reset();
 			Input.Reset();
+			// A new start draws the same random numbers as a fresh process.
+			UnityEngine.Random.InitState(0);
 			Resources.Clear();
 			LayerMask.ResetNames();
 			Physics2D.ResetState();

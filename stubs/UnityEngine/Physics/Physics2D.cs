@@ -11,6 +11,8 @@ namespace UnityEngine
 		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
 		public const int AllLayers = ~0;
 		const float Slop = 0.005f;
+		// Solid circles touch within this distance (Unity's default contact offset), so they rest just outside.
+		const float ContactOffset = 0.01f;
 		const float Friction = 0.4f;
 
 		public static Vector2 gravity { get; set; }
@@ -324,7 +326,7 @@ namespace UnityEngine
 					float depth;
 					Shape2D sa = a.body != null && a.body.moved ? a.collider.WorldShape() : a.shape;
 					Shape2D sb = b.body != null && b.body.moved ? b.collider.WorldShape() : b.shape;
-					if (!Shape2D.Collide(sa, sb, out n, out depth, out point))
+					if (!Shape2D.Collide(sa, sb, out n, out depth, out point, trigger ? 0f : ContactOffset))
 					{
 						continue;
 					}
@@ -340,8 +342,8 @@ namespace UnityEngine
 			return found;
 		}
 
-		// Pushes the dynamic side(s) out along n (from a toward b), keeping a small overlap so resting
-		// contacts persist, and removes the approaching velocity with Coulomb friction along the surface.
+		// Pushes the dynamic side(s) out along n (from a toward b), keeping a small overlap of the contact
+		// offset so resting contacts persist, and removes the approaching velocity with Coulomb friction along the surface.
 		static void Resolve(Rigidbody2D a, Rigidbody2D b, Vector2 n, float depth)
 		{
 			float ia = Joint2D.InverseMass(a), ib = Joint2D.InverseMass(b), sum = ia + ib;

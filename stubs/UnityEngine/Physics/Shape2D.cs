@@ -180,24 +180,24 @@ namespace UnityEngine
 		}
 
 		// Overlap of a and b; normal points from a toward b (the way b must move to get out), depth >= 0.
-		public static bool Collide(Shape2D a, Shape2D b, out Vector2 normal, out float depth, out Vector2 point)
+		public static bool Collide(Shape2D a, Shape2D b, out Vector2 normal, out float depth, out Vector2 point, float margin = 0f)
 		{
 			if (a.circle && b.circle)
 			{
 				Vector2 d = b.center - a.center;
 				float dist = d.magnitude;
 				normal = dist > 1e-6f ? d / dist : Vector2.up;
-				depth = a.radius + b.radius - dist;
+				depth = a.radius + b.radius + margin - dist;
 				point = a.center + normal * a.radius;
 				return depth > 0f;
 			}
 			if (b.circle)
 			{
-				return PolyCircle(a, b.center, b.radius, out normal, out depth, out point);
+				return PolyCircle(a, b.center, b.radius + margin, out normal, out depth, out point);
 			}
 			if (a.circle)
 			{
-				bool hit = PolyCircle(b, a.center, a.radius, out normal, out depth, out point);
+				bool hit = PolyCircle(b, a.center, a.radius + margin, out normal, out depth, out point);
 				normal = -normal;
 				return hit;
 			}
