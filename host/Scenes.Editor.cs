@@ -45,8 +45,6 @@ namespace Host
 			ToolbarButton<ed_OpenSceneButton>("OpenSceneButton", toolbar.transform, b => { b.scene = names[4]; return b.OpenScene; });
 			ToolbarButton<ed_DeleteButton>("DeleteButton", toolbar.transform, b => b.DoDelete);
 			ToolbarButton<ed_SubObjectButton>("SubObjectButton", toolbar.transform, b => b.DoSubObject);
-			ToolbarButton<ed_ToolbarButton>("UndoButton", toolbar.transform, b => Undo.PerformUndo);
-			ToolbarButton<ed_ToolbarButton>("RedoButton", toolbar.transform, b => Undo.PerformRedo);
 		}
 
 		static GameObject Handle(string name, float radius, bool select)

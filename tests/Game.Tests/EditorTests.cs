@@ -44,13 +44,6 @@ namespace Game.Tests
 			return Enumerable.Range(0, c.pathCount).SelectMany(i => c.GetPath(i)).Any(q => (q - p).magnitude < 0.05f);
 		}
 
-		// A key with Ctrl held (the host's key line presses one key): Ctrl+Z undoes, Ctrl+Y redoes.
-		static void Ctrl(string key)
-		{
-			Input.SetKey(KeyCode.LeftControl, true);
-			Start.Run("key " + key);
-			Input.SetKey(KeyCode.LeftControl, false);
-		}
 
 		// Selects the planet with a click and turns part editing on.
 		static void EditParts()
@@ -78,12 +71,12 @@ namespace Game.Tests
 			Start.Run("button DeleteButton");
 			Assert.Contains("sel=[] undo=1/0", HostGame.Status());
 			Assert.DoesNotContain("Planet=", HostGame.Status());
-			Ctrl("Z");
+			Start.Run("key LeftControl+Z");
 			Assert.Contains("sel=[Planet(0.0,0.0)] undo=0/1 Planet=16pts collider=1x16", HostGame.Status());
-			Ctrl("Y");
+			Start.Run("key LeftControl+Y");
 			Assert.Contains("sel=[] undo=1/0", HostGame.Status());
 			Assert.DoesNotContain("Planet=", HostGame.Status());
-			Start.Run("button UndoButton");
+			Start.Run("key LeftControl+Z");
 			Assert.Contains("sel=[Planet(0.0,0.0)] undo=0/1 Planet=16pts", HostGame.Status());
 		}
 
@@ -106,9 +99,9 @@ namespace Game.Tests
 			Vector2 from = Point(6), to = new Vector2(-16f, 17f);
 			Start.Run("drag " + At(from) + " " + At(to));
 			Assert.Contains("sel=[PolygonPoint(-16.0,17.0)] undo=1/0 Planet=16pts", HostGame.Status());
-			Start.Run("button UndoButton");
+			Start.Run("key LeftControl+Z");
 			Assert.Contains("sel=[PolygonPoint(-14.1,14.1)] undo=0/1 Planet=16pts", HostGame.Status());
-			Start.Run("button RedoButton");
+			Start.Run("key LeftControl+Y");
 			Assert.Contains("sel=[PolygonPoint(-16.0,17.0)] undo=1/0", HostGame.Status());
 			Assert.False(ColliderHas(to));
 			Start.Run("button SubObjectButton");
@@ -125,9 +118,9 @@ namespace Game.Tests
 			Start.Run("click " + At(middle));
 			Assert.Contains("undo=1/0 Planet=17pts", HostGame.Status());
 			Assert.Contains("sel=[PolygonPoint(" + HostGame.V(middle).Substring(1), HostGame.Status());
-			Start.Run("button UndoButton");
+			Start.Run("key LeftControl+Z");
 			Assert.Contains("undo=0/1 Planet=16pts", HostGame.Status());
-			Start.Run("button RedoButton");
+			Start.Run("key LeftControl+Y");
 			Assert.Contains("undo=1/0 Planet=17pts", HostGame.Status());
 			Start.Run("button SubObjectButton");
 			Assert.Contains(" ed=ObjectEditor sel=[Planet(0.0,0.0)] undo=0/0 Planet=17pts collider=1x17", HostGame.Status());
@@ -144,9 +137,9 @@ namespace Game.Tests
 			Assert.Equal(3, HostGame.Status().Split(" sel=[")[1].Split(']')[0].Split("PolygonPoint").Length - 1);
 			Start.Run("button DeleteButton");
 			Assert.Contains("sel=[] undo=1/0 Planet=13pts", HostGame.Status());
-			Start.Run("button UndoButton");
+			Start.Run("key LeftControl+Z");
 			Assert.Contains("undo=0/1 Planet=16pts", HostGame.Status());
-			Start.Run("button RedoButton");
+			Start.Run("key LeftControl+Y");
 			Assert.Contains("sel=[] undo=1/0 Planet=13pts", HostGame.Status());
 			Start.Run("button SubObjectButton");
 			Assert.Contains(" ed=ObjectEditor sel=[Planet(0.0,0.0)] undo=0/0 Planet=13pts collider=1x13", HostGame.Status());
