@@ -208,6 +208,9 @@ namespace Host
 				l.throttleForceBySpeed = Curve(1f, 0.5f);
 			});
 			lander.cameraModifier = new CameraModifierValue { fieldOfView = 20f, distance = 150f, trackTarget = go.transform, blendTime = 1f };
+			GameObject shadow = Obj("Shadow", go.transform);
+			Add<SpriteRenderer>(shadow, r => { r.sprite = Sprite(); r.color = new Color(0f, 0f, 0f, 0.5f); });
+			Add<Shadow2D>(shadow, s => s.ownerObject = go.transform);
 			GameObject door = Obj("Door", go.transform, 0f, 1f);
 			Add<CircleCollider2D>(door, c => { c.radius = 2.5f; c.isTrigger = true; });
 			Add<Rigidbody2D>(door, r => { r.isKinematic = true; r.gravityScale = 0f; });

@@ -157,6 +157,7 @@ public class LanderControl : MonoBehaviour
         Messenger.AddListener<GameObject, bool>(gameObject, "ExternalControl", OnExternalControl);
         Messenger.AddListener(gameObject, "Resurect", OnResurect);
         Messenger.AddListener<Vector3>(gameObject, "UniverseOffset", OnUniverseOffset);
+        Messenger.AddListener<Vector2>(gameObject, "GetLocalGravity", OnGetLocalGravity);
     }
 
     private void OnDisable()
@@ -168,6 +169,7 @@ public class LanderControl : MonoBehaviour
         Messenger.RemoveListener<GameObject, bool>(gameObject, "ExternalControl", OnExternalControl);
         Messenger.RemoveListener(gameObject, "Resurect", OnResurect);
         Messenger.RemoveListener<Vector3>(gameObject, "UniverseOffset", OnUniverseOffset);
+        Messenger.RemoveListener<Vector2>(gameObject, "GetLocalGravity", OnGetLocalGravity);
     }
 
     /// <summary>

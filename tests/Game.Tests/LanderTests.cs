@@ -52,6 +52,7 @@ namespace Game.Tests
 			Start.Run("press jump", "wait 1s");
 			float height = lander.transform.position.magnitude;
 			Assert.True(height > 24f && lander.transform.parent == null, "lifted off: " + height);
+			Assert.InRange(((Vector2)lander.transform.Find("Shadow").position).magnitude, 19.5f, 20.5f);
 			Start.Run("press right", "wait 40");
 			float tilt = Tilt(lander);
 			Assert.True(tilt < -10f, "right turns it clockwise: " + tilt);
