@@ -1,7 +1,6 @@
 using System;
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.Events;
 
 namespace Host
 {
@@ -15,6 +14,22 @@ namespace Host
 			go.transform.localPosition = new Vector3(x, y, 0f);
 			if (tag != null) go.tag = tag;
 			go.layer = layer;
+			return go;
+		}
+
+		// A UI object: laid out by its RectTransform.
+		public static GameObject UIObj(string name, Transform parent)
+		{
+			GameObject go = Obj(name, parent);
+			go.AddComponent<RectTransform>();
+			return go;
+		}
+
+		// An object standing at `at` with its up turned to `degrees` (on a planet round the origin: away from its centre).
+		public static GameObject Stand(string name, Transform parent, Vector2 at, float degrees, string tag = null, int layer = 0)
+		{
+			GameObject go = Obj(name, parent, at.x, at.y, tag, layer);
+			go.transform.localRotation = Quaternion.Euler(0f, 0f, degrees - 90f);
 			return go;
 		}
 
@@ -36,10 +51,33 @@ namespace Host
 		// Sets a serialized field that the script keeps private, as Unity's scene file would.
 		public static void Set(object target, string field, object value)
 		{
+			Field(target, field).SetValue(target, value);
+		}
+
+		// Reads a field that the script keeps private, for the status line.
+		public static object Get(object target, string field)
+		{
+			return Field(target, field).GetValue(target);
+		}
+
+		static FieldInfo Field(object target, string field)
+		{
 			FieldInfo f = null;
 			for (Type t = target.GetType(); f == null && t != null; t = t.BaseType)
 				f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-			f.SetValue(target, value);
+			return f;
+		}
+
+		// A trigger circle with a Trigger whose player and lander events are ready for listeners.
+		public static Trigger Zone(string name, Transform parent, Vector2 at, float radius)
+		{
+			GameObject go = Obj(name, parent, at.x, at.y);
+			Add<CircleCollider2D>(go, c => { c.radius = radius; c.isTrigger = true; });
+			return Add<Trigger>(go, t =>
+			{
+				t.playerEnter = new PlayerEvent(); t.playerStay = new PlayerEvent(); t.playerExit = new PlayerEvent();
+				t.landerEnter = new LunarLanderEvent(); t.landerStay = new LunarLanderEvent(); t.landerExit = new LunarLanderEvent();
+			});
 		}
 
 		public static ObjectUniqueID Id(GameObject go, string guid, ObjectUniqueID.SerializableFlags flags = ObjectUniqueID.SerializableFlags.Transform | ObjectUniqueID.SerializableFlags.ActiveSelf)

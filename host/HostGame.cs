@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.UI;
 
 namespace Host
 {
@@ -30,24 +29,14 @@ namespace Host
 			Application.LoadLevel(0);
 			// Unity shows the boot scene, then GameManager loads the spawn world system's scene.
 			for (int i = 0; i < 600 && (Application.loadedLevel == 0 || GameManager.Instance.IsLoadingInProgress()); i++)
-				Frame();
+				Engine.Frame();
 			Frames(30);
 		}
 
-		public static void Frame()
-		{
-			Engine.Frame();
-		}
-
-		public static void Frames(int count)
+		static void Frames(int count)
 		{
 			for (int i = 0; i < count && !Quit; i++)
-				Frame();
-		}
-
-		public static void Seconds(float seconds)
-		{
-			Frames(Mathf.CeilToInt(seconds / Engine.frameTime));
+				Engine.Frame();
 		}
 
 		// Applies one input line; returns an error text, or null when it was applied.
@@ -66,9 +55,9 @@ namespace Host
 					if (!target.activeInHierarchy) return w[1] + " area is hidden";
 					Vector2 at = Vector2.zero;
 					if (w[0] != "release") atFrameStart.Add(() => UIInput.PointerDown(target, at, area));
-					if (w[0] == "tap") Frame();
+					if (w[0] == "tap") Engine.Frame();
 					if (w[0] != "press") atFrameStart.Add(() => UIInput.PointerUp(target, at, area));
-					Frame();
+					Engine.Frame();
 					return null;
 				case "key":
 					// Keys joined by '+' are held together, e.g. key LeftControl+Z.
@@ -80,16 +69,16 @@ namespace Host
 						keys.Add(key);
 					}
 					atFrameStart.Add(() => keys.ForEach(k => Input.SetKey(k, true)));
-					Frame();
+					Engine.Frame();
 					atFrameStart.Add(() => keys.ForEach(k => Input.SetKey(k, false)));
-					Frame();
+					Engine.Frame();
 					return null;
 				case "click":
 					Vector3 p = Point(w, 1);
 					atFrameStart.Add(() => Input.SetMouse(p, 0, true));
-					Frame();
+					Engine.Frame();
 					atFrameStart.Add(() => Input.SetMouse(p, 0, false));
-					Frame();
+					Engine.Frame();
 					return null;
 				case "drag":
 					Vector3 from = Point(w, 1), to = Point(w, 3);
@@ -98,32 +87,32 @@ namespace Host
 					{
 						Vector3 q = Vector3.Lerp(from, to, i / (float)steps);
 						atFrameStart.Add(() => Input.SetMouse(q, 0, true));
-						Frame();
+						Engine.Frame();
 					}
 					atFrameStart.Add(() => Input.SetMouse(to, 0, false));
-					Frame();
+					Engine.Frame();
 					return null;
 				case "scroll":
 					float d = float.Parse(w[1], CultureInfo.InvariantCulture);
 					atFrameStart.Add(() => Input.SetScroll(d));
-					Frame();
+					Engine.Frame();
 					atFrameStart.Add(() => Input.SetScroll(0f));
-					Frame();
+					Engine.Frame();
 					return null;
 				case "button":
 					GameObject button = FindActive(rest);
 					if (button == null) return "no button named " + rest;
 					atFrameStart.Add(() => UIInput.Click(button));
-					Frame();
+					Engine.Frame();
 					return null;
 				case "type":
 				case "typing":
 					atFrameStart.Add(() => { UIInput.Type(rest); if (w[0] == "type") UIInput.Submit(); });
-					Frame();
+					Engine.Frame();
 					return null;
 				case "wait":
 					string n = w.Length > 1 ? w[1] : "1";
-					if (n.EndsWith("s")) Seconds(float.Parse(n.TrimEnd('s'), CultureInfo.InvariantCulture));
+					if (n.EndsWith("s")) Frames(Mathf.CeilToInt(float.Parse(n.TrimEnd('s'), CultureInfo.InvariantCulture) / Engine.frameTime));
 					else Frames(int.Parse(n));
 					return null;
 				case "show":
@@ -158,7 +147,7 @@ namespace Host
 				Transform t = player.transform;
 				s.Append(" player=").Append(V(t.position)).Append(' ').Append(player.state).Append(player.IsFacingRight() ? " right" : " left");
 				s.Append(" parent=").Append(t.parent != null ? t.parent.name : "-");
-				// player (issue #8): the fly gauge while jetpack time is used up.
+				// The fly gauge while jetpack time is used up.
 				if (player.flyGauge != null && player.flyGauge.fillAmount < 1f)
 					s.Append(" fly=").Append(player.flyGauge.fillAmount.ToString("0.00", CultureInfo.InvariantCulture));
 			}
@@ -166,7 +155,7 @@ namespace Host
 			if (ui != null)
 			{
 				s.Append(" bubbles=").Append(ui.bubbles.text).Append(" lives=").Append(ui.lives.text);
-				// health (issue #9): the counts behind the HUD, PlayerHealth.health and GameManager.life.
+				// The counts behind the HUD, PlayerHealth.health and GameManager.life.
 				if (player != null) s.Append(" (health=").Append(player.GetComponent<PlayerHealth>().health).Append(" life=").Append(gm.life).Append(')');
 				s.Append(" stars=").Append(ui.stars.Count(r => r.gameObject.activeSelf));
 				var open = UnityEngine.Object.FindObjectsOfType<UIPanel>().Where(p => p.State == UIPanel.UIState.Active && p.gameObject.activeInHierarchy).Select(p => p.name);
@@ -178,7 +167,7 @@ namespace Host
 			{
 				GameObject pilot = gm.lander.GetExternalControled();
 				s.Append(" lander=").Append(V(gm.lander.transform.position)).Append(" pilot=").Append(pilot != null ? pilot.name : "-");
-				// lander (issue #13): where it rests ("on" its ground's name, or flying) and its tilt in degrees from the
+				// Where the lander rests ("on" its ground's name, or flying) and its tilt in degrees from the
 				// nearest planet's up (+ = leaning left).
 				Transform lt = gm.lander.transform;
 				World near = UnityEngine.Object.FindObjectsOfType<World>().OrderBy(w => (w.transform.position - lt.position).sqrMagnitude).FirstOrDefault();
@@ -186,33 +175,38 @@ namespace Host
 				float tilt = Mathf.Atan2(up.x * lt.up.y - up.y * lt.up.x, Vector2.Dot(up, lt.up)) * Mathf.Rad2Deg;
 				s.Append(lt.parent != null ? " on=" + lt.parent.name : " flying").Append(" tilt=").Append(Mathf.RoundToInt(tilt));
 			}
-			// console (issue #16): open, with the commands its suggestion slots show for the typed text.
+			// The console while open, with the commands its suggestion slots show for the typed text.
 			if (GConsole.Instance != null && GConsole.Instance.uGUI != null && GConsole.Instance.uGUI.gameObject.activeInHierarchy)
 				s.Append(" console:[").Append(string.Join(",", GConsole.Instance.uGUI.suggestions.Where(x => x.gameObject.activeSelf && x.consoleItem.Raw != null).Select(x => x.consoleItem.Raw))).Append(']');
-			// planets (issue #11): the home planet's flowered cells and achievement, the system's stars, plants, spawner, bombs.
+			// The home planet's flowered cells and achievement, the system's stars, plants, spawner, bombs.
 			s.Append(Scenes.PlanetStatus());
-			// save (issue #17): star pickups still waiting in the loaded scenes (a collected one stays gone in later runs).
+			// Star pickups still waiting in the loaded scenes (a collected one stays gone in later runs).
 			s.Append(" starPickups=").Append(UnityEngine.Object.FindObjectsOfType<StarPickup>().Length);
-			// enemies (issue #12): each enemy's archetype:state@angle and the buddy's, from Scenes.Enemies.cs.
+			// Each enemy's archetype:state@angle and the buddy's, from Scenes.Enemies.cs.
 			s.Append(Scenes.EnemiesStatus());
-			// camera (issue #19): camera position and field of view, nearest parallax layer, player's shadow, from Scenes.Scenery.cs.
+			// Camera position and field of view, nearest parallax layer, player's shadow, from Scenes.Scenery.cs.
 			s.Append(Scenes.CameraStatus());
-			// throwing (issue #10): live projectiles (+ the enemy a bubble holds) and the objects the two pools keep, from Scenes.Throwing.cs.
+			// Live projectiles (+ the enemy a bubble holds) and the objects the two pools keep, from Scenes.Throwing.cs.
 			s.Append(Scenes.ThrowingStatus());
-			// ed (issue #20): the runtime level editor's state in the edit scene, from Scenes.Editor.cs.
+			// The runtime level editor's state in the edit scene, from Scenes.Editor.cs.
 			s.Append(Scenes.EditorStatus());
-			// intro (issue #18): the home system's cutscene, ready, playing or done, from Scenes.Intro.cs.
+			// The home system's cutscene, ready, playing or done, from Scenes.Intro.cs.
 			s.Append(Scenes.IntroStatus());
-			// universe (issue #15): current world system and its offset, target, the map's constellations, from Scenes.Universe.cs.
+			// The current world system and its offset, target, the map's constellations, from Scenes.Universe.cs.
 			s.Append(Scenes.UniverseStatus());
-			// mechanics (issue #14): switches, floating and falling bodies, movers, from Scenes.Mechanics.cs.
+			// Switches, floating and falling bodies, movers, from Scenes.Mechanics.cs.
 			s.Append(Scenes.MechanicsStatus());
 			return s.ToString();
 		}
 
 		public static string V(Vector3 v)
 		{
-			return "(" + v.x.ToString("0.0", CultureInfo.InvariantCulture) + "," + v.y.ToString("0.0", CultureInfo.InvariantCulture) + ")";
+			return "(" + F(v.x) + "," + F(v.y) + ")";
+		}
+
+		public static string F(float v)
+		{
+			return v.ToString("0.0", CultureInfo.InvariantCulture);
 		}
 	}
 }

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using RuntimeEditor;
@@ -17,11 +16,7 @@ namespace Host
 			GameObject root = Obj(names[4]);
 			var scene = Add<SceneController>(root, c => { c.scene = names[4]; c.teleportPipes = new TeleportPipe[0]; c.savedObjects = new ObjectUniqueID[0]; });
 			root.AddComponent<ed_Scene>();
-			GameObject spawn = Obj("PlayerSpawn", root.transform, 0f, 20.6f);
-			GameObject landerSpawn = Obj("LanderSpawn", root.transform, 7f, 19.4f);
-			landerSpawn.transform.rotation = Quaternion.Euler(0f, 0f, -20f);
-			scene.playerSpawnPoints = new[] { spawn.transform };
-			scene.landerSpawnPoints = new[] { landerSpawn.transform };
+			Spawns(scene);
 			Planet("Planet", root.transform, 0f, 0f, Circle(20f, 16));
 
 			GameObject editor = Obj("Editor");
@@ -38,8 +33,7 @@ namespace Host
 			Add<ed_InputManager>(editor, i => i.pickLayers = ~(1 << LocalGravityLayer));
 			editor.AddComponent<ed_SubObjectManager>();
 
-			GameObject toolbar = Obj("Toolbar", editor.transform);
-			toolbar.AddComponent<RectTransform>();
+			GameObject toolbar = UIObj("Toolbar", editor.transform);
 			toolbar.AddComponent<Canvas>();
 			ToolbarButton<ed_NewSceneButton>("NewSceneButton", toolbar.transform, b => b.OpenNewScene);
 			ToolbarButton<ed_OpenSceneButton>("OpenSceneButton", toolbar.transform, b => { b.scene = names[4]; return b.OpenScene; });
@@ -58,8 +52,7 @@ namespace Host
 		// A UI Button whose click calls the toolbar component's action.
 		static T ToolbarButton<T>(string name, Transform parent, System.Func<T, UnityEngine.Events.UnityAction> action) where T : ed_ToolbarButton
 		{
-			GameObject go = Obj(name, parent);
-			go.AddComponent<RectTransform>();
+			GameObject go = UIObj(name, parent);
 			Image image = Add<Image>(go, i => i.sprite = Sprite());
 			Button button = Add<Button>(go, b => b.targetGraphic = image);
 			T t = go.AddComponent<T>();

@@ -5,7 +5,7 @@ using static Host.Build;
 
 namespace Host
 {
-	// enemies (issue #12): in the enemy system one enemy of each archetype and the buddy, placed around the planet
+	// Enemies: in the enemy system one enemy of each archetype and the buddy, placed around the planet
 	// (counter-clockwise from the spawn at 90°): fixed caterpillar 184°, caterpillar 196°-214°, hanging spider 222°,
 	// fixed chameleon 235°, spider 248°-268°, piranha plant 282°, a pool of water 296°-326° with a fish and a
 	// jellyfish, chameleon 340°-358°, buddy 0°-12°, slug 20°-38°. An enemy's right is clockwise, so the fixed
@@ -27,43 +27,14 @@ namespace Host
 			EnemyPool(ws, 296f, 326f, 3.5f);
 			Swimmer(ws, "Fish", EnemyControl.Archetype.Fish, PathDefinition.ePathType.Polygon, new[] { 303f, 319f, 319f, 303f }, new[] { 1.2f, 1.2f, 2.4f, 2.4f });
 			Swimmer(ws, "JellyFish", EnemyControl.Archetype.JellyFish, PathDefinition.ePathType.Bezier, new[] { 307f, 315f }, new[] { 1.6f, 2.6f });
-			Buddy(ws, 0f, 12f);
-		}
-
-		// The states the scripts set by "state", with the lengths their normalizedTime waits need; a shooter's attack
-		// fires on its "Shoot" event, a repeated bite or aim restarts the attack on "transitionToSelf".
-		public static AnimatorController EnemyAnimations(bool shooter)
-		{
-			var c = new AnimatorController { defaultState = "Idle" };
-			c.AddState("Idle").EnterWhen("state", (int)EnemyControl.State.Idle);
-			c.AddState("Walk").EnterWhen("state", (int)EnemyControl.State.Walk);
-			c.AddState("Run", 0.5f).EnterWhen("state", (int)EnemyControl.State.Run);
-			c.AddState("Detect", 0.6f, false).EnterWhen("state", (int)EnemyControl.State.Detect);
-			c.AddState("Search", 1.5f, false).EnterWhen("state", (int)EnemyControl.State.Search);
-			AnimatorState attack = c.AddState("Attack", 0.8f).EnterWhen("state", (int)EnemyControl.State.Attack);
-			if (shooter) attack.Event(0.5f, "OnAnimEvent", "Shoot");
-			c.AddTransition("Attack", "Attack").OnTrigger("transitionToSelf");
-			c.AddState("Dead", 1f, false).EnterWhen("state", (int)EnemyControl.State.Dead);
-			c.AddState("Climb").EnterWhen("state", (int)EnemyControl.State.Climb);
-			c.AddState("Stun", 1.5f, false).EnterWhen("state", (int)EnemyControl.State.Stun);
-			return c;
-		}
-
-		static AnimatorController BuddyAnimations()
-		{
-			var c = new AnimatorController { defaultState = "Idle" };
-			c.AddState("Idle").EnterWhen("state", (int)BuddyControl.State.Idle);
-			c.AddState("Walk").EnterWhen("state", (int)BuddyControl.State.Walk);
-			c.AddState("Run", 0.5f).EnterWhen("state", (int)BuddyControl.State.Run);
-			return c;
+			Buddy("Buddy", ws.root, 0f, 12f, 1.5f, 60f);
 		}
 
 		// An enemy as its prefab holds it: tag, layer, body collider and Rigidbody2D on the root, a sight trigger,
 		// "frontCheck", the art with its Animator, materials (alive, dead) and empty spine lists.
 		static EnemyControl Enemy(WorldScene ws, string name, EnemyControl.Archetype archetype, Vector2 at, float degrees, bool shooter, float sight)
 		{
-			GameObject go = Obj(name, ws.root, at.x, at.y, "Enemy", Enemies);
-			go.transform.localRotation = Quaternion.Euler(0f, 0f, degrees - 90f);
+			GameObject go = Stand(name, ws.root, at, degrees, "Enemy", Enemies);
 			Add<Rigidbody2D>(go, r => { r.gravityScale = 0f; r.freezeRotation = true; });
 			// The pivot sits 1 above the ground (see Walker).
 			Add<CircleCollider2D>(go, c => { c.radius = 0.6f; c.offset = new Vector2(0f, -0.4f); });
@@ -74,7 +45,7 @@ namespace Host
 			Material[] materials = { Material(name), Material(name + "Dead") };
 			GameObject art = Obj("Art", go.transform);
 			Add<SpriteRenderer>(art, r => { r.sharedMaterial = materials[0]; r.sprite = Sprite(); });
-			Add<Animator>(art, a => a.runtimeAnimatorController = EnemyAnimations(shooter));
+			Add<Animator>(art, a => a.runtimeAnimatorController = Animations.Enemy(shooter));
 			art.AddComponent<AnimEventListener>();
 			return Add<EnemyControl>(go, e =>
 			{
@@ -104,8 +75,8 @@ namespace Host
 		static EnemyControl Walker(WorldScene ws, string name, EnemyControl.Archetype archetype, float from, float to, System.Action<EnemyControl> init)
 		{
 			float mid = (from + to) / 2f;
-			EnemyControl e = Enemy(ws, name, archetype, ws.Surface(mid, 1f), mid, false, 5f);
-			e.path = EnemyPath(name + "Path", ws.root, PathDefinition.ePathType.Line, new[] { ws.Surface(from, 1f), ws.Surface(to, 1f) });
+			EnemyControl e = Enemy(ws, name, archetype, Surface(mid, 1f), mid, false, 5f);
+			e.path = EnemyPath(name + "Path", ws.root, PathDefinition.ePathType.Line, new[] { Surface(from, 1f), Surface(to, 1f) });
 			e.idleTime = 1f;
 			e.moveForce = 60f;
 			init(e);
@@ -115,7 +86,7 @@ namespace Host
 		// A fixed shooter: a kinematic body that fires its Gun on the attack's "Shoot" event, every few seconds.
 		static EnemyControl Shooter(WorldScene ws, string name, EnemyControl.Archetype archetype, float degrees)
 		{
-			EnemyControl e = Enemy(ws, name, archetype, ws.Surface(degrees, 1f), degrees, true, 4f);
+			EnemyControl e = Enemy(ws, name, archetype, Surface(degrees, 1f), degrees, true, 4f);
 			e.GetComponent<Rigidbody2D>().isKinematic = true;
 			e.idleTime = 1.5f;
 			e.attackTime = 1.5f;
@@ -163,7 +134,7 @@ namespace Host
 		// anchor) shortens by 2 and lengthens again in turn. The engine's gravity pulls it, so it hangs world-down.
 		static void HangingSpider(WorldScene ws, float degrees)
 		{
-			Vector2 top = ws.Surface(degrees, 8f);
+			Vector2 top = Surface(degrees, 8f);
 			EnemyControl e = Enemy(ws, "FixedSpider", EnemyControl.Archetype.FixedSpider, top + Vector2.down * 4f, 90f, false, 2f);
 			GameObject anchor = Obj("SpiderAnchor", ws.root, top.x, top.y);
 			Add<Rigidbody2D>(anchor, r => { r.isKinematic = true; r.gravityScale = 0f; });
@@ -189,7 +160,7 @@ namespace Host
 		// player stays within reach. Its head collider follows the head bone (SnapSpineIK).
 		static void PiranhaPlant(WorldScene ws, float degrees)
 		{
-			EnemyControl e = Enemy(ws, "PiranhaPlant", EnemyControl.Archetype.PiranhaPlant, ws.Surface(degrees, 1f), degrees, false, 6f);
+			EnemyControl e = Enemy(ws, "PiranhaPlant", EnemyControl.Archetype.PiranhaPlant, Surface(degrees, 1f), degrees, false, 6f);
 			e.GetComponent<Rigidbody2D>().isKinematic = true;
 			e.attackDistance = 6f;
 			GameObject head = Obj("Head", e.transform.Find("Art"), 0f, 3.5f);
@@ -200,8 +171,8 @@ namespace Host
 
 		static void Swimmer(WorldScene ws, string name, EnemyControl.Archetype archetype, PathDefinition.ePathType type, float[] degrees, float[] heights)
 		{
-			EnemyControl e = Enemy(ws, name, archetype, ws.Surface(degrees[0], heights[0]), degrees[0], false, 1f);
-			e.path = EnemyPath(name + "Path", ws.root, type, degrees.Select((d, i) => ws.Surface(d, heights[i])));
+			EnemyControl e = Enemy(ws, name, archetype, Surface(degrees[0], heights[0]), degrees[0], false, 1f);
+			e.path = EnemyPath(name + "Path", ws.root, type, degrees.Select((d, i) => Surface(d, heights[i])));
 			e.maxSpeed = 1.5f;
 			e.moveForce = 40f;
 			CircleCollider2D body = e.GetComponent<CircleCollider2D>();
@@ -212,64 +183,44 @@ namespace Host
 		// A pool of water on the surface between two angles: shallow at its edges, `depth` deep over its middle third.
 		static void EnemyPool(WorldScene ws, float from, float to, float depth)
 		{
-			float mid = (from + to) / 2f;
-			GameObject water = Obj("Water", ws.root, 0f, 0f, "Water");
-			water.transform.localPosition = ws.Surface(mid);
-			water.transform.localRotation = Quaternion.Euler(0f, 0f, mid - 90f);
-			var nodes = new List<Transform>();
-			for (int i = 0; i <= 6; i++)
+			var line = new Vector2[7];
+			var ups = new Vector2[7];
+			for (int i = 0; i < line.Length; i++)
 			{
 				float a = Mathf.Lerp(to, from, i / 6f);
-				Vector2 p = PoolBottom(ws, a, from, to, depth), q = PoolBottom(ws, a - 0.1f, from, to, depth);
-				GameObject node = Obj("Node" + i, water.transform);
-				node.transform.position = p;
-				node.transform.rotation = Quaternion.FromToRotation(Vector3.up, q - p);
-				nodes.Add(node.transform);
+				line[i] = PoolBottom(a, from, to, depth);
+				ups[i] = PoolBottom(a - 0.1f, from, to, depth) - line[i];
 			}
-			Add<Spline>(water, s => s.nodes = nodes);
-			Add<MeshFilter>(water, f => f.sharedMesh = new Mesh());
-			Add<MeshRenderer>(water, r => r.sharedMaterial = Material("Water"));
-			Add<PolygonCollider2D>(water, c => c.isTrigger = true);
-			Add<Wave>(water, w =>
-			{
-				w.numPoints = 61;
-				w.yOffset = depth + 0.5f;
-				w.xOffset = 0.2f;
-				w.numBackgroundWaves = 3;
-				w.backgroundWaveMaxHeight = 0.1f;
-				w.color = new Color(0.2f, 0.4f, 1f, 0.7f);
-			});
+			Water(ws, (from + to) / 2f, line, ups, 0.5f, depth + 0.5f);
 		}
 
 		// The line the pool's surface rests on, `depth` + 0.5 above it: 0.3 above the ground at the edges, rising
 		// smoothly to depth over the middle third.
-		static Vector2 PoolBottom(WorldScene ws, float degrees, float from, float to, float depth)
+		static Vector2 PoolBottom(float degrees, float from, float to, float depth)
 		{
 			float s = Mathf.Clamp01(Mathf.Min(degrees - from, to - degrees) / ((to - from) / 3f));
 			s = s * s * (3f - 2f * s);
-			return ws.Surface(degrees, 0.3f + (depth - 0.3f) * s - depth - 0.5f);
+			return Surface(degrees, 0.3f + (depth - 0.3f) * s - depth - 0.5f);
 		}
 
-		// The buddy walks its line path between two angles (once the player is away), on the planet's gravity.
-		static void Buddy(WorldScene ws, float from, float to)
+		// A buddy walks its line path between two angles (once the player is away), on the planet's gravity.
+		static BuddyControl Buddy(string name, Transform parent, float from, float to, float maxSpeed, float moveForce)
 		{
-			Vector2 at = ws.Surface(from, 1f);
-			GameObject go = Obj("Buddy", ws.root, at.x, at.y);
-			go.transform.localRotation = Quaternion.Euler(0f, 0f, from - 90f);
+			GameObject go = Stand(name, parent, Surface(from, 1f), from);
 			Add<Rigidbody2D>(go, r => { r.gravityScale = 0f; r.freezeRotation = true; });
 			Add<CircleCollider2D>(go, c => { c.radius = 0.4f; c.offset = new Vector2(0f, -0.6f); });
-			Material material = Material("Buddy");
+			Material material = Material(name);
 			GameObject art = Obj("Art", go.transform);
 			Add<SpriteRenderer>(art, r => { r.sharedMaterial = material; r.sprite = Sprite(); });
-			Add<Animator>(art, a => a.runtimeAnimatorController = BuddyAnimations());
+			Add<Animator>(art, a => a.runtimeAnimatorController = Animations.Buddy());
 			art.AddComponent<AnimEventListener>();
-			Add<BuddyControl>(go, b =>
+			return Add<BuddyControl>(go, b =>
 			{
-				b.path = EnemyPath("BuddyPath", ws.root, PathDefinition.ePathType.Line, new[] { ws.Surface(from, 1f), ws.Surface(to, 1f) });
+				b.path = EnemyPath(name + "Path", parent, PathDefinition.ePathType.Line, new[] { Surface(from, 1f), Surface(to, 1f) });
 				b.materials = new[] { material };
 				b.facing = BuddyControl.Facing.Left;
-				b.maxSpeed = 1.5f;
-				b.moveForce = 60f;
+				b.maxSpeed = maxSpeed;
+				b.moveForce = moveForce;
 			});
 		}
 
@@ -284,14 +235,14 @@ namespace Host
 			{
 				SpiderScript spider = e.GetComponent<SpiderScript>();
 				DistanceJoint2D thread = spider != null && spider.anchor != null ? spider.anchor.GetComponent<DistanceJoint2D>() : null;
-				return e.archetype + ":" + e.state + (thread != null ? "~" + thread.distance.ToString("0.0", System.Globalization.CultureInfo.InvariantCulture) : "@" + EnemyAngle(e.transform));
+				return e.archetype + ":" + e.state + (thread != null ? "~" + HostGame.F(thread.distance) : "@" + EnemyAngle(e.transform));
 			});
 			return " enemies=[" + string.Join(",", parts) + "]" + (buddy != null ? " buddy=" + buddy.state + "@" + EnemyAngle(buddy.transform) : "");
 		}
 
 		static int EnemyAngle(Transform t)
 		{
-			return Mathf.RoundToInt(Mathf.Repeat(Mathf.Atan2(t.position.y, t.position.x) * Mathf.Rad2Deg, 360f));
+			return Mathf.RoundToInt(Degrees(t.position));
 		}
 	}
 }

@@ -3,7 +3,7 @@ using static Host.Build;
 
 namespace Host
 {
-	// Health (issue #9): bubble pickups the player walks into, and a patch of damaging ground.
+	// Health: bubble pickups the player walks into, and a patch of damaging ground.
 	public static partial class Scenes
 	{
 		public const int DamagingGround = 28;
@@ -12,7 +12,7 @@ namespace Host
 		{
 			if (ws.index != 1)
 				return;
-			// Bubble pickups as a scene holds them: trigger circle, floating body, pop animation (off until it pops), Destroyer (no pool behind it).
+			// Bubble pickups as a scene holds them, no pool behind them.
 			foreach (float degrees in new[] { 104f, 110f, 116f })
 				BubblePickupAt(ws, degrees, 5);
 			// Thorny ground from 232° to 248°: a band sunk into the surface, raised 0.15 in the middle, ramped at both ends.
@@ -21,8 +21,8 @@ namespace Host
 			for (int i = 0; i < 10; i++)
 			{
 				float degrees = 232f + 16f * i / 9f;
-				outline[i] = ws.Surface(degrees, i == 0 || i == 9 ? -0.05f : 0.15f);
-				outline[19 - i] = ws.Surface(degrees, -0.5f);
+				outline[i] = Surface(degrees, i == 0 || i == 9 ? -0.05f : 0.15f);
+				outline[19 - i] = Surface(degrees, -0.5f);
 			}
 			Add<PolygonCollider2D>(thorns, c => c.points = outline);
 			Add<MeshFilter>(thorns, f => f.sharedMesh = new Mesh());
@@ -30,21 +30,20 @@ namespace Host
 			Add<DamageZone>(thorns, d => d.damage = 10);
 		}
 
-		static AnimatorController PopAnimation()
+		static void BubblePickupAt(WorldScene ws, float degrees, int healthBonus)
 		{
-			var pop = new AnimatorController { defaultState = "Pop" };
-			pop.AddState("Pop", 0.3f, false);
-			return pop;
+			Vector2 at = Surface(degrees, 0.8f);
+			GameObject go = Obj("BubblePickup", ws.root, at.x, at.y);
+			Add<SpriteRenderer>(go, r => r.sprite = Sprite());
+			Bubble(go, Animations.Pop(false), healthBonus);
 		}
 
-		public static BubblePickup BubblePickupAt(WorldScene ws, float degrees, int healthBonus)
+		// A bubble pickup: trigger circle, floating body, pop animation (off until it pops), Destroyer.
+		static BubblePickup Bubble(GameObject go, AnimatorController pop, int healthBonus)
 		{
-			Vector2 at = ws.Surface(degrees, 0.8f);
-			GameObject go = Obj("BubblePickup", ws.root, at.x, at.y);
 			Add<CircleCollider2D>(go, c => { c.radius = 0.5f; c.isTrigger = true; });
 			Add<Rigidbody2D>(go, r => r.gravityScale = 0f);
-			Add<SpriteRenderer>(go, r => r.sprite = Sprite());
-			Add<Animator>(go, a => { a.runtimeAnimatorController = PopAnimation(); a.enabled = false; });
+			Add<Animator>(go, a => { a.runtimeAnimatorController = pop; a.enabled = false; });
 			go.AddComponent<Destroyer>();
 			return Add<BubblePickup>(go, b => b.healthBonus = healthBonus);
 		}

@@ -1,10 +1,9 @@
-using System.Reflection;
 using UnityEngine;
 using static Host.Build;
 
 namespace Host
 {
-	// intro (issue #18): the one-time cutscene in the home system at 270°. The kitten (a buddy cat) walks by its home
+	// Intro: the one-time cutscene in the home system at 270°. The kitten (a buddy cat) walks by its home
 	// there; the trigger floats 5 above the ground (the player flies up into it, so runs round the planet pass under
 	// it). The cutscene takes the kitten over, swaps the game world for the animated one (an asteroid falls in), moves
 	// the camera along its curves on unscaled time while the game is paused, and at its end shows the crater and hides
@@ -17,30 +16,26 @@ namespace Host
 			GameObject intro = Obj("CinematicIntro", ws.root);
 			// The animated world: shown only while the cutscene runs.
 			GameObject worldAnim = Obj("IntroWorldAnim", intro.transform);
-			Vector2 sky = ws.Surface(270f, 10f);
+			Vector2 sky = Surface(270f, 10f);
 			Add<SpriteRenderer>(Obj("Asteroid", worldAnim.transform, sky.x, sky.y), r => r.sprite = Sprite());
 			worldAnim.SetActive(false);
 			// The game world before the cutscene: the kitten's home, its bed (which the animation uses too), the trigger.
 			GameObject worldGame = Obj("IntroWorldGame", intro.transform);
-			GameObject home = Upright("KittenHome", ws, 276f, 0.5f);
-			home.transform.SetParent(worldGame.transform, true);
+			GameObject home = Stand("KittenHome", worldGame.transform, Surface(276f, 0.5f), 276f);
 			Add<SpriteRenderer>(home, r => r.sprite = Sprite());
-			GameObject bed = Upright("KittenBed", ws, 264f, 0.2f);
-			bed.transform.SetParent(worldGame.transform, true);
+			GameObject bed = Stand("KittenBed", worldGame.transform, Surface(264f, 0.2f), 264f);
 			Add<SpriteRenderer>(bed, r => r.sprite = Sprite());
 			GameObject meteors = Obj("Meteors", intro.transform, sky.x, sky.y);
 			meteors.AddComponent<ParticleSystem>();
 			meteors.SetActive(false);
-			GameObject crater = Upright("Crater", ws, 270f, 0f);
-			crater.transform.SetParent(intro.transform, true);
+			GameObject crater = Stand("Crater", intro.transform, Surface(270f), 270f);
 			Add<SpriteRenderer>(crater, r => r.sprite = Sprite());
 			crater.SetActive(false);
-			BuddyControl kitten = Kitten(ws, worldGame.transform);
+			// The kitten: a buddy cat walking a short line by its home (266°-274°).
+			BuddyControl kitten = Buddy("Kitten", worldGame.transform, 266f, 274f, 1f, 40f);
 			// Where the player and the lander start once the intro has played.
-			GameObject playerSpawn = Upright("PlayerSpawnAfterIntro", ws, 84f, 0.6f);
-			playerSpawn.transform.SetParent(intro.transform, true);
-			GameObject landerSpawn = Upright("LanderSpawnAfterIntro", ws, 70f, 0.62f);
-			landerSpawn.transform.SetParent(intro.transform, true);
+			GameObject playerSpawn = Stand("PlayerSpawnAfterIntro", intro.transform, Surface(84f, 0.6f), 84f);
+			GameObject landerSpawn = Stand("LanderSpawnAfterIntro", intro.transform, Surface(70f, 0.62f), 70f);
 
 			// The cutscene's animation (about 4 s, on unscaled time): halfway it puts the lander back at its spawn.
 			var clip = new AnimatorController { defaultState = "Intro" };
@@ -63,39 +58,9 @@ namespace Host
 			ws.Save(intro, ObjectUniqueID.SerializableFlags.None);
 
 			// The trigger: a zone floating 5 above the ground at 270°; the player entering it plays the intro.
-			Vector2 at = ws.Surface(270f, 5f);
-			GameObject zone = Obj("IntroTrigger", worldGame.transform, at.x, at.y);
-			Add<CircleCollider2D>(zone, c => { c.radius = 2f; c.isTrigger = true; });
-			Add<Rigidbody2D>(zone, r => { r.isKinematic = true; r.gravityScale = 0f; });
-			Add<Trigger>(zone, t =>
-			{
-				t.playerEnter = new PlayerEvent(); t.playerStay = new PlayerEvent(); t.playerExit = new PlayerEvent();
-				t.landerEnter = new LunarLanderEvent(); t.landerStay = new LunarLanderEvent(); t.landerExit = new LunarLanderEvent();
-				t.playerEnter.AddListener(_ => cinematic.Play());
-			});
-		}
-
-		// The kitten: a buddy cat walking a short line by its home (266°-274°).
-		static BuddyControl Kitten(WorldScene ws, Transform parent)
-		{
-			Vector2 at = ws.Surface(266f, 1f);
-			GameObject go = Obj("Kitten", parent, at.x, at.y);
-			go.transform.localRotation = Quaternion.Euler(0f, 0f, 266f - 90f);
-			Add<Rigidbody2D>(go, r => { r.gravityScale = 0f; r.freezeRotation = true; });
-			Add<CircleCollider2D>(go, c => { c.radius = 0.4f; c.offset = new Vector2(0f, -0.6f); });
-			Material material = Material("Kitten");
-			GameObject art = Obj("Art", go.transform);
-			Add<SpriteRenderer>(art, r => { r.sharedMaterial = material; r.sprite = Sprite(); });
-			Add<Animator>(art, a => a.runtimeAnimatorController = BuddyAnimations());
-			art.AddComponent<AnimEventListener>();
-			return Add<BuddyControl>(go, b =>
-			{
-				b.path = EnemyPath("KittenPath", parent, PathDefinition.ePathType.Line, new[] { ws.Surface(266f, 1f), ws.Surface(274f, 1f) });
-				b.materials = new[] { material };
-				b.facing = BuddyControl.Facing.Left;
-				b.maxSpeed = 1f;
-				b.moveForce = 40f;
-			});
+			Trigger zone = Zone("IntroTrigger", worldGame.transform, Surface(270f, 5f), 2f);
+			Add<Rigidbody2D>(zone.gameObject, r => { r.isKinematic = true; r.gravityScale = 0f; });
+			zone.playerEnter.AddListener(_ => cinematic.Play());
 		}
 
 		// For the status line: the intro's state (ready, playing, done) where there is one.
@@ -103,7 +68,7 @@ namespace Host
 		{
 			CinematicIntro intro = Object.FindObjectOfType<CinematicIntro>();
 			if (intro == null) return "";
-			bool played = (bool)typeof(CinematicIntro).GetField("cinematicPlayed", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(intro);
+			bool played = (bool)Get(intro, "cinematicPlayed");
 			return " intro=" + (!played ? "ready" : intro.worldAnim.gameObject.activeSelf ? "playing" : "done");
 		}
 	}

@@ -8,7 +8,7 @@ using static Host.Build;
 
 namespace Host
 {
-	// mechanics (issue #14): in the home system, on the ground from 340° to 12° (counter-clockwise): a gravity column
+	// Mechanics: in the home system, on the ground from 340° to 12° (counter-clockwise): a gravity column
 	// under a cap with a block (338°-344°) and its GravitySwitch (348°), a TriggerSwitch lighting a lamp (357°), a checkpoint (0°),
 	// a sign (BasicInteract, 5°), a weight plate (WeightSwitch, 10°); a barrel in the water (28°); a pipe at 255° into
 	// InsidePipe1. Above the ground, out of the way: an orbiting rock with a boulder slice (355°), a swarm (0°),
@@ -24,63 +24,62 @@ namespace Host
 			Transform root = ws.root, planet = ws.planet.transform;
 
 			// The pipe: interact at its mouth carries the player down it and into the inside scene's pipe 0.
-			TeleportPipe pipe = Pipe("TeleportPipe", root, ws.scene, ws.Surface(255f), 255f);
+			TeleportPipe pipe = Pipe("TeleportPipe", root, ws.scene, Surface(255f), 255f);
 			pipe.teleportToScene = new SceneController.SceneSpawnParam { scene = names[3], teleportPipeId = 0 };
 			ws.scene.teleportPipes = new[] { pipe };
 
 			// A column of its own gravity under a cap 7 up, pulling down until the switch turns it round (flipping the
 			// controls too): the block in it falls to the cap.
-			GameObject column = Stand("GravityColumn", planet, ws.Surface(341f), 341f, LocalGravityLayer);
+			GameObject column = Stand("GravityColumn", planet, Surface(341f), 341f, null, LocalGravityLayer);
 			Add<PolygonCollider2D>(column, c => { c.isTrigger = true; c.points = new[] { new Vector2(-1.2f, -1f), new Vector2(1.2f, -1f), new Vector2(1.2f, 7.5f), new Vector2(-1.2f, 7.5f) }; });
 			var zone = Add<LocalGravity>(column, g => { g.priority = 1; g.gravity = Vector3.down; });
-			GameObject cap = Stand("ColumnCap", root, ws.Surface(341f, 7.2f), 341f);
+			GameObject cap = ws.Upright("ColumnCap", 341f, 7.2f);
 			Add<BoxCollider2D>(cap, c => c.size = new Vector2(3f, 0.4f));
 			Add<SpriteRenderer>(cap, r => r.sprite = Sprite());
-			ws.Save(Body("Block", root, ws.Surface(341f, 0.6f), 341f, new Vector2(0.8f, 0.8f), 1f));
-			GameObject gravitySwitch = Stand("GravitySwitch", root, ws.Surface(348f, 0.5f), 348f);
+			ws.Save(Body("Block", root, Surface(341f, 0.6f), 341f, new Vector2(0.8f, 0.8f), 1f));
+			GameObject gravitySwitch = ws.Upright("GravitySwitch", 348f, 0.5f);
 			Add<SpriteRenderer>(gravitySwitch, r => r.sprite = Sprite());
 			var gs = Add<GravitySwitch>(gravitySwitch, s => s.gravitySwitchParams = new[] { new GravitySwitchParam { localGravity = zone, gravity = Vector3.up, flipInput = true } });
 			// Only the switch's state is saved: restoring its flipped scale too would flip it back.
 			ws.Save(gravitySwitch, ObjectUniqueID.SerializableFlags.None);
-			Zone("GravitySwitchReach", root, ws.Surface(348f, 0.8f)).playerStay.AddListener(gs.RequestInteract);
+			Zone("GravitySwitchReach", root, Surface(348f, 0.8f), 0.4f).playerStay.AddListener(gs.RequestInteract);
 
 			// A switch that lights a lamp, and the lamp.
-			GameObject lamp = Stand("Lamp", root, ws.Surface(357f, 3f), 357f);
+			GameObject lamp = ws.Upright("Lamp", 357f, 3f);
 			Add<SpriteRenderer>(lamp, r => r.sprite = Sprite());
 			Add<Light>(lamp, l => { l.type = LightType.Point; l.color = new Color(1f, 0.9f, 0.5f); });
 			lamp.SetActive(false);
-			GameObject lampSwitch = Stand("LampSwitch", root, ws.Surface(357f, 0.5f), 357f);
+			GameObject lampSwitch = ws.Upright("LampSwitch", 357f, 0.5f);
 			Add<SpriteRenderer>(lampSwitch, r => r.sprite = Sprite());
 			var ts = Add<TriggerSwitch>(lampSwitch, s => { s.toggleOn = new TriggerSwitch.ToggleSwitchOnEvent(); s.toggleOff = new TriggerSwitch.ToggleSwitchOffEvent(); });
 			ts.toggleOn.AddListener(() => lamp.SetActive(true));
 			ts.toggleOff.AddListener(() => lamp.SetActive(false));
 			ws.Save(lampSwitch, ObjectUniqueID.SerializableFlags.None);
-			Zone("LampSwitchReach", root, ws.Surface(357f, 0.8f)).playerStay.AddListener(ts.RequestInteract);
+			Zone("LampSwitchReach", root, Surface(357f, 0.8f), 0.4f).playerStay.AddListener(ts.RequestInteract);
 
-			Vector2 at = ws.Surface(0f, 0.8f);
+			Vector2 at = Surface(0f, 0.8f);
 			GameObject checkpoint = Obj("Checkpoint", root, at.x, at.y);
 			Add<CircleCollider2D>(checkpoint, c => { c.radius = 0.8f; c.isTrigger = true; });
 			checkpoint.AddComponent<Checkpoint>();
 
 			// A sign whose interact opens the tutorial panel; its zone tells when the player comes and goes.
-			GameObject sign = Stand("Sign", root, ws.Surface(5f, 0.5f), 5f);
+			GameObject sign = ws.Upright("Sign", 5f, 0.5f);
 			Add<SpriteRenderer>(sign, r => r.sprite = Sprite());
 			var info = Add<BasicInteract>(sign, b => b.interactAction = BasicInteract.InteractAction.TutorialPlayer);
-			Trigger signZone = Zone("SignReach", root, ws.Surface(5f, 0.8f));
+			Trigger signZone = Zone("SignReach", root, Surface(5f, 0.8f), 0.4f);
 			signZone.playerStay.AddListener(info.RequestInteract);
 			signZone.playerEnter.AddListener(_ => signZone.DebugLog("Sign: player in reach"));
 			signZone.playerExit.AddListener(_ => signZone.DebugLog("Sign: player out of reach"));
 
 			// A plate on a slider sunk into the ground (the WeightSwitch lets it through its parent, the planet), held up
 			// by a spring: the player's weight pushes it down and lights the plate's light.
-			GameObject plate = Stand("WeightPlate", planet, ws.Surface(10f, 0.05f), 10f, 14);
-			plate.tag = "Ground";
+			GameObject plate = Stand("WeightPlate", planet, Surface(10f, 0.05f), 10f, "Ground", 14);
 			Add<SpriteRenderer>(plate, r => r.sprite = Sprite());
 			Add<BoxCollider2D>(plate, c => c.size = new Vector2(1.6f, 0.3f));
 			Add<Rigidbody2D>(plate, r => { r.mass = 1f; r.gravityScale = 0f; r.freezeRotation = true; });
 			var slider = Add<SliderJoint2D>(plate, j => { j.angle = 190f; j.useLimits = true; j.limits = new JointTranslationLimits2D { min = 0f, max = 0.3f }; });
-			var spring = Add<SpringJoint2D>(plate, j => { j.connectedAnchor = ws.Surface(10f, 3.05f); j.distance = 3f; j.frequency = 1f; j.dampingRatio = 0.5f; });
-			GameObject plateLight = Stand("PlateLight", root, ws.Surface(10f, 2f), 10f);
+			var spring = Add<SpringJoint2D>(plate, j => { j.connectedAnchor = Surface(10f, 3.05f); j.distance = 3f; j.frequency = 1f; j.dampingRatio = 0.5f; });
+			GameObject plateLight = ws.Upright("PlateLight", 10f, 2f);
 			Add<SpriteRenderer>(plateLight, r => r.sprite = Sprite());
 			plateLight.SetActive(false);
 			var weight = Add<WeightSwitch>(plate, w => { w.sliderJoint2D = slider; w.springJoint2D = spring; w.toggleOn = new WeightSwitch.ToggleSwitchOnEvent(); w.toggleOff = new WeightSwitch.ToggleSwitchOffEvent(); });
@@ -89,10 +88,10 @@ namespace Host
 
 			// A barrel dropped into the water (15°-42°): it floats.
 			// Heavy drag keeps it from sliding off the top of the water's dome.
-			Body("Barrel", root, ws.Surface(28.5f, 6f), 28.5f, new Vector2(1f, 1f), 1f).GetComponent<Rigidbody2D>().drag = 10f;
+			Body("Barrel", root, Surface(28.5f, 6f), 28.5f, new Vector2(1f, 1f), 1f).GetComponent<Rigidbody2D>().drag = 10f;
 
 			// A rock orbiting in a tilted plane; the boulder under it is the slice of a sphere its depth cuts.
-			Vector2 centre = ws.Surface(355f, 11f);
+			Vector2 centre = Surface(355f, 11f);
 			GameObject orbit = Obj("OrbitCentre", root, centre.x, centre.y);
 			GameObject rock = Obj("Rock", root, centre.x + 3f, centre.y);
 			Add<OrbitControl>(rock, o => { o.origin = orbit.transform; o.rotation = new Vector3(70f, 0f, 0f); o.originAngularSpeed = 60f; o.localAngularSpeed = new Vector3(0f, 0f, 45f); });
@@ -102,7 +101,7 @@ namespace Host
 			boulder.AddComponent<Boulder>();
 
 			// A swarm of flies round a goal inside it.
-			Vector2 swarmAt = ws.Surface(0f, 11f);
+			Vector2 swarmAt = Surface(0f, 11f);
 			GameObject swarm = Obj("Swarm", root, swarmAt.x, swarmAt.y);
 			GameObject goal = Obj("Goal", swarm.transform, 2f, 1f);
 			GameObject fly = Prefab("Fly");
@@ -110,34 +109,29 @@ namespace Host
 			Add<Swarm>(swarm, s => { s.prefabs = new[] { fly.transform }; s.goal = goal.transform; s.spawn = 8; s.spawnDelay = 0.2f; s.radius = 3f; s.speed = 2f; s.acceleration = 6f; });
 
 			// A launcher dropping a rocket every 3 s: it blows up on what it meets, its explosion clears itself away.
-			GameObject explosion = Prefab("Explosion");
-			explosion.AddComponent<ParticleSystem>();
-			Add<Destroyer>(explosion, d => { d.destroyOnEnable = true; d.destroyDelay = 0.5f; });
+			GameObject explosion = Effect("Explosion", 0.5f);
 			GameObject rocket = Prefab("Rocket", null, Rockets);
 			Add<SpriteRenderer>(rocket, r => r.sprite = Sprite());
 			Add<CircleCollider2D>(rocket, c => { c.radius = 0.3f; c.isTrigger = true; });
 			Add<Rigidbody2D>(rocket, r => { r.mass = 0.2f; r.gravityScale = 1f; });
 			rocket.AddComponent<GravityControl>();
 			Add<Rocket>(rocket, r => r.explosion = explosion);
-			GameObject launcher = Stand("RocketLauncher", root, ws.Surface(2f, 7f), 2f);
+			GameObject launcher = ws.Upright("RocketLauncher", 2f, 7f);
 			Add<Spawner>(launcher, s => { s.prefabs = new[] { rocket }; s.objectPoolType = new ClassTypeReference(); s.spawnMaxLimit = 1; s.spawnDelay = 1f; s.spawnTime = 3f; });
 
 			// A plank with two balls over it; the PhysicsController lets one through into a drain.
-			GameObject plank = Stand("Plank", root, ws.Surface(8f, 9f), 8f);
+			GameObject plank = ws.Upright("Plank", 8f, 9f);
 			Add<BoxCollider2D>(plank, c => c.size = new Vector2(3f, 0.3f));
 			Add<SpriteRenderer>(plank, r => r.sprite = Sprite());
-			GameObject ball = Body("Ball", root, ws.Surface(7f, 10.5f), 7f, Vector2.zero, 0.4f);
-			GameObject ghost = Body("GhostBall", root, ws.Surface(9f, 10.5f), 9f, Vector2.zero, 0.4f);
+			GameObject ball = Body("Ball", root, Surface(7f, 10.5f), 7f, Vector2.zero, 0.4f);
+			GameObject ghost = Body("GhostBall", root, Surface(9f, 10.5f), 9f, Vector2.zero, 0.4f);
 			Add<PhysicsController>(Obj("PhysicsController", root), p => p.ignoreCollisionPairs = new[] { new PhysicsController.IgnoreCollisionPair { collider1 = ghost.GetComponent<Collider2D>(), collider2 = plank.GetComponent<Collider2D>() } });
-			GameObject drain = Stand("Drain", root, ws.Surface(9f, 7f), 9f);
+			GameObject drain = ws.Upright("Drain", 9f, 7f);
 			Add<CircleCollider2D>(drain, c => { c.radius = 0.6f; c.isTrigger = true; });
-			GameObject splash = Prefab("DrainSplash");
-			splash.AddComponent<ParticleSystem>();
-			Add<Destroyer>(splash, d => { d.destroyOnEnable = true; d.destroyDelay = 1f; });
-			Add<Remover>(drain, r => r.splash = splash);
+			Add<Remover>(drain, r => r.splash = Effect("DrainSplash", 1f));
 
 			// A firefly trailing the player, a beacon over the lander.
-			Vector2 fireflyAt = ws.Surface(90f, 3f);
+			Vector2 fireflyAt = Surface(90f, 3f);
 			GameObject firefly = Obj("Firefly", root, fireflyAt.x, fireflyAt.y);
 			Add<SpriteRenderer>(firefly, r => r.sprite = Sprite());
 			Add<FollowPlayer>(firefly, f => { f.offset = new Vector3(0f, 2f, 0f); f.useMargin = true; f.xSmooth = 2f; f.ySmooth = 2f; f.maxXAndY = new Vector2(40f, 40f); f.minXAndY = new Vector2(-40f, -40f); });
@@ -157,18 +151,12 @@ namespace Host
 			Planet("Cave", root.transform, 0f, 0f, Circle(20f, 32));
 			TeleportPipe back = Pipe("ExitPipe", root.transform, scene, Vector2.up * 20f, 90f);
 			back.teleportToScene = new SceneController.SceneSpawnParam { scene = names[1], teleportPipeId = 0 };
-			TeleportPipe a = Pipe("PipeA", root.transform, scene, InsideAt(65f), 65f);
-			TeleportPipe b = Pipe("PipeB", root.transform, scene, InsideAt(115f), 115f);
+			TeleportPipe a = Pipe("PipeA", root.transform, scene, Surface(65f), 65f);
+			TeleportPipe b = Pipe("PipeB", root.transform, scene, Surface(115f), 115f);
 			a.teleportToPipe = b;
 			b.teleportToPipe = a;
 			scene.teleportPipes = new[] { back, a, b };
 			scene.savedObjects = new ObjectUniqueID[0];
-		}
-
-		static Vector2 InsideAt(float degrees)
-		{
-			float r = degrees * Mathf.Deg2Rad;
-			return new Vector2(Mathf.Cos(r), Mathf.Sin(r)) * 20f;
 		}
 
 		// A pipe standing on the ground at `at`: a trigger at its mouth asks it for control, its path runs from above the
@@ -198,17 +186,8 @@ namespace Host
 			});
 			pipe.enterPipe.AddListener(() => Debug.Log(name + ": in"));
 			pipe.exitPipe.AddListener(() => Debug.Log(name + ": out"));
-			GameObject mouth = Obj("Mouth", go.transform, 0f, 0.8f);
-			Add<CircleCollider2D>(mouth, c => { c.radius = 0.8f; c.isTrigger = true; });
-			Add<Trigger>(mouth, t => Events(t)).playerStay.AddListener(pipe.RequestControl);
+			Zone("Mouth", go.transform, new Vector2(0f, 0.8f), 0.8f).playerStay.AddListener(pipe.RequestControl);
 			return pipe;
-		}
-
-		static GameObject Stand(string name, Transform parent, Vector2 at, float degrees, int layer = 0)
-		{
-			GameObject go = Obj(name, parent, at.x, at.y, null, layer);
-			go.transform.localRotation = Quaternion.Euler(0f, 0f, degrees - 90f);
-			return go;
 		}
 
 		// A loose body pulled by the gravity zones it is in: a box, or a ball when size is zero.
@@ -223,20 +202,16 @@ namespace Host
 			return go;
 		}
 
-		static Trigger Zone(string name, Transform parent, Vector2 at)
+		// An effect prefab: particles that clear themselves away `life` seconds after they appear.
+		static GameObject Effect(string name, float life)
 		{
-			GameObject go = Obj(name, parent, at.x, at.y);
-			Add<CircleCollider2D>(go, c => { c.radius = 0.4f; c.isTrigger = true; });
-			return Add<Trigger>(go, t => Events(t));
+			GameObject go = Prefab(name);
+			go.AddComponent<ParticleSystem>();
+			Add<Destroyer>(go, d => { d.destroyOnEnable = true; d.destroyDelay = life; });
+			return go;
 		}
 
-		static void Events(Trigger t)
-		{
-			t.playerEnter = new PlayerEvent(); t.playerStay = new PlayerEvent(); t.playerExit = new PlayerEvent();
-			t.landerEnter = new LunarLanderEvent(); t.landerStay = new LunarLanderEvent(); t.landerExit = new LunarLanderEvent();
-		}
-
-		// mechanics (issue #14): the switches (lamp, gravity column, weight plate), heights above the ground of the crate, the
+		// For the status line: the switches (lamp, gravity column, weight plate), heights above the ground of the crate, the
 		// barrel and the balls (x = drained), the water's middle wave, the boulder's slice radius, the swarm's flies and the
 		// first one's place, live rockets and explosions, firefly and lander beacon.
 		public static string MechanicsStatus()
@@ -251,7 +226,7 @@ namespace Host
 			foreach (string name in new[] { "Block", "Barrel", "Ball", "GhostBall" })
 			{
 				GameObject go = HostGame.FindActive(name);
-				s.Append(' ').Append(name.ToLowerInvariant()).Append('=').Append(go != null ? (go.transform.position.magnitude - 20f).ToString("0.0", CultureInfo.InvariantCulture) : "x");
+				s.Append(' ').Append(name.ToLowerInvariant()).Append('=').Append(go != null ? HostGame.F(go.transform.position.magnitude - 20f) : "x");
 			}
 			Wave wave = Object.FindObjectOfType<Wave>();
 			if (wave != null)

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using TypeReferences;
 using UnityEngine;
 using static Host.Build;
@@ -9,7 +8,7 @@ namespace Host
 {
 	public static partial class Scenes
 	{
-		// planets (issue #11): the home planet's reward plants and items, a star, plants that bend and give bubbles,
+		// Planets: the home planet's reward plants and items, a star, plants that bend and give bubbles,
 		// a bubble spawner and a bomb crate. The planet itself is built by Planet() in Scenes.World.cs.
 		static partial void FurnishPlanet(WorldScene ws)
 		{
@@ -32,7 +31,7 @@ namespace Host
 				{
 					foreach (var edge in cell.grasslandAreas)
 					{
-						float a = Mathf.Repeat(Mathf.Atan2(edge.position.y, edge.position.x) * Mathf.Rad2Deg, 360f);
+						float a = Degrees(edge.position);
 						if ((a < 15f || a > 45f) && (a < 230f || a > 250f))
 						{
 							world.grasslandCount++;
@@ -43,7 +42,7 @@ namespace Host
 			});
 
 			// A star to collect: it flies to the HUD and counts for this world system.
-			GameObject star = OnSurface("Star", ws, 130f, 1.2f);
+			GameObject star = ws.Upright("Star", 130f, 1.2f);
 			Add<CircleCollider2D>(star, c => { c.radius = 0.6f; c.isTrigger = true; });
 			GameObject starSprite = Obj("StarSprite", star.transform);
 			Add<SpriteRenderer>(starSprite, r => r.sprite = Sprite());
@@ -52,7 +51,7 @@ namespace Host
 			ws.Save(star);
 
 			// Foliage: a quad whose top vertices lean while the player passes through it.
-			GameObject folliage = OnSurface("Folliage", ws, 148f, 0f);
+			GameObject folliage = ws.Upright("Folliage", 148f, 0f);
 			folliage.transform.localScale = new Vector3(2f, 2f, 1f);
 			var quad = new Mesh();
 			quad.vertices = new[] { new Vector3(-0.5f, 0f), new Vector3(0.5f, 1f), new Vector3(0.5f, 0f), new Vector3(-0.5f, 1f) };
@@ -63,7 +62,7 @@ namespace Host
 			Add<Folliage>(folliage, f => f.spring = new PhysicsHelper.Spring());
 
 			// A flower whose stem sways and bends, and that blows a bubble when touched.
-			GameObject flower = OnSurface("FlowerPlant", ws, 158f, 0f);
+			GameObject flower = ws.Upright("FlowerPlant", 158f, 0f);
 			Add<BoxCollider2D>(flower, c => { c.size = new Vector2(1f, 2f); c.offset = new Vector2(0f, 1f); c.isTrigger = true; });
 			GameObject stem = Obj("Stem", flower.transform);
 			Add<SpriteRenderer>(stem, r => r.sprite = Sprite());
@@ -76,7 +75,7 @@ namespace Host
 			Add<FlowerPlant>(flower, f => { f.spring = new PhysicsHelper.Spring(); f.animateTransform = sway; f.spawnerPosition = new Vector3(0f, 2f, 0f); });
 
 			// A tree of three bones that bends and showers a ring of bubbles.
-			GameObject tree = OnSurface("TreePlant", ws, 170f, 0f);
+			GameObject tree = ws.Upright("TreePlant", 170f, 0f);
 			Add<BoxCollider2D>(tree, c => { c.size = new Vector2(1.5f, 6f); c.offset = new Vector2(0f, 3f); c.isTrigger = true; });
 			var bones = new Transform[3];
 			Transform parent = tree.transform;
@@ -90,7 +89,7 @@ namespace Host
 			Add<TreePlant>(tree, t => { t.spring = new PhysicsHelper.Spring(); t.bones = bones; t.bendFactor = new[] { 0.3f, 0.6f, 1f }; });
 
 			// A spawner that keeps between one and three bubbles coming from the bubble pool.
-			GameObject spawner = OnSurface("BubbleSpawner", ws, 200f, 3f);
+			GameObject spawner = ws.Upright("BubbleSpawner", 200f, 3f);
 			var config = ScriptableObject.CreateInstance<BubbleSpawnerScriptConfig>();
 			config.name = "BubbleSpawnerScript";
 			Add<Spawner>(spawner, s =>
@@ -106,9 +105,7 @@ namespace Host
 
 			// The bomb crate (legacy sample): a parachute root with the crate under it. Picking the crate up destroys
 			// its root, so the crate is a root of its own, hovering clear of the ground; it leaves with the scene.
-			Vector2 at = ws.Surface(220f, 1.6f);
-			GameObject crateRoot = Obj("BombCrate", null, at.x, at.y);
-			crateRoot.transform.rotation = Quaternion.Euler(0f, 0f, 220f - 90f);
+			GameObject crateRoot = Stand("BombCrate", null, Surface(220f, 1.6f), 220f);
 			crateRoot.AddComponent<Animator>();
 			GameObject crate = Obj("Crate", crateRoot.transform, 0f, 0f, "BombPickup");
 			Add<CircleCollider2D>(crate, c => { c.radius = 0.5f; c.isTrigger = true; });
@@ -118,18 +115,9 @@ namespace Host
 			Add<SceneMember>(Obj("BombCrateAnchor", ws.root), m => m.member = crateRoot);
 		}
 
-		// An object standing on the home planet at an angle, its up pointing away from the centre.
-		static GameObject OnSurface(string name, WorldScene ws, float degrees, float height)
-		{
-			Vector2 p = ws.Surface(degrees, height);
-			GameObject go = Obj(name, ws.root, p.x, p.y);
-			go.transform.localRotation = Quaternion.Euler(0f, 0f, degrees - 90f);
-			return go;
-		}
-
 		static AnimateSpawn Reward(string name, WorldScene ws, float degrees, float height)
 		{
-			GameObject go = OnSurface(name, ws, degrees, height);
+			GameObject go = ws.Upright(name, degrees, height);
 			Add<SpriteRenderer>(go, r => r.sprite = Sprite());
 			var spawn = Add<AnimateSpawn>(go, s => { s.spawnAnimation = Curve(0f, 1f); s.onSpawnFinished = new AnimateSpawn.SpawnFinishedEvent(); });
 			go.SetActive(false);
@@ -163,9 +151,8 @@ namespace Host
 			}
 			if (parts.Count > 0)
 				s += " plants=[" + string.Join(",", parts) + "]";
-			FieldInfo spawned = typeof(Spawner).GetField("spawnedObjects", BindingFlags.Instance | BindingFlags.NonPublic);
 			foreach (Spawner spawner in Object.FindObjectsOfType<Spawner>())
-				s += " " + spawner.name + "=" + ((List<GameObject>)spawned.GetValue(spawner)).Count(o => o != null && o.activeSelf);
+				s += " " + spawner.name + "=" + ((List<GameObject>)Get(spawner, "spawnedObjects")).Count(o => o != null && o.activeSelf);
 			LayBombs bombs = GameManager.Instance != null && GameManager.Instance.player != null ? GameManager.Instance.player.GetComponent<LayBombs>() : null;
 			if (bombs != null && bombs.bombCount > 0)
 				s += " bombs=" + bombs.bombCount;

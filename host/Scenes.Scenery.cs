@@ -1,11 +1,10 @@
-using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using static Host.Build;
 
 namespace Host
 {
-	// camera and scenery (issue #19): a lookout zone that frames the sky, background layers, lights and the small
+	// Camera and scenery: a lookout zone that frames the sky, background layers, lights and the small
 	// animated pieces of the picture.
 	public static partial class Scenes
 	{
@@ -17,10 +16,8 @@ namespace Host
 			// A lookout at 285° in the home system: walking into it frames a point in the sky and widens the view.
 			if (ws.index == 1)
 			{
-				Vector2 at = ws.Surface(285f, 1f);
-				GameObject zone = Obj("LookoutZone", root, at.x, at.y);
-				Add<CircleCollider2D>(zone, c => { c.radius = 3f; c.isTrigger = true; });
-				Vector2 sky = ws.Surface(285f, 12f);
+				Trigger zone = Zone("LookoutZone", root, Surface(285f, 1f), 3f);
+				Vector2 sky = Surface(285f, 12f);
 				GameObject lookout = Obj("Lookout", root, sky.x, sky.y);
 				Add<CameraTarget>(lookout, t =>
 				{
@@ -30,13 +27,8 @@ namespace Host
 					t.cameraModifier = new CameraModifierValue { fieldOfView = 18f, distance = 110f, blendTime = 1f };
 				});
 				lookout.SetActive(false);
-				Add<Trigger>(zone, t =>
-				{
-					t.playerEnter = new PlayerEvent(); t.playerStay = new PlayerEvent(); t.playerExit = new PlayerEvent();
-					t.landerEnter = new LunarLanderEvent(); t.landerStay = new LunarLanderEvent(); t.landerExit = new LunarLanderEvent();
-					t.playerEnter.AddListener(_ => lookout.SetActive(true));
-					t.playerExit.AddListener(_ => lookout.SetActive(false));
-				});
+				zone.playerEnter.AddListener(_ => lookout.SetActive(true));
+				zone.playerExit.AddListener(_ => lookout.SetActive(false));
 			}
 
 			// Far layers that lag behind the camera, the further the more.
@@ -85,7 +77,7 @@ namespace Host
 			Add<AnimateTextureUVs>(clouds, a => a.scroll = new Vector2(0.05f, 0.01f));
 
 			// A moon that grows in over the first seconds of the game and spins.
-			Vector2 moonAt = ws.Surface(ws.index == 1 ? 300f : 120f, 14f);
+			Vector2 moonAt = Surface(ws.index == 1 ? 300f : 120f, 14f);
 			GameObject moon = Obj("Moon", root, moonAt.x, moonAt.y);
 			Add<SpriteRenderer>(moon, r => r.sprite = Sprite());
 			Add<AnimateTransform>(moon, a =>
@@ -101,7 +93,7 @@ namespace Host
 			GameObject orbit = Obj("OrbitLines", root);
 			LineMeshRenderer lines = Add<LineMeshRenderer>(orbit, l => l.shader = Shader.Find("Unlit/Transparent"));
 			AfterAwake(orbit, () => lines.AddPolyLine(Circle(30f, 48).ToList()));
-			GameObject sparks = Obj("Sparks", root, ws.Surface(60f, 3f).x, ws.Surface(60f, 3f).y);
+			GameObject sparks = Obj("Sparks", root, Surface(60f, 3f).x, Surface(60f, 3f).y);
 			sparks.AddComponent<ParticleSystem>();
 			sparks.AddComponent<ParticleSystemRenderer>();
 			Add<SetParticleSortingLayer>(sparks, s => s.sortingLayerName = "Foreground");
@@ -111,14 +103,14 @@ namespace Host
 			Add<DebugTest>(marker, d => { d.bgCamera = gm.backgroundCamera; d.position = new Vector3(0f, 60f, 0f); d.test = ws.index == 1 ? 0 : 1; });
 		}
 
-		// camera (issue #19): the main camera's position and field of view, the nearest parallax layer, the player's shadow.
+		// For the status line: the main camera's position and field of view, the nearest parallax layer, the player's shadow.
 		public static string CameraStatus()
 		{
 			GameManager gm = GameManager.Instance;
 			if (gm == null || gm.mainCamera == null)
 				return "";
 			Vector3 c = gm.mainCamera.transform.position;
-			string s = " cam=(" + F(c.x) + "," + F(c.y) + "," + F(c.z) + ") fov=" + F(gm.mainCamera.fieldOfView);
+			string s = " cam=(" + HostGame.F(c.x) + "," + HostGame.F(c.y) + "," + HostGame.F(c.z) + ") fov=" + HostGame.F(gm.mainCamera.fieldOfView);
 			BackgroundParallax parallax = Object.FindObjectsOfType<BackgroundParallax>().FirstOrDefault();
 			if (parallax != null)
 				s += " parallax=" + HostGame.V(parallax.backgrounds[0].position);
@@ -128,9 +120,5 @@ namespace Host
 			return s;
 		}
 
-		static string F(float v)
-		{
-			return v.ToString("0.0", CultureInfo.InvariantCulture);
-		}
 	}
 }

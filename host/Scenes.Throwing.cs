@@ -1,12 +1,11 @@
 using System.Collections;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using static Host.Build;
 
 namespace Host
 {
-	// throwing (issue #10): in the home system, between 300° and 340°, a caterpillar to throw bubbles at (322°-338°) and
+	// Throwing: in the home system, between 300° and 340°, a caterpillar to throw bubbles at (322°-338°) and
 	// a vent (ProjectileSpawner, 302°) puffing bubbles that hop, settle (the player may pick them up) and pop.
 	public static partial class Scenes
 	{
@@ -17,7 +16,7 @@ namespace Host
 			if (ws.index != 1) return;
 			Walker(ws, "Caterpillar", EnemyControl.Archetype.Caterpillar, 338f, 322f, e => e.runSpeed = 2.5f);
 
-			GameObject vent = Upright("BubbleVent", ws, 302f, 0.5f);
+			GameObject vent = ws.Upright("BubbleVent", 302f, 0.5f);
 			Add<SpriteRenderer>(vent, r => r.sprite = Sprite());
 			Add<ProjectileSpawner>(vent, s =>
 			{
@@ -28,14 +27,6 @@ namespace Host
 				s.speed = 3f;
 				s.localGravity = ws.planet.localGravityArea;
 			});
-		}
-
-		static GameObject Upright(string name, WorldScene ws, float degrees, float height)
-		{
-			Vector2 p = ws.Surface(degrees, height);
-			GameObject go = Obj(name, ws.root, p.x, p.y);
-			go.transform.localRotation = Quaternion.Euler(0f, 0f, degrees - 90f);
-			return go;
 		}
 
 		// For the status line: each live projectile (with the enemy it holds) and the objects each pool keeps.
@@ -55,7 +46,7 @@ namespace Host
 
 		static int Stored(object pool)
 		{
-			return ((ICollection)pool.GetType().GetField("objectStack", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pool)).Count;
+			return ((ICollection)Get(pool, "objectStack")).Count;
 		}
 	}
 }

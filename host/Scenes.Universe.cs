@@ -5,7 +5,7 @@ namespace Host
 {
 	public static partial class Scenes
 	{
-		// universe (issue #15): the current world system and its universe position (the offset applied), "+additive" when
+		// For the status line: the current world system and its universe position (the offset applied), "+additive" when
 		// its scene came by an additive load, the target world system, comets about, and while the map is open its shown
 		// constellations with their world systems' screen pixels (where a click picks them).
 		public static string UniverseStatus()

@@ -12,13 +12,9 @@ namespace Host
 		{
 			GameObject root = Obj(name);
 			var scene = Add<SceneController>(root, c => { c.scene = name; c.teleportPipes = new TeleportPipe[0]; });
-			GameObject spawn = Obj("PlayerSpawn", root.transform, 0f, 20.6f);
-			GameObject landerSpawn = Obj("LanderSpawn", root.transform, 7f, 19.4f);
-			landerSpawn.transform.rotation = Quaternion.Euler(0f, 0f, -20f);
-			scene.playerSpawnPoints = new[] { spawn.transform };
-			scene.landerSpawnPoints = new[] { landerSpawn.transform };
+			Spawns(scene);
 			World world = Planet("Planet", root.transform, 0f, 0f, Circle(20f, 48));
-			var ws = new WorldScene { name = name, index = index, root = root.transform, planet = world, scene = scene };
+			var ws = new WorldScene { index = index, root = root.transform, planet = world, scene = scene };
 			ws.saved.Add(Id(world.gameObject, Guid(index, 1), ObjectUniqueID.SerializableFlags.None));
 			FurnishHealth(ws);
 			FurnishPlanet(ws);
@@ -31,10 +27,32 @@ namespace Host
 			scene.savedObjects = ws.saved.ToArray();
 		}
 
-		// What a job adds to a world-system scene: index 1 is the home system, 2 the one with enemies, water and mechanics.
+		// The player's spawn above the top of the planet and the lander's beside it.
+		static void Spawns(SceneController scene)
+		{
+			GameObject spawn = Obj("PlayerSpawn", scene.transform, 0f, 20.6f);
+			GameObject landerSpawn = Obj("LanderSpawn", scene.transform, 7f, 19.4f);
+			landerSpawn.transform.rotation = Quaternion.Euler(0f, 0f, -20f);
+			scene.playerSpawnPoints = new[] { spawn.transform };
+			scene.landerSpawnPoints = new[] { landerSpawn.transform };
+		}
+
+		// A point on a planet's surface (radius 20 around the origin) at an angle in degrees, lifted by height.
+		public static Vector2 Surface(float degrees, float height = 0f)
+		{
+			float a = degrees * Mathf.Deg2Rad;
+			return new Vector2(Mathf.Cos(a), Mathf.Sin(a)) * (20f + height);
+		}
+
+		// The angle in degrees (0 to 360) of a point round the origin.
+		public static float Degrees(Vector2 p)
+		{
+			return Mathf.Repeat(Mathf.Atan2(p.y, p.x) * Mathf.Rad2Deg, 360f);
+		}
+
+		// A world-system scene as the Furnish methods fill it: index 1 is the home system, 2 the one with enemies.
 		public class WorldScene
 		{
-			public string name;
 			public int index;
 			public Transform root;
 			public World planet;
@@ -49,11 +67,10 @@ namespace Host
 				return id;
 			}
 
-			// A point on the planet's surface (radius 20 around the origin) at an angle in degrees, lifted by height.
-			public Vector2 Surface(float degrees, float height = 0f)
+			// An object standing on the planet at an angle, its up pointing away from the centre.
+			public GameObject Upright(string name, float degrees, float height)
 			{
-				float a = degrees * Mathf.Deg2Rad;
-				return new Vector2(Mathf.Cos(a), Mathf.Sin(a)) * (20f + height);
+				return Stand(name, root, Surface(degrees, height), degrees);
 			}
 		}
 

@@ -21,7 +21,7 @@ namespace Host
 			// The project's collision matrix: the player walks through the lander's body (boarding and leaving happen inside it).
 			LayerMask.SetLayerName(Lander, "Lander");
 			Physics2D.IgnoreLayerCollision(Player, Lander);
-			// mechanics (issue #14): rockets blow up on what they meet, not on the gravity zones they fly in.
+			// Rockets blow up on what they meet, not on the gravity zones they fly in.
 			Physics2D.IgnoreLayerCollision(Rockets, LocalGravityLayer);
 			Resources.Register("Main", AudioBank());
 			Engine.RegisterScene(names[0], Boot);
@@ -67,7 +67,7 @@ namespace Host
 				a.onAdsFailed = new AdsManager.AdsFinishedvent();
 			});
 			Pools(root.transform);
-			// panels (issue #18): P toggles the game's pause.
+			// P toggles the game's pause.
 			Obj("Pauser", root.transform).AddComponent<Pauser>();
 
 			PlayerControl player = MakePlayer(root.transform);
@@ -103,14 +103,7 @@ namespace Host
 
 		static void Pools(Transform parent)
 		{
-			GameObject bubble = Prefab("BubblePickup");
-			Add<CircleCollider2D>(bubble, c => { c.radius = 0.5f; c.isTrigger = true; });
-			Add<Rigidbody2D>(bubble, r => r.gravityScale = 0f);
-			// health (issue #9): the pop animation a bubble plays when it bursts uncollected (off until then).
-			// throwing (issue #10): the pop's last frame hands the bubble back to its pool.
-			Add<Animator>(bubble, a => { a.runtimeAnimatorController = PopThenDestroy(); a.enabled = false; });
-			var pickup = Add<BubblePickup>(bubble, b => b.healthBonus = 1);
-			bubble.AddComponent<Destroyer>();
+			BubblePickup pickup = Bubble(Prefab("BubblePickup"), Animations.Pop(true), 1);
 			Add<ObjectPoolManager>(Obj("ObjectPoolManager", parent), m =>
 			{
 				m.bubblePickupPool = new BubblePickupPool { prefab = pickup, initialSize = 8 };
@@ -118,30 +111,22 @@ namespace Host
 			});
 		}
 
-		// throwing (issue #10): a bubble projectile. Its solid circle bounces on the ground and hits enemies (the
-		// body's gravity scale is folded into the Projectile's own pull); a trigger child on the bubble-collider layer
-		// lets the player pick a settled bubble up again. It pops through its Animator, whose last frame calls
-		// Destroyer.DestroyGameObject: back into its pool, or destroyed when no pool made it.
+		// A bubble projectile. Its solid circle bounces on the ground and hits enemies (the body's gravity scale is
+		// folded into the Projectile's own pull); a trigger child on the bubble-collider layer lets the player pick a
+		// settled bubble up again. It pops through its Animator, whose last frame calls Destroyer.DestroyGameObject:
+		// back into its pool, or destroyed when no pool made it.
 		public static Projectile MakeProjectile(string name, bool health = false)
 		{
 			GameObject go = Prefab(name, "Bullet", Projectiles);
 			Add<CircleCollider2D>(go, c => c.radius = 0.4f);
 			Add<Rigidbody2D>(go, r => { r.gravityScale = 1f; r.drag = 0.2f; r.freezeRotation = true; });
 			Add<SpriteRenderer>(go, r => r.sprite = Sprite());
-			Add<Animator>(go, a => { a.runtimeAnimatorController = PopThenDestroy(); a.enabled = false; });
+			Add<Animator>(go, a => { a.runtimeAnimatorController = Animations.Pop(true); a.enabled = false; });
 			Add<BubblePickup>(go, b => { b.healthBonus = health ? 5 : 1; b.canMerge = false; });
 			var p = Add<Projectile>(go, x => { x.projectileType = Projectile.ProjectileType.Bubble; x.reboundCount = 3; x.destroyDelay = 3f; });
 			go.AddComponent<Destroyer>();
 			Add<CircleCollider2D>(Obj("PickupTrigger", go.transform, 0f, 0f, null, BubbleColliders), c => { c.radius = 0.5f; c.isTrigger = true; });
 			return p;
-		}
-
-		// The pop animation with the event its clip ends on.
-		static AnimatorController PopThenDestroy()
-		{
-			AnimatorController pop = PopAnimation();
-			pop.FindState("Pop").Event(1f, "DestroyGameObject");
-			return pop;
 		}
 
 		static PlayerControl MakePlayer(Transform parent)
@@ -153,7 +138,7 @@ namespace Host
 			Add<BoxCollider2D>(go, c => { c.size = new Vector2(0.8f, 1.2f); c.offset = new Vector2(0f, 0.9f); });
 			Add<CircleCollider2D>(go, c => { c.radius = 1f; c.offset = new Vector2(0f, 0.8f); c.isTrigger = true; });
 			Add<PlayerHealth>(go);
-			// planets (issue #11): the bomb count a BombPickup raises.
+			// The bomb count a BombPickup raises.
 			go.AddComponent<LayBombs>();
 			Obj("groundCheck", go.transform, 0f, -0.1f);
 			GameObject trail = Obj("trail", go.transform);
@@ -165,19 +150,17 @@ namespace Host
 			Add<SpriteRenderer>(art, r => { r.sharedMaterial = materials[0]; r.sprite = Sprite(); });
 			Add<Animator>(art, a => a.runtimeAnimatorController = Animations.Player());
 			art.AddComponent<AnimEventListener>();
-			// The fly gauge (issue #8): a world-space bar over the player, the jetpack time left.
+			// The fly gauge: a world-space bar over the player, the jetpack time left.
 			GameObject gauge = Obj("FlyGauge", go.transform, 0f, 2f);
 			Add<RectTransform>(gauge, r => r.sizeDelta = new Vector2(1f, 0.15f));
 			Add<Canvas>(gauge, c => c.renderMode = RenderMode.WorldSpace);
 			Image flyGauge = Add<Image>(gauge, i => { i.sprite = Sprite(); i.raycastTarget = false; });
-			// camera and scenery (issue #19): the shadow cast along the player's gravity; sparkles drawn to its middle.
-			GameObject shadow = Obj("Shadow", go.transform);
-			Add<SpriteRenderer>(shadow, r => { r.sprite = Sprite(); r.color = new Color(0f, 0f, 0f, 0.5f); });
-			Add<Shadow2D>(shadow, s => s.ownerObject = go.transform);
+			// The shadow cast along the player's gravity; sparkles drawn to its middle.
+			Shadow(go);
 			GameObject sparkles = Obj("Sparkles", go.transform, 0f, 2f);
 			var sparkleSystem = Add<ParticleSystem>(sparkles, p => { p.startSpeed = 0.5f; p.startLifetime = 2f; p.emissionRate = 5f; });
 			Add<ParticlesAttractor>(Obj("Attractor", go.transform, 0f, 0.8f), a => { a.pSys = sparkleSystem; a.attractionTime = 0.3f; a.attraction = 3f; a.worldSpaceParticles = true; });
-			// throwing (issue #10): the Gun hangs on the player's root (Flip mirrors its x, the Art turns on its own), its
+			// The Gun hangs on the player's root (Flip mirrors its x, the Art turns on its own), its
 			// muzzle clear of the body colliders so a thrown bubble does not push the player.
 			GameObject gun = Obj("Gun", go.transform, 0.9f, 0.9f);
 			Add<Gun>(gun, g => { g.rocket = MakeProjectile("BubbleProjectile").GetComponent<Rigidbody2D>(); g.audioEvent = "POP"; });
@@ -208,19 +191,19 @@ namespace Host
 				l.throttleForceBySpeed = Curve(1f, 0.5f);
 			});
 			lander.cameraModifier = new CameraModifierValue { fieldOfView = 20f, distance = 150f, trackTarget = go.transform, blendTime = 1f };
-			GameObject shadow = Obj("Shadow", go.transform);
-			Add<SpriteRenderer>(shadow, r => { r.sprite = Sprite(); r.color = new Color(0f, 0f, 0f, 0.5f); });
-			Add<Shadow2D>(shadow, s => s.ownerObject = go.transform);
-			GameObject door = Obj("Door", go.transform, 0f, 1f);
-			Add<CircleCollider2D>(door, c => { c.radius = 2.5f; c.isTrigger = true; });
-			Add<Rigidbody2D>(door, r => { r.isKinematic = true; r.gravityScale = 0f; });
-			Add<Trigger>(door, t =>
-			{
-				t.playerEnter = new PlayerEvent(); t.playerStay = new PlayerEvent(); t.playerExit = new PlayerEvent();
-				t.landerEnter = new LunarLanderEvent(); t.landerStay = new LunarLanderEvent(); t.landerExit = new LunarLanderEvent();
-				t.playerStay.AddListener(lander.RequestControl);
-			});
+			Shadow(go);
+			Trigger door = Zone("Door", go.transform, new Vector2(0f, 1f), 2.5f);
+			Add<Rigidbody2D>(door.gameObject, r => { r.isKinematic = true; r.gravityScale = 0f; });
+			door.playerStay.AddListener(lander.RequestControl);
 			return lander;
+		}
+
+		// A shadow cast along the owner's gravity.
+		static void Shadow(GameObject owner)
+		{
+			GameObject shadow = Obj("Shadow", owner.transform);
+			Add<SpriteRenderer>(shadow, r => { r.sprite = Sprite(); r.color = new Color(0f, 0f, 0f, 0.5f); });
+			Add<Shadow2D>(shadow, s => s.ownerObject = owner.transform);
 		}
 
 		static UIPanel Panel(string name, Transform parent, bool active, UIPanel.UISide side = UIPanel.UISide.Top)
@@ -238,15 +221,12 @@ namespace Host
 
 		static Text Label(string name, Transform parent, string text)
 		{
-			GameObject go = Obj(name, parent);
-			go.AddComponent<RectTransform>();
-			return Add<Text>(go, t => t.text = text);
+			return Add<Text>(UIObj(name, parent), t => t.text = text);
 		}
 
 		static UIButton Button(string name, Transform parent, UnityEngine.Events.UnityAction onClick)
 		{
-			GameObject go = Obj(name, parent);
-			go.AddComponent<RectTransform>();
+			GameObject go = UIObj(name, parent);
 			Image image = Add<Image>(go, i => i.sprite = Sprite());
 			return Add<UIButton>(go, b =>
 			{
@@ -263,8 +243,7 @@ namespace Host
 
 		static UIManager MakeUI(Transform parent)
 		{
-			GameObject go = Obj("UI", parent);
-			go.AddComponent<RectTransform>();
+			GameObject go = UIObj("UI", parent);
 			go.AddComponent<Canvas>();
 			var ui = go.AddComponent<UIManager>();
 			ui.bubbles = Label("Bubbles", go.transform, "0");
@@ -290,8 +269,7 @@ namespace Host
 			};
 			for (int i = 0; i < 5; i++)
 			{
-				GameObject area = Obj(areaNames[i], ui.inputPanel.transform);
-				area.AddComponent<RectTransform>();
+				GameObject area = UIObj(areaNames[i], ui.inputPanel.transform);
 				Add<Image>(area, im => im.sprite = Sprite());
 				ui.touchArea[i] = i == 4 ? area.AddComponent<UITouchInteract>() : area.AddComponent<UITouchArea>();
 				ui.touchArea[i].touchActions = actions[i];
@@ -312,14 +290,12 @@ namespace Host
 				UIPanel panel = p;
 				Button(p.name.Replace("Panel", "Close"), p.transform, () => panel.Activate(false));
 			}
-			// panels (issue #18): the pause button's icon sinks and swaps while pressed; the pause panel's sound toggle
+			// The pause button's icon sinks and swaps while pressed; the pause panel's sound toggle
 			// swaps its on/off sprites.
 			UIButton pause = Button("PauseButton", ui.inputPanel.transform, () => ui.OpenPanel("Pause"));
-			GameObject icon = Obj("Icon", pause.transform);
-			icon.AddComponent<RectTransform>();
+			GameObject icon = UIObj("Icon", pause.transform);
 			pause.additionalGraphics = new[] { new UIButton.UIButtonGraphic { targetGraphic = Add<Image>(icon, i => i.sprite = Sprite()), pressedSprite = Sprite(), pressedOffset = new Vector2(0f, -4f) } };
-			GameObject sound = Obj("SoundToggle", ui.pausePanel.transform);
-			sound.AddComponent<RectTransform>();
+			GameObject sound = UIObj("SoundToggle", ui.pausePanel.transform);
 			Image soundImage = Add<Image>(sound, i => i.sprite = Sprite());
 			Toggle soundToggle = Add<Toggle>(sound, t => { t.targetGraphic = soundImage; t.isOn = true; });
 			Add<UIToggle>(sound, t =>
@@ -335,18 +311,16 @@ namespace Host
 				a.onAdsFinished = new UnityAdsButton.AdsFinishedvent();
 				a.onAdsFailed = new UnityAdsButton.AdsFinishedvent();
 				a.onAdsFinished.AddListener(() => { PlayerHealth h = GameManager.Instance.player.GetComponent<PlayerHealth>(); h.health += 20; h.UpdateHealthBar(); });
-				// panels (issue #18): the reward is reported to analytics.
+				// The reward is reported to analytics.
 				a.onAdsFinished.AddListener(() => AdsManager.Instance.AnalyticsEvent("RewardedVideo"));
 			});
 			ui.newMap = Obj("NewMap", ui.mapPanel.transform);
 			ui.newMap.SetActive(false);
-			// camera and scenery (issue #19): the HUD font drawn unfiltered; the radar's sweep turning while the panel shows.
+			// The HUD font drawn unfiltered; the radar's sweep turning while the panel shows.
 			ui.bubbles.font = new Font("PixelFont");
 			ui.bubbles.gameObject.AddComponent<FontFilterModePoint>();
-			GameObject radarView = Obj("RadarView", ui.radarPanel.transform);
-			radarView.AddComponent<RectTransform>();
-			GameObject sweep = Obj("RadarSweep", radarView.transform);
-			sweep.AddComponent<RectTransform>();
+			GameObject radarView = UIObj("RadarView", ui.radarPanel.transform);
+			GameObject sweep = UIObj("RadarSweep", radarView.transform);
 			Add<Radar>(ui.radarPanel.gameObject, r => { r.rawImage = radarView.AddComponent<RawImage>(); r.sweepImage = Add<Image>(sweep, i => i.sprite = Sprite()); r.sweepSpeed = 90f; });
 			GameObject poi = Obj("RadarPOI", ui.radarPanel.transform);
 			ui.radarPOI = Add<PointOfInterest>(poi, p => p.universeTransform = Obj("POIMarker", poi.transform).transform);
@@ -362,19 +336,16 @@ namespace Host
 			root.AddComponent<GConsoleQuit>();
 			root.AddComponent<GConsoleReset>();
 			root.AddComponent<GConsoleSettings>();
-			GameObject view = Obj("ConsoleView", root.transform);
-			view.AddComponent<RectTransform>();
+			GameObject view = UIObj("ConsoleView", root.transform);
 			Text output = Label("Output", view.transform, "");
-			GameObject field = Obj("ConsoleInput", view.transform);
-			field.AddComponent<RectTransform>();
+			GameObject field = UIObj("ConsoleInput", view.transform);
 			Text text = Label("Text", field.transform, "");
 			Add<InputField>(field, f => f.textComponent = text);
 			field.AddComponent<GConsoleuGUIInput>();
 			var slots = new GConsoleuGUISuggestion[4];
 			for (int i = 0; i < slots.Length; i++)
 			{
-				GameObject slot = Obj("Suggestion" + i, field.transform);
-				slot.AddComponent<RectTransform>();
+				GameObject slot = UIObj("Suggestion" + i, field.transform);
 				Label("Text", slot.transform, "");
 				slots[i] = slot.AddComponent<GConsoleuGUISuggestion>();
 			}
@@ -386,7 +357,7 @@ namespace Host
 			view.SetActive(false);
 		}
 
-		// universe (issue #15): two constellations on the map, drawn by the background camera while the map is open. Map units:
+		// Two constellations on the map, drawn by the background camera while the map is open. Map units:
 		// the first (detected) holds WorldSystem1 at (0,0) and WorldSystem2 at (12,0) — scaleFactor 0.1, so 120 world units
 		// apart; the second, far right, holds WorldSystem3 (no scene of its own: it reuses WorldSystem1's). Constellation
 		// scaleFactor 10 (= 1 / 0.1) sizes a constellation so a map unit spans 10 world units as the main camera sees them.

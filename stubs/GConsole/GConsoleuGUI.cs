@@ -1,4 +1,5 @@
 // Stand-in for the GConsole asset's uGUI front end: an InputField, an output Text and suggestion slots.
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -42,7 +43,7 @@ public class GConsoleuGUI : MonoBehaviour
 		if (input == null)
 			return;
 		string line = input.text;
-		if (string.IsNullOrEmpty(line) || line.Trim().Length == 0)
+		if (string.IsNullOrWhiteSpace(line))
 			return;
 
 		string reply = GConsole.Eval(line);
@@ -62,15 +63,12 @@ public class GConsoleuGUI : MonoBehaviour
 		if (suggestions == null)
 			return;
 		string text = input != null ? input.text : null;
-		System.Collections.Generic.List<GConsoleItem> items = GConsole.GetSuggestionItems(text);
+		List<GConsoleItem> items = GConsole.GetSuggestionItems(text);
 		for (int i = 0; i < suggestions.Length; i++)
 		{
 			if (suggestions[i] == null)
 				continue;
-			if (i < items.Count)
-				suggestions[i].ShowSuggestion(items[i]);
-			else
-				suggestions[i].ShowSuggestion(null);
+			suggestions[i].ShowSuggestion(i < items.Count ? items[i] : null);
 		}
 	}
 

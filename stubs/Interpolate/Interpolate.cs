@@ -3,91 +3,27 @@ using System;
 
 public static class Interpolate
 {
+	// Linear is the default of an unset field.
 	public enum EaseType
 	{
 		Linear,
-		InQuad,
-		OutQuad,
-		InOutQuad,
-		InCubic,
-		OutCubic,
-		InOutCubic,
-		InQuart,
-		OutQuart,
-		InOutQuart,
-		InQuint,
-		OutQuint,
-		InOutQuint,
-		InSine,
-		OutSine,
 		InOutSine,
-		InExpo,
-		OutExpo,
-		InOutExpo,
-		InCirc,
-		OutCirc,
-		InOutCirc,
 	}
 
 	// Eased progress for t in 0..1 (t is clamped): 0 at 0, 1 at 1.
 	public static float Ease(EaseType type, float t)
 	{
 		t = Clamp01(t);
-		switch (type)
-		{
-			case EaseType.InQuad:
-				return t * t;
-			case EaseType.OutQuad:
-				return 1f - (1f - t) * (1f - t);
-			case EaseType.InOutQuad:
-				return t < 0.5f ? 2f * t * t : 1f - 2f * (1f - t) * (1f - t);
-			case EaseType.InCubic:
-				return t * t * t;
-			case EaseType.OutCubic:
-				return 1f - Pow(1f - t, 3);
-			case EaseType.InOutCubic:
-				return EaseInOutCubic(t);
-			case EaseType.InQuart:
-				return Pow(t, 4);
-			case EaseType.OutQuart:
-				return 1f - Pow(1f - t, 4);
-			case EaseType.InOutQuart:
-				return t < 0.5f ? 8f * Pow(t, 4) : 1f - 8f * Pow(1f - t, 4);
-			case EaseType.InQuint:
-				return Pow(t, 5);
-			case EaseType.OutQuint:
-				return 1f - Pow(1f - t, 5);
-			case EaseType.InOutQuint:
-				return t < 0.5f ? 16f * Pow(t, 5) : 1f - 16f * Pow(1f - t, 5);
-			case EaseType.InSine:
-				return 1f - (float)Math.Cos(t * Math.PI * 0.5);
-			case EaseType.OutSine:
-				return (float)Math.Sin(t * Math.PI * 0.5);
-			case EaseType.InOutSine:
-				return 0.5f * (1f - (float)Math.Cos(t * Math.PI));
-			case EaseType.InExpo:
-				return t <= 0f ? 0f : (float)Math.Pow(2, 10 * (t - 1));
-			case EaseType.OutExpo:
-				return t >= 1f ? 1f : 1f - (float)Math.Pow(2, -10 * t);
-			case EaseType.InOutExpo:
-				if (t <= 0f || t >= 1f)
-					return t;
-				return t < 0.5f ? 0.5f * (float)Math.Pow(2, 20 * t - 10) : 1f - 0.5f * (float)Math.Pow(2, -20 * t + 10);
-			case EaseType.InCirc:
-				return 1f - (float)Math.Sqrt(1 - t * t);
-			case EaseType.OutCirc:
-				return (float)Math.Sqrt(1 - (t - 1f) * (t - 1f));
-			case EaseType.InOutCirc:
-				return t < 0.5f ? 0.5f * (1f - (float)Math.Sqrt(1 - 4 * t * t)) : 0.5f * (1f + (float)Math.Sqrt(1 - (2 * t - 2) * (2 * t - 2)));
-			default:
-				return t;
-		}
+		if (type == EaseType.InOutSine)
+			return 0.5f * (1f - (float)Math.Cos(t * Math.PI));
+		return t;
 	}
 
 	public static float EaseInOutCubic(float t)
 	{
 		t = Clamp01(t);
-		return t < 0.5f ? 4f * t * t * t : 1f - 4f * Pow(1f - t, 3);
+		float u = 1f - t;
+		return t < 0.5f ? 4f * t * t * t : 1f - 4f * u * u * u;
 	}
 
 	// start + distance * f(elapsed / duration); the end value once elapsed reaches duration.
@@ -133,13 +69,5 @@ public static class Interpolate
 		if (float.IsNaN(t) || t < 0f)
 			return 0f;
 		return t > 1f ? 1f : t;
-	}
-
-	private static float Pow(float t, int n)
-	{
-		float r = 1f;
-		for (int i = 0; i < n; i++)
-			r *= t;
-		return r;
 	}
 }

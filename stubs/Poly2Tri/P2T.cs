@@ -5,8 +5,7 @@ namespace Poly2Tri
     {
         public static void Triangulate(Polygon p)
         {
-            TriangulationContext tcx = new TriangulationContext();
-            tcx.PrepareTriangulation(p);
+            p.ClearTriangles();
             p.AddTriangles(PolygonTriangulator.Triangulate(p));
         }
     }

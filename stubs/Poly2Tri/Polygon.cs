@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace Poly2Tri
 {
-    public class Polygon : Triangulatable
+    public class Polygon
     {
         private const double edgeEpsilon = 1e-6;
 
@@ -59,11 +59,6 @@ namespace Poly2Tri
             get { return triangles; }
         }
 
-        public TriangulationMode TriangulationMode
-        {
-            get { return TriangulationMode.Polygon; }
-        }
-
         // Box of the outline.
         public Bounds Bounds
         {
@@ -80,11 +75,6 @@ namespace Poly2Tri
             steinerPoints.Add(point);
         }
 
-        public void AddTriangle(DelaunayTriangle t)
-        {
-            triangles.Add(t);
-        }
-
         public void AddTriangles(IEnumerable<DelaunayTriangle> list)
         {
             triangles.AddRange(list);
@@ -93,15 +83,6 @@ namespace Poly2Tri
         public void ClearTriangles()
         {
             triangles.Clear();
-        }
-
-        public void Prepare(TriangulationContext tcx)
-        {
-            ClearTriangles();
-            tcx.Points.AddRange(points);
-            foreach (Polygon hole in holes)
-                tcx.Points.AddRange(hole.points);
-            tcx.Points.AddRange(steinerPoints);
         }
 
         // Strictly inside the outline and outside every hole; points on (or within a hair of) an

@@ -32,10 +32,5 @@ namespace Poly2Tri
             get { return (float)Y; }
             set { Y = value; }
         }
-
-        public override string ToString()
-        {
-            return "[" + X + "," + Y + "]";
-        }
     }
 }

@@ -13,10 +13,6 @@ namespace PrettyPoly
 		public int indexBegin;
 		public int indexEnd;
 
-		public PrettyPolyEdgePoint()
-		{
-		}
-
 		public PrettyPolyEdgePoint(Vector3 position, Vector3 normal, int indexBegin, int indexEnd)
 		{
 			this.position = position;

@@ -10,7 +10,6 @@ namespace RuntimeEditor
 	{
 		class Step
 		{
-			public string message;
 			public List<IUndo> targets;
 			public List<Hashtable> states;
 		}
@@ -43,7 +42,7 @@ namespace RuntimeEditor
 		{
 			if (applying)
 				return;
-			current.undo.Add(Record(targets.ToList(), message));
+			current.undo.Add(Record(targets.ToList()));
 			Drop(current.redo);
 		}
 
@@ -81,9 +80,9 @@ namespace RuntimeEditor
 			scopes.RemoveAt(scopes.Count - 1);
 		}
 
-		static Step Record(List<IUndo> targets, string message)
+		static Step Record(List<IUndo> targets)
 		{
-			return new Step { message = message, targets = targets, states = targets.Select(t => t.RecordState()).ToList() };
+			return new Step { targets = targets, states = targets.Select(t => t.RecordState()).ToList() };
 		}
 
 		// The targets' present states go to the other stack, then the stored ones are applied in order.
@@ -93,7 +92,7 @@ namespace RuntimeEditor
 				return;
 			Step step = from[from.Count - 1];
 			from.RemoveAt(from.Count - 1);
-			to.Add(Record(step.targets, step.message));
+			to.Add(Record(step.targets));
 			applying = true;
 			try
 			{
@@ -168,61 +167,45 @@ namespace RuntimeEditor
 		}
 	}
 
-	// A sub-object's deleted objects (already deactivated): their first state is active.
-	public class UndoSubObjectDelete : IUndo
+	// A sub-object's deleted objects (already deactivated).
+	public class UndoSubObjectDelete : UndoActive
 	{
 		readonly ed_SubObject subObject;
-		readonly List<GameObject> deleted;
 		readonly object values;
-		bool recorded;
 
 		public UndoSubObjectDelete(ed_SubObject subObject, IEnumerable<GameObject> deleted, object values)
+			: base(deleted)
 		{
 			this.subObject = subObject;
-			this.deleted = new List<GameObject>(deleted);
 			this.values = values;
+		}
+
+		public override void ApplyState(Hashtable state)
+		{
+			base.ApplyState(state);
+			subObject.OnUndoDeleteApply(objects, values);
+		}
+	}
+
+	// Objects' activity, the caller having already deactivated them: their first state is active.
+	public class UndoActive : IUndo
+	{
+		protected readonly List<GameObject> objects;
+		bool recorded;
+
+		public UndoActive(IEnumerable<GameObject> objects)
+		{
+			this.objects = new List<GameObject>(objects);
 		}
 
 		public Hashtable RecordState()
 		{
 			bool first = !recorded;
 			recorded = true;
-			return new Hashtable { { "active", deleted.Select(go => first || go.activeSelf).ToList() } };
+			return new Hashtable { { "active", objects.Select(go => first || go.activeSelf).ToList() } };
 		}
 
-		public void ApplyState(Hashtable state)
-		{
-			var active = (List<bool>)state["active"];
-			for (int i = 0; i < deleted.Count; i++)
-				deleted[i].SetActive(active[i]);
-			subObject.OnUndoDeleteApply(deleted, values);
-		}
-
-		public void OnExitScope()
-		{
-		}
-	}
-
-	// Objects' activity; with 'before' given, the first record is that (objects the caller already changed).
-	internal class UndoActive : IUndo
-	{
-		readonly List<GameObject> objects;
-		bool? before;
-
-		public UndoActive(IEnumerable<GameObject> objects, bool? before = null)
-		{
-			this.objects = new List<GameObject>(objects);
-			this.before = before;
-		}
-
-		public Hashtable RecordState()
-		{
-			bool? first = before;
-			before = null;
-			return new Hashtable { { "active", objects.Select(go => first ?? go.activeSelf).ToList() } };
-		}
-
-		public void ApplyState(Hashtable state)
+		public virtual void ApplyState(Hashtable state)
 		{
 			var active = (List<bool>)state["active"];
 			for (int i = 0; i < objects.Count; i++)

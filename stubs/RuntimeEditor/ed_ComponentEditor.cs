@@ -5,6 +5,5 @@ namespace RuntimeEditor
 {
 	public class ed_ComponentEditor : MonoBehaviour
 	{
-		public Component target;
 	}
 }

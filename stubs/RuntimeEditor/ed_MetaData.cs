@@ -1,4 +1,4 @@
-// Stand-in for the runtime level editor's base: an object's metadata (where it came from, its changed members).
+// Stand-in for the runtime level editor's base: an object's metadata (its id, its changed members).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -9,16 +9,11 @@ namespace RuntimeEditor
 	public class ed_MetaData
 	{
 		public string fileId;
-		public AssetType assetType = AssetType.Instance;
-		public string assetBundleName;
-		public string assetPath;
 		public ed_ComponentDiff componentDiff = new ed_ComponentDiff();
 
+		// Where the object came from is not kept: nothing reads it.
 		public void SetAssetBundleData(string bundleName, string assetPath)
 		{
-			assetType = AssetType.Bundle;
-			assetBundleName = bundleName;
-			this.assetPath = assetPath;
 		}
 	}
 

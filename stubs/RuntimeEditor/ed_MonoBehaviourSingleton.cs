@@ -12,10 +12,10 @@ namespace RuntimeEditor
 		{
 			get
 			{
-				if ((Object)s_Instance == null)
+				if (s_Instance == null)
 				{
 					s_Instance = FindObjectOfType<T>();
-					if ((Object)s_Instance == null)
+					if (s_Instance == null)
 						s_Instance = new GameObject(typeof(T).Name).AddComponent<T>();
 				}
 				return s_Instance;
@@ -25,9 +25,9 @@ namespace RuntimeEditor
 		// A second one in the scene removes itself.
 		protected virtual void Awake()
 		{
-			if ((Object)s_Instance == null)
+			if (s_Instance == null)
 				s_Instance = this as T;
-			else if ((Object)s_Instance != this)
+			else if (s_Instance != this)
 				Destroy(this);
 		}
 	}

@@ -40,7 +40,7 @@ namespace RuntimeEditor
 
 		public override void OnDeleteSelection(IEnumerable<GameObject> deleted)
 		{
-			Undo.RegisterStates(new IUndo[] { new UndoSelection(), new UndoActive(deleted, true) }, "Delete Selection");
+			Undo.RegisterStates(new IUndo[] { new UndoSelection(), new UndoActive(deleted) }, "Delete Selection");
 			ed_Selection.Clear();
 		}
 

@@ -81,7 +81,7 @@ namespace RuntimeEditor
 		}
 
 		// Listeners of destroyed objects are dropped.
-		static void Fire<T>(List<T> listeners, System.Action<T> call) where T : System.Delegate
+		internal static void Fire<T>(List<T> listeners, System.Action<T> call) where T : System.Delegate
 		{
 			foreach (T listener in listeners.ToArray())
 			{

@@ -59,14 +59,7 @@ namespace RuntimeEditor
 			if (editor != null)
 				editor.OnSelectionChange(added);
 
-			foreach (var listener in listeners.ToArray())
-			{
-				Object owner = listener.Target as Object;
-				if (!ReferenceEquals(owner, null) && owner == null)
-					listeners.Remove(listener);
-				else
-					listener(added);
-			}
+			ed_Scene.Fire(listeners, l => l(added));
 		}
 	}
 }

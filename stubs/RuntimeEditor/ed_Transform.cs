@@ -6,12 +6,8 @@ namespace RuntimeEditor
 	public class ed_Transform
 	{
 		public Vector3 position;
-		public Quaternion rotation = Quaternion.identity;
-		public Vector3 scale = Vector3.one;
-
-		public ed_Transform()
-		{
-		}
+		public Quaternion rotation;
+		public Vector3 scale;
 
 		public ed_Transform(Transform t)
 		{

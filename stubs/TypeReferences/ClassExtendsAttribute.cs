@@ -10,10 +10,7 @@ namespace TypeReferences
 	{
 		public ClassExtendsAttribute(Type baseType)
 		{
-			BaseType = baseType;
 		}
-
-		public Type BaseType { get; private set; }
 
 		public ClassGrouping Grouping { get; set; }
 	}

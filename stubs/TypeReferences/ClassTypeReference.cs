@@ -38,10 +38,5 @@ namespace TypeReferences
 				classRef = value != null ? value.AssemblyQualifiedName : null;
 			}
 		}
-
-		public override string ToString()
-		{
-			return Type != null ? Type.FullName : "(None)";
-		}
 	}
 }

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The camera and what the screen shows around the player (issue #19).
+	// The camera and what the screen shows around the player.
 	public class CameraTests
 	{
 		static Camera Cam { get { return GameManager.Instance.mainCamera; } }
@@ -51,34 +51,24 @@ namespace Game.Tests
 		{
 			Start.Boot();
 			Assert.Null(HostGame.FindActive("Lookout"));
-			Teleport(285f);
+			Start.Place(285f);
 			Start.Run("wait 2s");
 			Vector2 sky = HostGame.FindActive("Lookout").transform.position;
 			AssertView(18f, 110f);
 			Assert.InRange(((Vector2)Cam.transform.position - ((Vector2)Player.position + sky) * 0.5f).magnitude, 0f, 0.5f);
-			Teleport(90f);
+			Start.Place(90f);
 			Start.Run("wait 2s");
 			AssertView(15f, 100f);
 			Assert.InRange(((Vector2)(Cam.transform.position - Player.position)).magnitude, 0f, 0.5f);
 
 			Messenger.Broadcast("Death");
 			Vector3 rest = Cam.transform.position;
-			Teleport(60f);
+			Start.Place(60f);
 			Start.Run("wait 1s");
 			Assert.InRange((Cam.transform.position - rest).magnitude, 0f, 0.1f);
 			Messenger.Broadcast("Resurect");
 			Start.Run("wait 2s");
 			Assert.InRange(((Vector2)(Cam.transform.position - Player.position)).magnitude, 0f, 0.5f);
-		}
-
-		static void Teleport(float degrees)
-		{
-			float a = degrees * Mathf.Deg2Rad;
-			Vector2 at = new Vector2(Mathf.Cos(a), Mathf.Sin(a)) * 20.2f;
-			Player.parent = null;
-			Player.position = at;
-			Player.rotation = Quaternion.Euler(0f, 0f, degrees - 90f);
-			Player.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
 		}
 
 		[Fact]

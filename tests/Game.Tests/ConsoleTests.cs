@@ -7,18 +7,10 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The in-game console (issue #16): Escape toggles it, typed lines run the game's commands, suggestions follow the typing.
+	// The in-game console: Escape toggles it, typed lines run the game's commands, suggestions follow the typing.
 	public class ConsoleTests
 	{
 		static readonly List<string> log = new List<string>();
-
-		static string Boot()
-		{
-			log.Clear();
-			string saves = Path.Combine(Path.GetTempPath(), "game-tests-" + System.Guid.NewGuid().ToString("N"));
-			HostGame.Boot(saves, 1280, 720, log.Add);
-			return saves;
-		}
 
 		// Runs the line and returns what it logged.
 		static string Say(string line)
@@ -33,7 +25,8 @@ namespace Game.Tests
 		[Fact]
 		public void CommandsAnswerSetLoadResetAndQuit()
 		{
-			string saves = Boot();
+			log.Clear();
+			string saves = Start.Boot(null, log.Add);
 			Assert.False(Open);
 			Start.Run("key Escape", "typing ca");
 			Assert.True(Open);

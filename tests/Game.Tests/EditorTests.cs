@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The runtime level editor (issue #20) in the edit scene, driven by the host's input lines.
+	// The runtime level editor in the edit scene, driven by the host's input lines.
 	public class EditorTests
 	{
 		// Boots, loads the edit scene (build index 4) from the console and lets the editor start.
@@ -29,8 +29,7 @@ namespace Game.Tests
 		// Outline point k of the scene's Circle(20, 16) planet.
 		static Vector2 Point(int k)
 		{
-			float a = 2f * Mathf.PI * k / 16;
-			return new Vector2(20f * Mathf.Cos(a), 20f * Mathf.Sin(a));
+			return Build.Circle(20f, 16)[k];
 		}
 
 		static string At(Vector2 p)
@@ -43,7 +42,6 @@ namespace Game.Tests
 			PolygonCollider2D c = GameObject.Find("Planet").GetComponent<PolygonCollider2D>();
 			return Enumerable.Range(0, c.pathCount).SelectMany(i => c.GetPath(i)).Any(q => (q - p).magnitude < 0.05f);
 		}
-
 
 		// Selects the planet with a click and turns part editing on.
 		static void EditParts()

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Enemies and the buddy (issue #12) in WorldSystem2: patrols, sight, bites, shots, stuns and deaths.
+	// Enemies and the buddy in WorldSystem2: patrols, sight, bites, shots, stuns and deaths.
 	public class EnemiesTests
 	{
 		static void LoadEnemySystem()
@@ -21,20 +21,7 @@ namespace Game.Tests
 			return Object.FindObjectsOfType<EnemyControl>().FirstOrDefault(e => e.name == name);
 		}
 
-		static float Angle(Component c)
-		{
-			return Mathf.Repeat(Mathf.Atan2(c.transform.position.y, c.transform.position.x) * Mathf.Rad2Deg, 360f);
-		}
-
 		static int Bubbles { get { return int.Parse(UIManager.Instance.bubbles.text); } }
-
-		// Puts the player on the planet at an angle (the walks that would take it there depend on its run speed).
-		static void Place(float degrees)
-		{
-			Transform player = GameManager.Instance.player.transform;
-			player.position = new Vector2(Mathf.Cos(degrees * Mathf.Deg2Rad), Mathf.Sin(degrees * Mathf.Deg2Rad)) * 20.2f;
-			player.rotation = Quaternion.Euler(0f, 0f, degrees - 90f);
-		}
 
 		// Runs `seconds` in steps of 5 frames, calling `each` after every step; returns the enemy's states in order.
 		static List<EnemyControl.State> Watch(EnemyControl enemy, float seconds, System.Action each = null)
@@ -69,16 +56,16 @@ namespace Game.Tests
 			{
 				threadMin = Mathf.Min(threadMin, thread.distance);
 				threadMax = Mathf.Max(threadMax, thread.distance);
-				foreach (var a in angles) a.Value.Add(Angle(a.Key));
+				foreach (var a in angles) a.Value.Add(Scenes.Degrees(a.Key.transform.position));
 			};
 
-			Place(46f);
+			Start.Place(46f);
 			List<EnemyControl.State> hunt = Watch(slug, 8f, sample);
 			Assert.Equal(new[] { EnemyControl.State.Walk, EnemyControl.State.Detect, EnemyControl.State.Run, EnemyControl.State.Attack }, hunt.Take(4));
 			Assert.Equal(80, Bubbles);
 			Assert.Contains("Slug:Attack@", HostGame.Status());
 
-			Place(120f);
+			Start.Place(120f);
 			List<EnemyControl.State> search = Watch(slug, 9f, sample);
 			Assert.Equal(new[] { EnemyControl.State.Search, EnemyControl.State.Walk }, search.SkipWhile(s => s != EnemyControl.State.Search));
 
@@ -127,7 +114,7 @@ namespace Game.Tests
 		public void TheFixedChameleonsShotsHitThePlayer()
 		{
 			LoadEnemySystem();
-			Place(226f);
+			Start.Place(226f);
 			List<EnemyControl.State> states = Watch(Enemy("FixedChameleon"), 6f);
 			Assert.Equal(new[] { EnemyControl.State.Idle, EnemyControl.State.Attack, EnemyControl.State.Idle, EnemyControl.State.Attack }, states.Take(4));
 			Assert.InRange(Bubbles, 50, 90);
@@ -141,11 +128,11 @@ namespace Game.Tests
 		{
 			LoadEnemySystem();
 			EnemyControl plant = Enemy("PiranhaPlant");
-			Place(276f);
+			Start.Place(276f);
 			Start.Run("wait 1s");
 			Assert.Equal(EnemyControl.State.Attack, plant.state);
 			Assert.NotEqual(0f, plant.GetComponentInChildren<Animator>().GetFloat("attackDirX"));
-			Place(298f);
+			Start.Place(298f);
 			Assert.Contains(EnemyControl.State.Idle, Watch(plant, 2f));
 		}
 	}

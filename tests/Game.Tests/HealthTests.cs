@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Bubbles are health (issue #9): pickups, damage, death, lives and respawn in the home system.
+	// Bubbles are health: pickups, damage, death, lives and respawn in the home system.
 	public class HealthTests
 	{
 		static PlayerHealth Health { get { return GameManager.Instance.player.GetComponent<PlayerHealth>(); } }
@@ -69,8 +69,9 @@ namespace Game.Tests
 			AssertHud(100, 4);
 		}
 
+		// A death keeps the lost life when a save exists; dying with no life left opens game over.
 		[Fact]
-		public void DeathKeepsTheLostLifeWhenASaveExists()
+		public void DeathKeepsTheLostLifeWhenASaveExistsAndTheLastOneOpensGameOver()
 		{
 			Start.Boot();
 			GameManager.Instance.SavePlayer();
@@ -78,12 +79,7 @@ namespace Game.Tests
 			Assert.Equal(0, Health.health);
 			Start.Run("wait 0.5s");
 			AssertHud(100, 2);
-		}
-
-		[Fact]
-		public void DyingWithNoLifeLeftOpensGameOver()
-		{
-			Start.Boot();
+			Start.Run("wait 1s");
 			GameManager.Instance.life = 0;
 			Hit(100);
 			Start.Run("wait 1s");

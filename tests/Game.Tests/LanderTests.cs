@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The lander (issue #13): board, fly, land, leave.
+	// The lander: board, fly, land, leave.
 	public class LanderTests
 	{
 		static UITouchArea Area(UITouchArea.UIControl c)

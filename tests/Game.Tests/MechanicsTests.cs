@@ -6,18 +6,14 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Level mechanics (issue #14): pipes, switches, interactions, water, gravity zones, movers and a comet in the home system.
+	// Level mechanics: pipes, switches, interactions, water, gravity zones, movers and a comet in the home system.
 	public class MechanicsTests
 	{
 		static PlayerControl Player { get { return GameManager.Instance.player; } }
 
-		// Puts the player on the ground at an angle of the planet (radius 20 round the origin), as if it had walked there.
 		static void At(float degrees)
 		{
-			float a = degrees * Mathf.Deg2Rad;
-			Player.transform.position = new Vector3(Mathf.Cos(a), Mathf.Sin(a)) * 20.2f;
-			Player.transform.rotation = Quaternion.Euler(0f, 0f, degrees - 90f);
-			Player.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
+			Start.Place(degrees);
 			Start.Run("wait 0.5s");
 		}
 

@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using Host;
 using UnityEngine;
 using UnityEngine.Advertisements;
@@ -10,27 +8,16 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Panels, pause, rewarded ads, analytics and the intro cutscene (issue #18).
+	// Panels, pause, rewarded ads, analytics and the intro cutscene.
 	public class PanelsTests
 	{
 		static PlayerHealth Health { get { return GameManager.Instance.player.GetComponent<PlayerHealth>(); } }
 
-		static List<string> Boot(string saves = null)
-		{
-			var log = new List<string>();
-			HostGame.Boot(saves ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")), 1280, 720, log.Add);
-			return log;
-		}
-
-		static float Angle(Transform t)
-		{
-			return Mathf.Repeat(Mathf.Atan2(t.position.y, t.position.x) * Mathf.Rad2Deg, 360f);
-		}
-
 		[Fact]
 		public void PauseButtonPausesCloseResumesAndLowBubblesOfferARewardedVideo()
 		{
-			List<string> log = Boot();
+			var log = new List<string>();
+			Start.Boot(null, log.Add);
 			Start.Run("button PauseButton", "wait 1s");
 			Assert.Matches("^scene=WorldSystem1 paused .* panels=\\[InputPanel,PausePanel,MapPanel\\]", HostGame.Status());
 			Start.Run("button PauseClose", "wait 1s");
@@ -53,11 +40,10 @@ namespace Game.Tests
 		[Fact]
 		public void TheIntroPlaysOnItsTriggerOnceAndASavedStartSkipsIt()
 		{
-			string saves = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-			Boot(saves);
+			string saves = Start.Boot();
 			Transform player = GameManager.Instance.player.transform;
 			Start.Run("press left");
-			for (int i = 0; i < 600 && !(Angle(player) > 265f && Angle(player) < 271f); i++)
+			for (int i = 0; i < 600 && !(Scenes.Degrees(player.position) > 265f && Scenes.Degrees(player.position) < 271f); i++)
 				Start.Run("wait 1");
 			Start.Run("release left", "wait 20", "press jump");
 			for (int i = 0; i < 90 && !HostGame.Status().Contains(" intro=playing"); i++)
@@ -76,9 +62,9 @@ namespace Game.Tests
 			Assert.Equal(1f, Time.timeScale);
 
 			GameManager.Instance.SaveGame(true);
-			Boot(saves);
+			Start.Boot(saves);
 			Assert.Contains(" intro=done", HostGame.Status());
-			Assert.Equal(84f, Angle(GameManager.Instance.player.transform), 1f);
+			Assert.Equal(84f, Scenes.Degrees(GameManager.Instance.player.transform.position), 1f);
 			Assert.NotNull(HostGame.FindActive("Crater"));
 			Assert.Null(HostGame.FindActive("Kitten"));
 			Assert.Null(HostGame.FindActive("IntroTrigger"));
@@ -88,7 +74,7 @@ namespace Game.Tests
 		[Fact]
 		public void PanelsPauseOnceAndTheLastClosedResumes()
 		{
-			Boot();
+			Start.Boot();
 			UIManager ui = UIManager.Instance;
 			ui.OpenPanel("Tutorial");
 			ui.OpenPanel("BlockInput");
@@ -112,7 +98,7 @@ namespace Game.Tests
 		[Fact]
 		public void AdOutcomesReachTheirEvents()
 		{
-			Boot();
+			Start.Boot();
 			UIManager.Instance.adsPanel.Activate(true);
 			Start.Run("wait 1");
 			UnityAdsButton button = HostGame.FindActive("AdsButton").GetComponent<UnityAdsButton>();
@@ -153,7 +139,7 @@ namespace Game.Tests
 		[Fact]
 		public void VideoAdsArePacedByGameTimeAndQueries()
 		{
-			Boot();
+			Start.Boot();
 			AdsManager ads = AdsManager.Instance;
 			ads.showAdFrequency = 10f;
 			AdsManager.ResetAdTime(true);
@@ -175,7 +161,7 @@ namespace Game.Tests
 		[Fact]
 		public void ButtonGraphicsFollowPressAndTheToggleSwapsSprites()
 		{
-			Boot();
+			Start.Boot();
 			GameObject pause = HostGame.FindActive("PauseButton");
 			UIButton.UIButtonGraphic icon = pause.GetComponent<UIButton>().additionalGraphics[0];
 			Sprite normal = icon.targetGraphic.sprite;

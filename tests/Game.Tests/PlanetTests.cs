@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Planets (issue #11): the home planet's flowering and achievement, its star, plants, spawner and bomb crate,
+	// Planets: the home planet's flowering and achievement, its star, plants, spawner and bomb crate,
 	// and the outline booleans and triangulation PolygonWorld bakes a planet from.
 	public class PlanetTests
 	{

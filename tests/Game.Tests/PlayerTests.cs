@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The player (issue #8): runs round the home planet, jumps, flies the jetpack, swims in the water (42° to 15°).
+	// The player: runs round the home planet, jumps, flies the jetpack, swims in the water (42° to 15°).
 	public class PlayerTests
 	{
 		static PlayerControl P { get { return GameManager.Instance.player; } }

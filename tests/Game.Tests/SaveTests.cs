@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Saving and continuing the game (issue #17): Preload.sav and the scenes' own saves across runs.
+	// Saving and continuing the game: Preload.sav and the scenes' own saves across runs.
 	public class SaveTests
 	{
 		static int Health { get { return GameManager.Instance.player.GetComponent<PlayerHealth>().health; } }
@@ -113,7 +113,7 @@ namespace Game.Tests
 			File.WriteAllText(Path.Combine(folder, "WorldSystem1.sav"), "not a save");
 
 			var log = new List<string>();
-			HostGame.Boot(saves, 1280, 720, log.Add);
+			Start.Boot(saves, log.Add);
 			Assert.Equal(5, GameManager.Instance.life);
 			Assert.False(SaveManager.Instance.isLoadingObjectFromSave);
 			Assert.Contains("scene=WorldSystem1", HostGame.Status());

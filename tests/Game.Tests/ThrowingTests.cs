@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Throwing bubbles (issue #10): the player's Gun, the bubble projectile, capture, and the pools.
+	// Throwing bubbles: the player's Gun, the bubble projectile, capture, and the pools.
 	public class ThrowingTests
 	{
 		static PlayerControl Player { get { return GameManager.Instance.player; } }
@@ -15,14 +15,9 @@ namespace Game.Tests
 			return Object.FindObjectsOfType<Projectile>().Where(p => p.name == "BubbleProjectile(Clone)").ToArray();
 		}
 
-		static float Angle(Vector3 p)
-		{
-			return Mathf.Repeat(Mathf.Atan2(p.y, p.x) * Mathf.Rad2Deg, 360f);
-		}
-
 		static void RunRightUntil(float degrees)
 		{
-			for (int i = 0; i < 600 && !(Angle(Player.transform.position) <= degrees && Angle(Player.transform.position) > 300f); i++)
+			for (int i = 0; i < 600 && !(Scenes.Degrees(Player.transform.position) <= degrees && Scenes.Degrees(Player.transform.position) > 300f); i++)
 				Start.Run("wait 1");
 		}
 
@@ -43,11 +38,11 @@ namespace Game.Tests
 			RunRightUntil(351f);
 			// Before the block, wait for the caterpillar to walk off toward 322° so the hop does not land on it.
 			Start.Run("release right");
-			Within(8f, () => Angle(caterpillar.transform.position) < 328f);
+			Within(8f, () => Scenes.Degrees(caterpillar.transform.position) < 328f);
 			Start.Run("press right", "press jump", "wait 0.3s", "release jump");
 			RunRightUntil(342f);
 			Start.Run("release right", "wait 0.5s");
-			Within(8f, () => Mathf.DeltaAngle(Angle(caterpillar.transform.position), Angle(Player.transform.position)) < 10f);
+			Within(8f, () => Mathf.DeltaAngle(Scenes.Degrees(caterpillar.transform.position), Scenes.Degrees(Player.transform.position)) < 10f);
 			Start.Run("tap throw");
 			Assert.Equal("99", UIManager.Instance.bubbles.text);
 			Projectile bubble = Assert.Single(Thrown());
@@ -99,17 +94,12 @@ namespace Game.Tests
 				for (float degrees = 0f; degrees < 360f; degrees += 5f)
 				{
 					int path, point;
-					PhysicsHelper.GetNearestColliderPoint(ground, At(degrees, height), out path, out point);
-					Vector2 next = At(degrees - 4f, height);
+					PhysicsHelper.GetNearestColliderPoint(ground, Scenes.Surface(degrees, height), out path, out point);
+					Vector2 next = Scenes.Surface(degrees - 4f, height);
 					Vector2 found = PhysicsHelper.GetNearestColliderPointFromPath(ground, next, ref path, ref point);
 					Assert.Equal(0f, Vector2.Distance(found, PhysicsHelper.GetNearestColliderPoint(ground, next)), 2);
 				}
 		}
 
-		static Vector2 At(float degrees, float height)
-		{
-			float a = degrees * Mathf.Deg2Rad;
-			return new Vector2(Mathf.Cos(a), Mathf.Sin(a)) * (20f + height);
-		}
 	}
 }

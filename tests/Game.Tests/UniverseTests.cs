@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The universe (issue #15): world-system streaming, the universe map, teleport and map_unlock.
+	// The universe: world-system streaming, the universe map, teleport and map_unlock.
 	public class UniverseTests
 	{
 		static void Until(Func<bool> done, int frames)

@@ -37,7 +37,7 @@ namespace UnityEngine
 				return copy;
 			}
 			var list = new List<GameObject>();
-			Collect(srcRoot, list);
+			Engine.CollectTree(srcRoot, list);
 			Engine.suspend++;
 			try
 			{
@@ -94,15 +94,6 @@ namespace UnityEngine
 			}
 			Engine.FlushPending();
 			return map[original];
-		}
-
-		static void Collect(GameObject go, List<GameObject> into)
-		{
-			into.Add(go);
-			foreach (var child in go.m_Transform.m_Children)
-			{
-				Collect(child.go, into);
-			}
 		}
 
 		static object New(Type t)

@@ -18,7 +18,6 @@ namespace UnityEngine
 		internal static int nextId;
 		internal static int loadedLevel;
 		static bool anyLoaded;
-		internal static string loadedLevelName = "";
 		internal static readonly List<KeyValuePair<string, Action>> scenes = new List<KeyValuePair<string, Action>>();
 		static readonly List<AsyncOperation> loads = new List<AsyncOperation>();
 		static bool started;
@@ -43,24 +42,6 @@ namespace UnityEngine
 		public static void RegisterScene(string name, Action build)
 		{
 			scenes.Add(new KeyValuePair<string, Action>(name, build));
-		}
-
-		public static GameObject Prefab(string name, Action<GameObject> build)
-		{
-			prefabDepth++;
-			try
-			{
-				var go = new GameObject(name);
-				if (build != null)
-				{
-					build(go);
-				}
-				return go;
-			}
-			finally
-			{
-				prefabDepth--;
-			}
 		}
 
 		public static void MakePrefab(GameObject go)
@@ -290,7 +271,6 @@ namespace UnityEngine
 				notify = anyLoaded;
 				anyLoaded = true;
 				loadedLevel = level;
-				loadedLevelName = scenes[level].Key;
 			}
 			suspend++;
 			try
@@ -452,14 +432,12 @@ namespace UnityEngine
 			loads.Clear();
 			scenes.Clear();
 			suspend = 0;
-			prefabDepth = 0;
 			started = false;
 			fixedAcc = 0.0;
 			fixedStep = 0;
 			inEndOfFrame = false;
 			loadedLevel = 0;
 			anyLoaded = false;
-			loadedLevelName = "";
 			quitRequested = false;
 			nextId = 0;
 			Time.Reset();

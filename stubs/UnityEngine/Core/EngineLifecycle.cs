@@ -35,7 +35,6 @@ namespace UnityEngine
 		static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
 		static readonly List<KeyValuePair<Object, double>> destroyQueue = new List<KeyValuePair<Object, double>>();
 		internal static int suspend;
-		internal static int prefabDepth;
 
 		internal static IEnumerable<T> All<T>() where T : class
 		{
@@ -87,9 +86,8 @@ namespace UnityEngine
 
 		internal static void RegisterGameObject(GameObject go)
 		{
-			go.isAsset = prefabDepth > 0;
 			gameObjects.Add(go);
-			if (suspend > 0 && !go.isAsset)
+			if (suspend > 0)
 			{
 				go.pending = true;
 				pendingAwake.Add(go);
@@ -207,18 +205,14 @@ namespace UnityEngine
 			foreach (var c in go.comps.ToArray())
 			{
 				var b = c as Behaviour;
-				var mb = c as MonoBehaviour;
 				if (b != null && b.enableCalled)
 				{
-					b.enableCalled = false;
-					if (mb != null)
-					{
-						Call(mb, mb.msgs.OnDisable, null);
-					}
+					Disable(b);
 				}
+				var mb = c as MonoBehaviour;
 				if (mb != null)
 				{
-					StopCoroutines(mb, null, null);
+					StopCoroutines(mb, null);
 				}
 			}
 			foreach (var child in go.m_Transform.m_Children.ToArray())
@@ -236,25 +230,23 @@ namespace UnityEngine
 			{
 				return;
 			}
-			var mb = b as MonoBehaviour;
 			if (b.m_Enabled)
 			{
-				if (!b.enableCalled && b.go.LiveActive)
-				{
-					b.enableCalled = true;
-					if (mb != null)
-					{
-						Call(mb, mb.msgs.OnEnable, null);
-					}
-				}
+				ActivateComponent(b);
 			}
 			else if (b.enableCalled)
 			{
-				b.enableCalled = false;
-				if (mb != null)
-				{
-					Call(mb, mb.msgs.OnDisable, null);
-				}
+				Disable(b);
+			}
+		}
+
+		static void Disable(Behaviour b)
+		{
+			b.enableCalled = false;
+			var mb = b as MonoBehaviour;
+			if (mb != null)
+			{
+				Call(mb, mb.msgs.OnDisable, null);
 			}
 		}
 
@@ -305,7 +297,7 @@ namespace UnityEngine
 			}
 		}
 
-		static void CollectTree(GameObject go, List<GameObject> into)
+		internal static void CollectTree(GameObject go, List<GameObject> into)
 		{
 			into.Add(go);
 			foreach (var child in go.m_Transform.m_Children)
@@ -334,12 +326,7 @@ namespace UnityEngine
 					var mb = c as MonoBehaviour;
 					if (mb != null)
 					{
-						StopCoroutines(mb, null, null);
-						CancelInvokes(mb, null);
-						if (mb.awoken)
-						{
-							Call(mb, mb.msgs.OnDestroy, null);
-						}
+						SendDestroy(mb);
 					}
 				}
 			}
@@ -349,15 +336,7 @@ namespace UnityEngine
 				{
 					if (!c.destroyed)
 					{
-						try
-						{
-							c.OnEngineDestroy();
-						}
-						catch (Exception e)
-						{
-							LogCallbackException(e, c, "OnEngineDestroy");
-						}
-						c.destroyed = true;
+						EngineDestroy(c);
 					}
 				}
 				g.destroyed = true;
@@ -378,28 +357,35 @@ namespace UnityEngine
 				return;
 			}
 			var b = c as Behaviour;
-			var mb = c as MonoBehaviour;
 			if (b != null && b.enableCalled)
 			{
-				b.enableCalled = false;
-				if (mb != null)
-				{
-					Call(mb, mb.msgs.OnDisable, null);
-				}
+				Disable(b);
 			}
+			var mb = c as MonoBehaviour;
 			if (mb != null)
 			{
-				StopCoroutines(mb, null, null);
-				CancelInvokes(mb, null);
-				if (mb.awoken)
-				{
-					Call(mb, mb.msgs.OnDestroy, null);
-				}
+				SendDestroy(mb);
 			}
 			if (c.destroyed)
 			{
 				return;
 			}
+			EngineDestroy(c);
+			c.go.comps.Remove(c);
+		}
+
+		static void SendDestroy(MonoBehaviour mb)
+		{
+			StopCoroutines(mb, null);
+			CancelInvokes(mb, null);
+			if (mb.awoken)
+			{
+				Call(mb, mb.msgs.OnDestroy, null);
+			}
+		}
+
+		static void EngineDestroy(Component c)
+		{
 			try
 			{
 				c.OnEngineDestroy();
@@ -409,7 +395,6 @@ namespace UnityEngine
 				LogCallbackException(e, c, "OnEngineDestroy");
 			}
 			c.destroyed = true;
-			c.go.comps.Remove(c);
 		}
 
 		static void RunDestroys()
@@ -550,11 +535,11 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner, Coroutine which, IEnumerator routine)
+		internal static void StopCoroutines(MonoBehaviour owner, Coroutine which)
 		{
 			foreach (var co in coroutines)
 			{
-				if (!co.done && ReferenceEquals(co.owner, owner) && (which == null || co == which) && (routine == null || co.routine == routine))
+				if (!co.done && ReferenceEquals(co.owner, owner) && (which == null || co == which))
 				{
 					co.done = true;
 				}
@@ -607,18 +592,6 @@ namespace UnityEngine
 					e.cancelled = true;
 				}
 			}
-		}
-
-		internal static bool IsInvoking(MonoBehaviour owner, string name)
-		{
-			foreach (var e in invokes)
-			{
-				if (!e.cancelled && ReferenceEquals(e.owner, owner) && (name == null || e.name == name))
-				{
-					return true;
-				}
-			}
-			return false;
 		}
 
 		static void RunInvokes()

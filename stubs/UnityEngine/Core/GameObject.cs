@@ -16,20 +16,8 @@ namespace UnityEngine
 		[NonSerialized] internal bool pending;
 		[NonSerialized] internal bool destroying;
 
-		public GameObject() : this("New Game Object")
-		{
-		}
-
 		public GameObject(string name) : this(name, true)
 		{
-		}
-
-		public GameObject(string name, params Type[] components) : this(name, true)
-		{
-			foreach (var t in components)
-			{
-				AddComponent(t);
-			}
 		}
 
 		internal GameObject(string name, bool withTransform)
@@ -188,12 +176,9 @@ namespace UnityEngine
 			}
 			foreach (RequireComponent rc in componentType.GetCustomAttributes(typeof(RequireComponent), true))
 			{
-				foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+				if (GetComponent(rc.m_Type0) == null)
 				{
-					if (req != null && GetComponent(req) == null)
-					{
-						AddComponent(req);
-					}
+					AddComponent(rc.m_Type0);
 				}
 			}
 			var c = (Component)Activator.CreateInstance(componentType, true);
@@ -246,20 +231,6 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public Component[] GetComponents(Type type)
-		{
-			Check();
-			var list = new List<Component>();
-			foreach (var c in comps)
-			{
-				if (type.IsInstanceOfType(c))
-				{
-					list.Add(c);
-				}
-			}
-			return list.ToArray();
-		}
-
 		static void Collect(GameObject go, Type type, bool includeInactive, List<Component> into, bool first)
 		{
 			if (!includeInactive && !go.ChainActive)
@@ -295,21 +266,10 @@ namespace UnityEngine
 			return list;
 		}
 
-		public T GetComponentInChildren<T>()
-		{
-			return GetComponentInChildren<T>(false);
-		}
-
 		public T GetComponentInChildren<T>(bool includeInactive)
 		{
 			var list = InChildren(typeof(T), includeInactive, true);
 			return list.Count > 0 ? (T)(object)list[0] : default(T);
-		}
-
-		public Component GetComponentInChildren(Type type)
-		{
-			var list = InChildren(type, false, true);
-			return list.Count > 0 ? list[0] : null;
 		}
 
 		public T[] GetComponentsInChildren<T>()
@@ -326,11 +286,6 @@ namespace UnityEngine
 				result[i] = (T)(object)list[i];
 			}
 			return result;
-		}
-
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-		{
-			return InChildren(type, includeInactive, false).ToArray();
 		}
 
 		public Component GetComponentInParent(Type type)
@@ -392,24 +347,6 @@ namespace UnityEngine
 				}
 			}
 			return null;
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			return FindGameObjectWithTag(tag);
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			var list = new List<GameObject>();
-			foreach (var go in Engine.LiveGameObjects())
-			{
-				if (go.m_Tag == tag)
-				{
-					list.Add(go);
-				}
-			}
-			return list.ToArray();
 		}
 	}
 }

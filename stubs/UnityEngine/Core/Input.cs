@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Input (keys, mouse, scroll, touches fed by the host), KeyCode, Touch, TouchPhase.
+// Stand-in for the Unity engine: Input (keys, mouse and scroll fed by the host; no touches), KeyCode, Touch, TouchPhase.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -6,70 +6,29 @@ namespace UnityEngine
 	public enum TouchPhase
 	{
 		Began = 0,
-		Moved = 1,
-		Stationary = 2,
 		Ended = 3,
 		Canceled = 4
 	}
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
 	public enum KeyCode
 	{
-		None = 0,
-		Backspace = 8,
-		Tab = 9,
-		Clear = 12,
-		Return = 13,
-		Pause = 19,
 		Escape = 27,
-		Space = 32,
-		Quote = 39,
-		Comma = 44,
-		Minus = 45,
-		Period = 46,
-		Slash = 47,
-		Alpha0 = 48, Alpha1 = 49, Alpha2 = 50, Alpha3 = 51, Alpha4 = 52,
-		Alpha5 = 53, Alpha6 = 54, Alpha7 = 55, Alpha8 = 56, Alpha9 = 57,
-		Semicolon = 59,
-		Equals = 61,
-		LeftBracket = 91,
-		Backslash = 92,
-		RightBracket = 93,
-		BackQuote = 96,
-		A = 97, B = 98, C = 99, D = 100, E = 101, F = 102, G = 103, H = 104, I = 105, J = 106, K = 107, L = 108, M = 109,
-		N = 110, O = 111, P = 112, Q = 113, R = 114, S = 115, T = 116, U = 117, V = 118, W = 119, X = 120, Y = 121, Z = 122,
-		Delete = 127,
-		Keypad0 = 256, Keypad1 = 257, Keypad2 = 258, Keypad3 = 259, Keypad4 = 260,
-		Keypad5 = 261, Keypad6 = 262, Keypad7 = 263, Keypad8 = 264, Keypad9 = 265,
-		KeypadEnter = 271,
-		UpArrow = 273,
-		DownArrow = 274,
-		RightArrow = 275,
-		LeftArrow = 276,
-		Insert = 277,
-		Home = 278,
-		End = 279,
-		PageUp = 280,
-		PageDown = 281,
-		F1 = 282, F2 = 283, F3 = 284, F4 = 285, F5 = 286, F6 = 287, F7 = 288, F8 = 289, F9 = 290, F10 = 291, F11 = 292, F12 = 293,
+		P = 112,
+		W = 119,
+		Y = 121,
+		Z = 122,
 		RightShift = 303,
 		LeftShift = 304,
 		RightControl = 305,
 		LeftControl = 306,
-		RightAlt = 307,
-		LeftAlt = 308,
-		Mouse0 = 323,
-		Mouse1 = 324,
-		Mouse2 = 325
+		Mouse0 = 323
 	}
 
 	public static class Input
@@ -78,8 +37,7 @@ namespace UnityEngine
 		static readonly List<KeyValuePair<KeyCode, bool>> events = new List<KeyValuePair<KeyCode, bool>>();
 		static Vector3 mouse, nextMouse;
 		static float scroll, nextScroll;
-		static Touch[] current = new Touch[0];
-		static Touch[] next;
+		static readonly Touch[] current = new Touch[0];
 
 		public static void SetKey(KeyCode key, bool pressed)
 		{
@@ -98,11 +56,6 @@ namespace UnityEngine
 		public static void SetScroll(float delta)
 		{
 			nextScroll += delta;
-		}
-
-		public static void SetTouches(Touch[] touches)
-		{
-			next = touches == null ? new Touch[0] : (Touch[])touches.Clone();
 		}
 
 		internal static void BeginFrame()
@@ -124,26 +77,6 @@ namespace UnityEngine
 			mouse = nextMouse;
 			scroll = nextScroll;
 			nextScroll = 0f;
-			if (next != null)
-			{
-				current = next;
-				next = null;
-			}
-			else
-			{
-				var kept = new List<Touch>();
-				foreach (var t in current)
-				{
-					if (t.phase != TouchPhase.Ended && t.phase != TouchPhase.Canceled)
-					{
-						var s = t;
-						s.phase = TouchPhase.Stationary;
-						s.deltaPosition = Vector2.zero;
-						kept.Add(s);
-					}
-				}
-				current = kept.ToArray();
-			}
 		}
 
 		internal static void EndFrame()
@@ -161,8 +94,6 @@ namespace UnityEngine
 			events.Clear();
 			mouse = nextMouse = Vector3.zero;
 			scroll = nextScroll = 0f;
-			current = new Touch[0];
-			next = null;
 		}
 
 		public static bool GetKey(KeyCode key)
@@ -205,11 +136,6 @@ namespace UnityEngine
 			get { return new Vector2(0f, scroll); }
 		}
 
-		public static float GetAxis(string axisName)
-		{
-			return axisName == "Mouse ScrollWheel" ? scroll : 0f;
-		}
-
 		public static int touchCount
 		{
 			get { return current.Length; }
@@ -218,11 +144,6 @@ namespace UnityEngine
 		public static Touch GetTouch(int index)
 		{
 			return current[index];
-		}
-
-		public static Touch[] touches
-		{
-			get { return (Touch[])current.Clone(); }
 		}
 	}
 }

@@ -29,12 +29,6 @@ namespace UnityEngine
 			names[layer] = name ?? "";
 		}
 
-		public int value
-		{
-			get { return m_Mask; }
-			set { m_Mask = value; }
-		}
-
 		public static implicit operator int(LayerMask mask)
 		{
 			return mask.m_Mask;
@@ -45,11 +39,6 @@ namespace UnityEngine
 			LayerMask m;
 			m.m_Mask = intVal;
 			return m;
-		}
-
-		public static string LayerToName(int layer)
-		{
-			return layer >= 0 && layer < 32 ? names[layer] : "";
 		}
 
 		public static int NameToLayer(string layerName)

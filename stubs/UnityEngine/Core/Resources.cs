@@ -18,11 +18,6 @@ namespace UnityEngine
 			assets.Clear();
 		}
 
-		public static Object Load(string path)
-		{
-			return Load(path, typeof(Object));
-		}
-
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			Object a;

@@ -39,11 +39,6 @@ namespace UnityEngine
 			set { fdt = value; }
 		}
 
-		public static float fixedTime
-		{
-			get { return (float)ft; }
-		}
-
 		public static float unscaledTime
 		{
 			get { return (float)ut; }

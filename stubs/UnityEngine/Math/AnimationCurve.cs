@@ -39,43 +39,6 @@ namespace UnityEngine
 		}
 
 		public int length { get { return m_Keys.Length; } }
-		public Keyframe this[int index] { get { return m_Keys[index]; } }
-
-		public int AddKey(Keyframe key)
-		{
-			int i = 0;
-			while (i < m_Keys.Length && m_Keys[i].time < key.time)
-				i++;
-			if (i < m_Keys.Length && m_Keys[i].time == key.time)
-				return -1;
-			Keyframe[] k = new Keyframe[m_Keys.Length + 1];
-			Array.Copy(m_Keys, 0, k, 0, i);
-			k[i] = key;
-			Array.Copy(m_Keys, i, k, i + 1, m_Keys.Length - i);
-			m_Keys = k;
-			return i;
-		}
-
-		public int AddKey(float time, float value)
-		{
-			int i = AddKey(new Keyframe(time, value));
-			if (i > 0 && i < m_Keys.Length - 1)
-			{
-				float slope = (m_Keys[i + 1].value - m_Keys[i - 1].value) / (m_Keys[i + 1].time - m_Keys[i - 1].time);
-				m_Keys[i].inTangent = slope;
-				m_Keys[i].outTangent = slope;
-			}
-			return i;
-		}
-
-		public void RemoveKey(int index)
-		{
-			Keyframe[] k = new Keyframe[m_Keys.Length - 1];
-			Array.Copy(m_Keys, 0, k, 0, index);
-			Array.Copy(m_Keys, index + 1, k, index, m_Keys.Length - index - 1);
-			m_Keys = k;
-		}
-
 		public float Evaluate(float time)
 		{
 			int n = m_Keys.Length;
@@ -105,21 +68,12 @@ namespace UnityEngine
 			return (2f * t3 - 3f * t2 + 1f) * k0.value + (t3 - 2f * t2 + t) * m0 + (-2f * t3 + 3f * t2) * k1.value + (t3 - t2) * m1;
 		}
 
-		public static AnimationCurve Constant(float timeStart, float timeEnd, float value) { return Linear(timeStart, value, timeEnd, value); }
-
 		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
 		{
 			if (timeStart == timeEnd)
 				return new AnimationCurve(new Keyframe(timeStart, valueStart));
 			float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
 			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-		}
-
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			if (timeStart == timeEnd)
-				return new AnimationCurve(new Keyframe(timeStart, valueStart));
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
 		}
 	}
 }

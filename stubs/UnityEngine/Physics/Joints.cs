@@ -13,7 +13,6 @@ namespace UnityEngine
 	public abstract class Joint2D : Behaviour
 	{
 		public Rigidbody2D connectedBody;
-		public bool enableCollision;
 
 		internal Rigidbody2D Body
 		{
@@ -45,14 +44,13 @@ namespace UnityEngine
 
 	public abstract class AnchoredJoint2D : Joint2D
 	{
-		public Vector2 anchor;
 		public Vector2 connectedAnchor;
 		public bool autoConfigureConnectedAnchor = true;
 		[NonSerialized] bool configured;
 
 		internal Vector2 WorldAnchor
 		{
-			get { return transform.TransformPoint(anchor); }
+			get { return transform.position; }
 		}
 
 		internal Vector2 WorldConnectedAnchor
@@ -81,12 +79,12 @@ namespace UnityEngine
 		}
 
 		// Moves both ends so the anchor gets closer to the connected anchor by delta, split by inverse mass.
-		internal bool Correct(Rigidbody2D body, Vector2 delta, Vector2 velocityAxis, bool onlySeparating)
+		internal void Correct(Rigidbody2D body, Vector2 delta, Vector2 velocityAxis, bool onlySeparating)
 		{
 			float ia = InverseMass(body), ib = InverseMass(connectedBody), sum = ia + ib;
 			if (sum <= 0f)
 			{
-				return false;
+				return;
 			}
 			if (ia > 0f)
 			{
@@ -112,7 +110,6 @@ namespace UnityEngine
 					}
 				}
 			}
-			return true;
 		}
 	}
 
@@ -120,7 +117,6 @@ namespace UnityEngine
 	{
 		float m_Distance = 1f;
 		public bool autoConfigureDistance = true;
-		public bool maxDistanceOnly;
 
 		public DistanceJoint2D()
 		{
@@ -149,12 +145,12 @@ namespace UnityEngine
 		{
 			Vector2 d = WorldAnchor - WorldConnectedAnchor;
 			float len = d.magnitude;
-			if (len < 1e-6f || (maxDistanceOnly && len <= m_Distance))
+			if (len < 1e-6f)
 			{
 				return;
 			}
 			Vector2 n = d / len;
-			Correct(Body, n * (len - m_Distance), n, maxDistanceOnly);
+			Correct(Body, n * (len - m_Distance), n, false);
 		}
 	}
 

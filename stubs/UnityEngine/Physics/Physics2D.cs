@@ -52,11 +52,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static bool GetIgnoreLayerCollision(int layer1, int layer2)
-		{
-			return (layerCollisionMasks[layer1] & (1 << layer2)) == 0;
-		}
-
 		public static void IgnoreCollision(Collider2D collider1, Collider2D collider2, bool ignore = true)
 		{
 			if ((object)collider1 == null || (object)collider2 == null)
@@ -292,7 +287,7 @@ namespace UnityEngine
 			List<KeyValuePair<Rigidbody2D, Rigidbody2D>> jointed = new List<KeyValuePair<Rigidbody2D, Rigidbody2D>>();
 			foreach (Joint2D j in joints)
 			{
-				if (!j.enableCollision && j.connectedBody != null)
+				if (j.connectedBody != null)
 				{
 					jointed.Add(new KeyValuePair<Rigidbody2D, Rigidbody2D>(j.Body, j.connectedBody));
 				}
@@ -387,21 +382,19 @@ namespace UnityEngine
 		{
 			if (c.trigger)
 			{
-				Send(c.a, c.bodyA, "OnTriggerEnter2D".Replace("Enter", phase), c.b);
-				Send(c.b, c.bodyB, "OnTriggerEnter2D".Replace("Enter", phase), c.a);
+				Send(c.a, c.bodyA, "OnTrigger" + phase + "2D", c.b);
+				Send(c.b, c.bodyB, "OnTrigger" + phase + "2D", c.a);
 				return;
 			}
-			Send(c.a, c.bodyA, "OnCollisionEnter2D".Replace("Enter", phase), MakeCollision(c.a, c.b, c.bodyB, -c.normal, -c.relativeVelocity, c.point, withContacts));
-			Send(c.b, c.bodyB, "OnCollisionEnter2D".Replace("Enter", phase), MakeCollision(c.b, c.a, c.bodyA, c.normal, c.relativeVelocity, c.point, withContacts));
+			Send(c.a, c.bodyA, "OnCollision" + phase + "2D", MakeCollision(c.a, c.b, c.bodyB, -c.normal, -c.relativeVelocity, c.point, withContacts));
+			Send(c.b, c.bodyB, "OnCollision" + phase + "2D", MakeCollision(c.b, c.a, c.bodyA, c.normal, c.relativeVelocity, c.point, withContacts));
 		}
 
 		static Collision2D MakeCollision(Collider2D own, Collider2D other, Rigidbody2D otherBody, Vector2 normal, Vector2 relativeVelocity, Vector2 point, bool withContacts)
 		{
 			Collision2D col = new Collision2D();
 			col.m_Collider = other;
-			col.m_OtherCollider = own;
 			col.m_Rigidbody = otherBody != null ? otherBody : null;
-			col.m_OtherRigidbody = own != null ? own.attachedRigidbody : null;
 			col.m_RelativeVelocity = relativeVelocity;
 			if (withContacts)
 			{

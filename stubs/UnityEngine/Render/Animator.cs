@@ -5,7 +5,7 @@ using System.Text;
 
 namespace UnityEngine
 {
-	public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+	public enum AnimatorUpdateMode { Normal, UnscaledTime }
 
 	public class RuntimeAnimatorController : Object
 	{
@@ -20,38 +20,23 @@ namespace UnityEngine
 
 	public struct AnimatorStateInfo
 	{
-		int m_FullPath, m_Name, m_Tag;
-		float m_Length, m_NormalizedTime, m_Speed;
-		bool m_Loop;
+		int m_FullPath, m_Name;
+		float m_NormalizedTime;
 
-		internal AnimatorStateInfo(AnimatorState state, float normalizedTime, float speed)
+		internal AnimatorStateInfo(AnimatorState state, float normalizedTime)
 		{
 			m_FullPath = state.fullPathHash;
 			m_Name = state.shortNameHash;
-			m_Tag = state.tagHash;
-			m_Length = state.length;
 			m_NormalizedTime = normalizedTime;
-			m_Speed = speed;
-			m_Loop = state.loop;
 		}
 
 		public int fullPathHash { get { return m_FullPath; } }
-		public int shortNameHash { get { return m_Name; } }
-		public int tagHash { get { return m_Tag; } }
 		public float normalizedTime { get { return m_NormalizedTime; } }
-		public float length { get { return m_Length; } }
-		public float speed { get { return m_Speed; } }
-		public bool loop { get { return m_Loop; } }
 
 		public bool IsName(string name)
 		{
 			int h = Animator.StringToHash(name);
 			return m_FullPath != 0 && (h == m_FullPath || h == m_Name);
-		}
-
-		public bool IsTag(string tag)
-		{
-			return m_FullPath != 0 && Animator.StringToHash(tag) == m_Tag;
 		}
 	}
 
@@ -60,7 +45,6 @@ namespace UnityEngine
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 		public float speed { get; set; } = 1f;
 		public AnimatorUpdateMode updateMode { get; set; }
-		public bool applyRootMotion { get; set; }
 
 		[NonSerialized] Dictionary<string, float> m_Values = new Dictionary<string, float>();
 		[NonSerialized] HashSet<string> m_Triggers = new HashSet<string>();
@@ -73,22 +57,18 @@ namespace UnityEngine
 
 		public Vector3 deltaPosition { get { return Vector3.zero; } }
 		public Quaternion deltaRotation { get { return Quaternion.identity; } }
-		public bool isInitialized { get { EnsureState(); return m_State != null; } }
 
 		public void SetFloat(string name, float value) { m_Values[name] = value; }
 		public void SetInteger(string name, int value) { m_Values[name] = value; }
-		public void SetBool(string name, bool value) { m_Values[name] = value ? 1f : 0f; }
 		public float GetFloat(string name) { float v; return m_Values.TryGetValue(name, out v) ? v : 0f; }
 		public int GetInteger(string name) { return (int)GetFloat(name); }
-		public bool GetBool(string name) { return GetFloat(name) != 0f; }
 		public void SetTrigger(string name) { m_Triggers.Add(name); }
-		public void ResetTrigger(string name) { m_Triggers.Remove(name); }
 		public bool IsInTransition(int layerIndex) { return false; }
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
 			EnsureState();
-			return m_State == null ? default(AnimatorStateInfo) : Info();
+			return m_State == null ? default(AnimatorStateInfo) : new AnimatorStateInfo(m_State, m_Time);
 		}
 
 		public void SetTime(double time)
@@ -141,11 +121,6 @@ namespace UnityEngine
 			AudioSource.UpdateAll(unscaledDt);
 		}
 
-		AnimatorStateInfo Info()
-		{
-			return new AnimatorStateInfo(m_State, m_Time, speed * m_State.speed);
-		}
-
 		void EnsureState()
 		{
 			AnimatorController c = runtimeAnimatorController as AnimatorController;
@@ -160,21 +135,16 @@ namespace UnityEngine
 
 		void Enter(AnimatorState next)
 		{
-			if (m_State != null)
-				foreach (StateMachineBehaviour b in m_State.behaviours.ToArray())
-					b.OnStateExit(this, Info(), 0);
 			m_State = next;
 			m_Time = 0f;
 			m_Fresh = true;
-			foreach (StateMachineBehaviour b in next.behaviours.ToArray())
-				b.OnStateEnter(this, Info(), 0);
 		}
 
 		bool Holds(AnimatorTransition t)
 		{
 			if (t.from != null && t.from != m_State.name)
 				return false;
-			if (t.from == null && t.to == m_State.name && !t.canTransitionToSelf)
+			if (t.from == null && t.to == m_State.name)
 				return false;
 			foreach (KeyValuePair<string, float> c in t.conditions)
 				if (GetFloat(c.Key) != c.Value)
@@ -200,20 +170,10 @@ namespace UnityEngine
 			AnimatorState state = m_State;
 			float prev = m_Time;
 			if (state.length > 0f)
-				m_Time += dt * speed * state.speed / state.length;
+				m_Time += dt * speed / state.length;
 			FireEvents(state, prev, m_Time, m_Fresh);
 			m_Fresh = false;
-			if (m_State == state && !state.loop && state.next != null && m_Time >= 1f)
-			{
-				AnimatorState next = m_Controller.FindState(state.next);
-				if (next != null)
-					Enter(next);
-			}
-			if (m_State == null)
-				return;
-			foreach (StateMachineBehaviour b in m_State.behaviours.ToArray())
-				b.OnStateUpdate(this, Info(), 0);
-			if (this != null)
+			if (m_State != null && this != null)
 				Engine.Send(gameObject, "OnAnimatorMove", null);
 		}
 

@@ -1,11 +1,9 @@
 // Stand-in for the Unity engine: a plain animator controller description the host gives each Animator (stand-in only).
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	// States are entered through transitions (from any state unless `from` is set), checked in order each update;
-	// a non-looping state with `next` goes there once its normalizedTime reaches 1.
+	// States are entered through transitions (from any state unless `from` is set), checked in order each update.
 	public class AnimatorController : RuntimeAnimatorController
 	{
 		public List<AnimatorState> states = new List<AnimatorState>();
@@ -40,22 +38,13 @@ namespace UnityEngine
 	public class AnimatorState
 	{
 		public string name;
-		public string tag;
 		public float length = 1f;
-		public float speed = 1f;
 		public bool loop = true;
-		public string next;
 		public List<AnimatorStateEvent> events = new List<AnimatorStateEvent>();
-		public List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
 		internal AnimatorController controller;
 
 		internal int fullPathHash { get { return Animator.StringToHash("Base Layer." + name); } }
 		internal int shortNameHash { get { return Animator.StringToHash(name); } }
-		internal int tagHash { get { return Animator.StringToHash(tag ?? ""); } }
-
-		public AnimatorState Tag(string value) { tag = value; return this; }
-		public AnimatorState Then(string state) { next = state; return this; }
-		public AnimatorState Behaviour(StateMachineBehaviour b) { behaviours.Add(b); return this; }
 
 		public AnimatorState Event(float normalizedTime, string functionName, object parameter = null)
 		{
@@ -68,12 +57,6 @@ namespace UnityEngine
 			controller.AddTransition(name).When(parameter, value);
 			return this;
 		}
-
-		public AnimatorState EnterOnTrigger(string trigger)
-		{
-			controller.AddTransition(name).OnTrigger(trigger);
-			return this;
-		}
 	}
 
 	public class AnimatorTransition
@@ -82,12 +65,9 @@ namespace UnityEngine
 		public string to;
 		public Dictionary<string, float> conditions = new Dictionary<string, float>();
 		public string trigger;
-		public bool canTransitionToSelf;
 
 		public AnimatorTransition When(string parameter, float value) { conditions[parameter] = value; return this; }
-		public AnimatorTransition When(string parameter, bool value) { conditions[parameter] = value ? 1f : 0f; return this; }
 		public AnimatorTransition OnTrigger(string name) { trigger = name; return this; }
-		public AnimatorTransition ToSelf(bool allowed = true) { canTransitionToSelf = allowed; return this; }
 	}
 
 	public class AnimatorStateEvent

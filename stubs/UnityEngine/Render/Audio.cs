@@ -1,13 +1,11 @@
 // Stand-in for the Unity engine: AudioSource and AudioClip (playback state only; there is no sound device).
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	public sealed class AudioClip : Object
 	{
 		public int samples { get; private set; }
-		public int channels { get; private set; } = 1;
 		public int frequency { get; private set; } = 44100;
 		public float length { get { return frequency > 0 ? (float)samples / frequency : 0f; } }
 
@@ -20,7 +18,6 @@ namespace UnityEngine
 			AudioClip c = new AudioClip();
 			c.name = name;
 			c.samples = lengthSamples;
-			c.channels = channels;
 			c.frequency = frequency;
 			return c;
 		}
@@ -30,37 +27,21 @@ namespace UnityEngine
 	{
 		public AudioClip clip { get; set; }
 		public bool loop { get; set; }
-		public bool mute { get; set; }
 		public float volume { get; set; } = 1f;
-		public float pitch { get; set; } = 1f;
-		[NonSerialized] bool m_Playing, m_Paused;
-		[NonSerialized] float m_Time, m_OneShot;
+		[NonSerialized] bool m_Playing;
+		[NonSerialized] float m_Time;
 
-		public float time { get { return m_Time; } set { m_Time = value; } }
-		public bool isPlaying { get { return (m_Playing && !m_Paused) || m_OneShot > 0f; } }
+		public bool isPlaying { get { return m_Playing; } }
 
 		public void Play()
 		{
 			m_Playing = clip != null;
-			m_Paused = false;
 			m_Time = 0f;
 		}
 
-		public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
+		public void Stop() { m_Playing = false; m_Time = 0f; }
 
-		public void PlayOneShot(AudioClip clip, float volumeScale)
-		{
-			if (clip != null)
-				m_OneShot = Math.Max(m_OneShot, clip.length);
-		}
-
-		public void Stop() { m_Playing = m_Paused = false; m_Time = 0f; m_OneShot = 0f; }
-		public void Pause() { m_Paused = m_Playing; }
-		public void UnPause() { m_Paused = false; }
-
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { PlayClipAtPoint(clip, position, 1f); }
-
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
+		public static void PlayClipAtPoint(AudioClip clip, Vector3 position)
 		{
 			if (clip == null)
 				return;
@@ -68,7 +49,6 @@ namespace UnityEngine
 			go.transform.position = position;
 			AudioSource source = go.AddComponent<AudioSource>();
 			source.clip = clip;
-			source.volume = volume;
 			source.Play();
 			Object.Destroy(go, clip.length * (Time.timeScale < 0.01f ? 0.01f : Time.timeScale));
 		}
@@ -77,12 +57,9 @@ namespace UnityEngine
 		{
 			foreach (AudioSource s in Engine.All<AudioSource>())
 			{
-				float step = unscaledDt * Math.Abs(s.pitch);
-				if (s.m_OneShot > 0f)
-					s.m_OneShot -= step;
-				if (!s.m_Playing || s.m_Paused || s.clip == null)
+				if (!s.m_Playing || s.clip == null)
 					continue;
-				s.m_Time += step;
+				s.m_Time += unscaledDt;
 				float length = s.clip.length;
 				if (s.m_Time >= length)
 				{

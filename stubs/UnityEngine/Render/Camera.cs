@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine: Camera (perspective and orthographic projection maths; nothing is drawn).
-using System;
+// Stand-in for the Unity engine: Camera (perspective projection maths; nothing is drawn).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -7,16 +6,11 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public float fieldOfView { get; set; } = 60f;
-		public bool orthographic { get; set; }
-		public float orthographicSize { get; set; } = 5f;
 		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
-		float m_Aspect = -1f;
 
 		public float aspect
 		{
-			get { return m_Aspect > 0f ? m_Aspect : (Screen.height > 0 ? (float)Screen.width / Screen.height : 1f); }
-			set { m_Aspect = value; }
+			get { return Screen.height > 0 ? (float)Screen.width / Screen.height : 1f; }
 		}
 
 		public static Camera main
@@ -46,7 +40,7 @@ namespace UnityEngine
 
 		float HalfHeight(float distance)
 		{
-			return orthographic ? orthographicSize : Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * distance;
+			return Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * distance;
 		}
 
 		public Vector3 WorldToViewportPoint(Vector3 position)

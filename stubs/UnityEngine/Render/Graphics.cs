@@ -1,6 +1,4 @@
 // Stand-in for the Unity engine: Graphics, Gizmos, GUI, GUIText, Light, LightType and RenderSettings (values held; nothing is drawn).
-using System;
-
 namespace UnityEngine
 {
 	public static class Graphics
@@ -13,15 +11,9 @@ namespace UnityEngine
 	public static class Gizmos
 	{
 		public static Color color { get; set; } = Color.white;
-		public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
 
 		public static void DrawLine(Vector3 from, Vector3 to) { }
-		public static void DrawRay(Vector3 from, Vector3 direction) { }
-		public static void DrawSphere(Vector3 center, float radius) { }
 		public static void DrawWireSphere(Vector3 center, float radius) { }
-		public static void DrawCube(Vector3 center, Vector3 size) { }
-		public static void DrawWireCube(Vector3 center, Vector3 size) { }
-		public static void DrawIcon(Vector3 center, string name, bool allowScaling = true) { }
 	}
 
 	public static class GUI
@@ -36,10 +28,9 @@ namespace UnityEngine
 	public sealed class GUIText : Behaviour
 	{
 		public string text { get; set; } = "";
-		public Color color { get; set; } = Color.white;
 	}
 
-	public enum LightType { Spot = 0, Directional = 1, Point = 2, Area = 3 }
+	public enum LightType { Directional = 1, Point = 2 }
 
 	public sealed class Light : Behaviour
 	{

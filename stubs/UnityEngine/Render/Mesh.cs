@@ -1,20 +1,16 @@
-// Stand-in for the Unity engine: Mesh (vertex data held in arrays), MeshTopology and MeshFilter.
+// Stand-in for the Unity engine: Mesh (vertex data held in arrays) and MeshFilter.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum MeshTopology { Triangles = 0, Quads = 2, Lines = 3, LineStrip = 4, Points = 5 }
-
 	public sealed class Mesh : Object
 	{
 		Vector3[] m_Vertices = new Vector3[0];
 		Vector3[] m_Normals = new Vector3[0];
 		Color[] m_Colors = new Color[0];
 		Vector2[] m_UV = new Vector2[0];
-		Vector2[] m_UV2 = new Vector2[0];
 		List<int[]> m_SubMeshes = new List<int[]> { new int[0] };
-		Bounds m_Bounds;
 
 		public Mesh()
 		{
@@ -27,9 +23,7 @@ namespace UnityEngine
 			m.m_Normals = m_Normals;
 			m.m_Colors = m_Colors;
 			m.m_UV = m_UV;
-			m.m_UV2 = m_UV2;
 			m.m_SubMeshes = new List<int[]>(m_SubMeshes);
-			m.m_Bounds = m_Bounds;
 			return m;
 		}
 
@@ -39,9 +33,6 @@ namespace UnityEngine
 		public Vector3[] normals { get { return Copy(m_Normals); } set { m_Normals = Copy(value); } }
 		public Color[] colors { get { return Copy(m_Colors); } set { m_Colors = Copy(value); } }
 		public Vector2[] uv { get { return Copy(m_UV); } set { m_UV = Copy(value); } }
-		public Vector2[] uv2 { get { return Copy(m_UV2); } set { m_UV2 = Copy(value); } }
-		public int vertexCount { get { return m_Vertices.Length; } }
-		public Bounds bounds { get { return m_Bounds; } set { m_Bounds = value; } }
 
 		public Color32[] colors32
 		{
@@ -70,11 +61,7 @@ namespace UnityEngine
 					all.AddRange(s);
 				return all.ToArray();
 			}
-			set
-			{
-				m_SubMeshes = new List<int[]> { Copy(value) };
-				RecalculateBounds();
-			}
+			set { m_SubMeshes = new List<int[]> { Copy(value) }; }
 		}
 
 		public int subMeshCount
@@ -99,39 +86,21 @@ namespace UnityEngine
 			return Copy(m_SubMeshes[submesh]);
 		}
 
-		public void SetTriangles(int[] triangles, int submesh, bool calculateBounds = true)
+		public void SetTriangles(List<int> triangles, int submesh)
 		{
 			if (submesh < 0 || submesh >= m_SubMeshes.Count)
 			{
 				Debug.LogError("Failed setting triangles. Submesh index is out of bounds.");
 				return;
 			}
-			m_SubMeshes[submesh] = Copy(triangles);
-			if (calculateBounds)
-				RecalculateBounds();
-		}
-
-		public void SetTriangles(List<int> triangles, int submesh, bool calculateBounds = true)
-		{
-			SetTriangles(triangles.ToArray(), submesh, calculateBounds);
-		}
-
-		public void SetIndices(int[] indices, MeshTopology topology, int submesh)
-		{
-			SetTriangles(indices, submesh);
+			m_SubMeshes[submesh] = triangles.ToArray();
 		}
 
 		public void SetVertices(List<Vector3> inVertices) { m_Vertices = inVertices.ToArray(); }
 		public void SetNormals(List<Vector3> inNormals) { m_Normals = inNormals.ToArray(); }
 		public void SetColors(List<Color> inColors) { m_Colors = inColors.ToArray(); }
 
-		public void SetUVs(int channel, List<Vector2> uvs)
-		{
-			if (channel == 0)
-				m_UV = uvs.ToArray();
-			else if (channel == 1)
-				m_UV2 = uvs.ToArray();
-		}
+		public void SetUVs(int channel, List<Vector2> uvs) { m_UV = uvs.ToArray(); }
 
 		public void Clear()
 		{
@@ -144,22 +113,11 @@ namespace UnityEngine
 			m_Normals = new Vector3[0];
 			m_Colors = new Color[0];
 			m_UV = new Vector2[0];
-			m_UV2 = new Vector2[0];
 			m_SubMeshes = new List<int[]> { new int[0] };
-			m_Bounds = default(Bounds);
 		}
 
 		public void RecalculateBounds()
 		{
-			if (m_Vertices.Length == 0)
-			{
-				m_Bounds = default(Bounds);
-				return;
-			}
-			Bounds b = new Bounds(m_Vertices[0], Vector3.zero);
-			for (int i = 1; i < m_Vertices.Length; i++)
-				b.Encapsulate(m_Vertices[i]);
-			m_Bounds = b;
 		}
 
 		public void RecalculateNormals()
@@ -179,10 +137,6 @@ namespace UnityEngine
 			for (int i = 0; i < n.Length; i++)
 				n[i] = n[i].normalized;
 			m_Normals = n;
-		}
-
-		public void MarkDynamic()
-		{
 		}
 	}
 

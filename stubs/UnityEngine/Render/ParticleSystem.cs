@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: ParticleSystem and its Particle (Emit and the emission rate add particles that age each frame; nothing is drawn).
+// Stand-in for the Unity engine: ParticleSystem and its Particle (always playing: Emit and the emission rate add particles
+// that age each frame; nothing is drawn).
 using System;
 using System.Collections.Generic;
 
@@ -12,50 +13,25 @@ namespace UnityEngine
 			public Vector3 velocity { get; set; }
 			public float remainingLifetime { get; set; }
 			public float startLifetime { get; set; }
-			public float startSize { get; set; }
-			public Color32 startColor { get; set; }
 
 			[Obsolete("Please use Particle.remainingLifetime instead.")]
 			public float lifetime { get { return remainingLifetime; } set { remainingLifetime = value; } }
 		}
 
-		enum State { Stopped, Playing, Paused }
-
-		public bool playOnAwake { get; set; } = true;
 		public int maxParticles { get; set; } = 1000;
 		public float startLifetime { get; set; } = 5f;
 		public float startSpeed { get; set; } = 5f;
-		public float startSize { get; set; } = 1f;
-		public Color startColor { get; set; } = Color.white;
 		public float emissionRate { get; set; } = 10f;
 		bool m_Emission = true;
 		[NonSerialized] float m_EmitDue;
 		[NonSerialized] List<Particle> m_Particles = new List<Particle>();
-		[NonSerialized] State m_State;
-		[NonSerialized] bool m_Awake;
 
 		[Obsolete("enableEmission property is deprecated. Use emission.enabled instead.")]
 		public bool enableEmission { get { return m_Emission; } set { m_Emission = value; } }
 
-		public bool isPlaying { get { return Wake() == State.Playing; } }
-		public bool isStopped { get { return Wake() == State.Stopped; } }
-		public bool isPaused { get { return Wake() == State.Paused; } }
-		public int particleCount { get { return m_Particles.Count; } }
+		public bool isStopped { get { return false; } }
 
-		State Wake()
-		{
-			if (!m_Awake)
-			{
-				m_Awake = true;
-				if (playOnAwake)
-					m_State = State.Playing;
-			}
-			return m_State;
-		}
-
-		public void Play() { Wake(); m_State = State.Playing; }
-		public void Stop() { Wake(); m_State = State.Stopped; }
-		public void Pause() { Wake(); m_State = State.Paused; }
+		public void Play() { }
 		public void Clear() { m_Particles.Clear(); }
 
 		public void Emit(int count)
@@ -63,7 +39,7 @@ namespace UnityEngine
 			Vector3 at = transform.position;
 			Vector3 velocity = transform.forward * startSpeed;
 			for (int i = 0; i < count && m_Particles.Count < maxParticles; i++)
-				m_Particles.Add(new Particle { position = at, velocity = velocity, remainingLifetime = startLifetime, startLifetime = startLifetime, startSize = startSize, startColor = startColor });
+				m_Particles.Add(new Particle { position = at, velocity = velocity, remainingLifetime = startLifetime, startLifetime = startLifetime });
 		}
 
 		public int GetParticles(Particle[] particles)
@@ -83,13 +59,14 @@ namespace UnityEngine
 
 		internal static void UpdateAll(float dt)
 		{
+			if (dt <= 0f)
+				return;
 			foreach (ParticleSystem p in new List<ParticleSystem>(Engine.All<ParticleSystem>()))
-				if (p.Wake() != State.Paused && dt > 0f)
-				{
-					p.Age(dt);
-					if (p.m_State == State.Playing && p.m_Emission)
-						p.EmitOverTime(dt);
-				}
+			{
+				p.Age(dt);
+				if (p.m_Emission)
+					p.EmitOverTime(dt);
+			}
 		}
 
 		void EmitOverTime(float dt)

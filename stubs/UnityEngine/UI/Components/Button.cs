@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Button (onClick on a left click while active and interactable).
+// Stand-in for the Unity engine: Button (onClick on a click while active and interactable).
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -14,18 +14,11 @@ namespace UnityEngine.UI
 
 		public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
 
-		void Press()
+		public virtual void OnPointerClick(PointerEventData eventData)
 		{
 			if (!IsActive() || !IsInteractable())
 				return;
 			m_OnClick.Invoke();
-		}
-
-		public virtual void OnPointerClick(PointerEventData eventData)
-		{
-			if (eventData.button != PointerEventData.InputButton.Left)
-				return;
-			Press();
 		}
 	}
 }

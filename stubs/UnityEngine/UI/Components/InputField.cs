@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: InputField (text, focus, onValueChanged, onEndEdit); keys come from UIInput.Type/Submit.
+// Stand-in for the Unity engine: InputField (text, focus, onEndEdit); keys come from UIInput.Type/Submit.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -10,13 +10,9 @@ namespace UnityEngine.UI
 		[Serializable]
 		public class SubmitEvent : UnityEvent<string> { }
 
-		[Serializable]
-		public class OnChangeEvent : UnityEvent<string> { }
-
 		[SerializeField] protected Text m_TextComponent;
 		[SerializeField] protected string m_Text = "";
 		[SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
-		[SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
 		[NonSerialized] bool m_AllowInput;
 		[NonSerialized] bool m_SelectAll;
 		[NonSerialized] int m_CaretPosition;
@@ -26,7 +22,6 @@ namespace UnityEngine.UI
 
 		public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; UpdateLabel(); } }
 		public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
-		public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 		public bool isFocused { get { return m_AllowInput; } }
 
 		public string text
@@ -42,20 +37,7 @@ namespace UnityEngine.UI
 				if (m_CaretPosition > m_Text.Length)
 					m_CaretPosition = m_Text.Length;
 				UpdateLabel();
-				m_OnValueChanged.Invoke(m_Text);
 			}
-		}
-
-		public int caretPosition
-		{
-			get { return m_CaretPosition; }
-			set { m_CaretPosition = Mathf.Clamp(value, 0, m_Text.Length); m_SelectAll = false; }
-		}
-
-		public void MoveTextEnd(bool shift)
-		{
-			m_CaretPosition = m_Text.Length;
-			m_SelectAll = false;
 		}
 
 		// Focuses at once (Unity waits for the next frame); all the text is selected, as with Unity's onFocusSelectAll.
@@ -127,8 +109,6 @@ namespace UnityEngine.UI
 
 		public virtual void OnPointerClick(PointerEventData eventData)
 		{
-			if (eventData.button != PointerEventData.InputButton.Left)
-				return;
 			ActivateInputField();
 		}
 	}

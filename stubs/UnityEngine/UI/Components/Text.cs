@@ -1,14 +1,12 @@
-// Stand-in for the Unity engine: Text (the string, font and size; nothing is laid out or drawn).
+// Stand-in for the Unity engine: Text (the string and font; nothing is laid out or drawn).
 namespace UnityEngine.UI
 {
 	public class Text : MaskableGraphic
 	{
 		[SerializeField] protected string m_Text = "";
 		[SerializeField] Font m_Font;
-		[SerializeField] int m_FontSize = 14;
 
 		public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
 		public Font font { get { return m_Font; } set { m_Font = value; } }
-		public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
 	}
 }

@@ -8,7 +8,6 @@ namespace UnityEngine.EventSystems
 	{
 		static readonly List<EventSystem> s_EventSystems = new List<EventSystem>();
 
-		[SerializeField] int m_DragThreshold = 10;
 		[NonSerialized] GameObject m_CurrentSelected;
 		[NonSerialized] bool m_SelectionGuard;
 
@@ -19,18 +18,8 @@ namespace UnityEngine.EventSystems
 				s_EventSystems.RemoveAll(s => s == null);
 				return s_EventSystems.Count > 0 ? s_EventSystems[0] : null;
 			}
-			set
-			{
-				int index = s_EventSystems.IndexOf(value);
-				if (index >= 0)
-				{
-					s_EventSystems.RemoveAt(index);
-					s_EventSystems.Insert(0, value);
-				}
-			}
 		}
 
-		public int pixelDragThreshold { get { return m_DragThreshold; } set { m_DragThreshold = value; } }
 		public GameObject currentSelectedGameObject { get { return m_CurrentSelected; } }
 		public bool alreadySelecting { get { return m_SelectionGuard; } }
 
@@ -86,9 +75,6 @@ namespace UnityEngine.EventSystems
 		public static readonly Action<IPointerDownHandler, BaseEventData> pointerDownHandler = (h, d) => h.OnPointerDown((PointerEventData)d);
 		public static readonly Action<IPointerUpHandler, BaseEventData> pointerUpHandler = (h, d) => h.OnPointerUp((PointerEventData)d);
 		public static readonly Action<IPointerClickHandler, BaseEventData> pointerClickHandler = (h, d) => h.OnPointerClick((PointerEventData)d);
-		public static readonly Action<IBeginDragHandler, BaseEventData> beginDragHandler = (h, d) => h.OnBeginDrag((PointerEventData)d);
-		public static readonly Action<IDragHandler, BaseEventData> dragHandler = (h, d) => h.OnDrag((PointerEventData)d);
-		public static readonly Action<IEndDragHandler, BaseEventData> endDragHandler = (h, d) => h.OnEndDrag((PointerEventData)d);
 		public static readonly Action<ISelectHandler, BaseEventData> selectHandler = (h, d) => h.OnSelect(d);
 		public static readonly Action<IDeselectHandler, BaseEventData> deselectHandler = (h, d) => h.OnDeselect(d);
 

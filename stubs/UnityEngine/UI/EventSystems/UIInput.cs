@@ -18,7 +18,7 @@ namespace UnityEngine.EventSystems
 		}
 
 		// The scene's EventSystem; one is created (as Unity's editor adds one with the first UI) when there is none.
-		public static EventSystem eventSystem
+		static EventSystem eventSystem
 		{
 			get
 			{
@@ -40,11 +40,8 @@ namespace UnityEngine.EventSystems
 			{
 				data = new PointerEventData(system);
 				data.pointerId = pointerId;
-				data.position = position;
 				s_Pointers[pointerId] = data;
 			}
-			data.Reset();
-			data.delta = position - data.position;
 			data.position = position;
 			return data;
 		}
@@ -53,12 +50,6 @@ namespace UnityEngine.EventSystems
 		public static void PointerDown(GameObject target, Vector2 screenPos, int pointerId = 0)
 		{
 			PointerEventData data = Pointer(pointerId, screenPos);
-			data.eligibleForClick = true;
-			data.delta = Vector2.zero;
-			data.dragging = false;
-			data.useDragThreshold = true;
-			data.pressPosition = screenPos;
-
 			GameObject selectHandler = EventDispatch.GetEventHandler<ISelectHandler>(target);
 			if (selectHandler != data.eventSystem.currentSelectedGameObject)
 				data.eventSystem.SetSelectedGameObject(null, data);
@@ -68,63 +59,19 @@ namespace UnityEngine.EventSystems
 			GameObject pressed = EventDispatch.ExecuteHierarchy(target, data, EventDispatch.pointerDownHandler);
 			if (pressed == null)
 				pressed = EventDispatch.GetEventHandler<IPointerClickHandler>(target);
-			float time = Time.unscaledTime;
-			if (pressed == data.lastPress)
-				data.clickCount = time - data.clickTime < 0.3f ? data.clickCount + 1 : 1;
-			else
-				data.clickCount = 1;
 			data.pointerPress = pressed;
-			data.rawPointerPress = target;
-			data.clickTime = time;
-			data.pointerDrag = EventDispatch.GetEventHandler<IDragHandler>(target);
-		}
-
-		// The pointer moves over target (null: over nothing): exit/enter as it changes object; while down, a move past
-		// EventSystem.pixelDragThreshold from the press begins a drag, then every move sends drag.
-		public static void Move(GameObject target, Vector2 screenPos, int pointerId = 0)
-		{
-			PointerEventData data = Pointer(pointerId, screenPos);
-			HandlePointerExitAndEnter(data, target);
-			if (data.pointerDrag == null || !data.IsPointerMoving())
-				return;
-			if (!data.dragging)
-			{
-				float threshold = data.eventSystem.pixelDragThreshold;
-				if (!data.useDragThreshold || (data.pressPosition - data.position).sqrMagnitude >= threshold * threshold)
-				{
-					EventDispatch.Execute(data.pointerDrag, data, EventDispatch.beginDragHandler);
-					data.dragging = true;
-				}
-			}
-			if (data.dragging)
-			{
-				if (data.pointerPress != data.pointerDrag)
-				{
-					EventDispatch.Execute(data.pointerPress, data, EventDispatch.pointerUpHandler);
-					data.eligibleForClick = false;
-					data.pointerPress = null;
-					data.rawPointerPress = null;
-				}
-				EventDispatch.Execute(data.pointerDrag, data, EventDispatch.dragHandler);
-			}
 		}
 
 		// The pointer is released over target: up to the pressed object, click if target's click handler is the pressed
-		// object, end drag if dragging, then exit (a lifted touch leaves everything it was over).
+		// object, then exit (a lifted touch leaves everything it was over).
 		public static void PointerUp(GameObject target, Vector2 screenPos, int pointerId = 0)
 		{
 			PointerEventData data = Pointer(pointerId, screenPos);
 			EventDispatch.Execute(data.pointerPress, data, EventDispatch.pointerUpHandler);
 			GameObject clickHandler = EventDispatch.GetEventHandler<IPointerClickHandler>(target);
-			if (data.pointerPress != null && data.pointerPress == clickHandler && data.eligibleForClick)
+			if (data.pointerPress != null && data.pointerPress == clickHandler)
 				EventDispatch.Execute(data.pointerPress, data, EventDispatch.pointerClickHandler);
-			data.eligibleForClick = false;
 			data.pointerPress = null;
-			data.rawPointerPress = null;
-			if (data.pointerDrag != null && data.dragging)
-				EventDispatch.Execute(data.pointerDrag, data, EventDispatch.endDragHandler);
-			data.dragging = false;
-			data.pointerDrag = null;
 			HandlePointerExitAndEnter(data, null);
 		}
 
@@ -136,16 +83,8 @@ namespace UnityEngine.EventSystems
 			PointerUp(target, position, pointerId);
 		}
 
-		// Press at from, move to to (begin drag and drag once past the threshold), release there (end drag).
-		public static void Drag(GameObject target, Vector2 from, Vector2 to, int pointerId = 0)
-		{
-			PointerDown(target, from, pointerId);
-			Move(target, to, pointerId);
-			PointerUp(target, to, pointerId);
-		}
-
 		// The InputField keys go to: the EventSystem's selected object's, else the one last clicked or activated.
-		public static InputField focusedInputField
+		static InputField focusedInputField
 		{
 			get
 			{
@@ -161,20 +100,27 @@ namespace UnityEngine.EventSystems
 			}
 		}
 
-		// Types text into the focused InputField (activating it first if needed): each character goes in at the caret
-		// (replacing the whole text right after activation, as Unity selects all on focus) and fires onValueChanged;
-		// '\n' submits. False when no InputField can take it.
-		public static bool Type(string text)
+		// The focused InputField, activated if needed; null (with a warning when there is none) if it cannot take keys.
+		static InputField ActivatedInputField(string action)
 		{
 			InputField field = focusedInputField;
 			if (field == null)
 			{
-				Debug.LogWarning("UIInput.Type: no focused InputField.");
-				return false;
+				Debug.LogWarning("UIInput." + action + ": no focused InputField.");
+				return null;
 			}
 			if (!field.isFocused)
 				field.ActivateInputField();
-			if (!field.isFocused)
+			return field.isFocused ? field : null;
+		}
+
+		// Types text into the focused InputField (activating it first if needed): each character goes in at the caret
+		// (replacing the whole text right after activation, as Unity selects all on focus); '\n' submits. False when no
+		// InputField can take it.
+		public static bool Type(string text)
+		{
+			InputField field = ActivatedInputField("Type");
+			if (field == null)
 				return false;
 			foreach (char c in text)
 			{
@@ -193,15 +139,8 @@ namespace UnityEngine.EventSystems
 		// Enter in the focused InputField: it loses focus and fires onEndEdit with its text. False when there is none.
 		public static bool Submit()
 		{
-			InputField field = focusedInputField;
+			InputField field = ActivatedInputField("Submit");
 			if (field == null)
-			{
-				Debug.LogWarning("UIInput.Submit: no focused InputField.");
-				return false;
-			}
-			if (!field.isFocused)
-				field.ActivateInputField();
-			if (!field.isFocused)
 				return false;
 			field.DeactivateInputField();
 			return true;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: UnityEngine.Events (UnityAction delegates, UnityEventBase, UnityEvent and UnityEvent<T0..T3>).
+// Stand-in for the Unity engine: UnityEngine.Events (UnityAction delegates, UnityEventBase, UnityEvent and UnityEvent<T0>).
 using System;
 using System.Collections.Generic;
 
@@ -6,9 +6,6 @@ namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
-	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-	public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
 	// Only runtime listeners (AddListener) exist here; like Unity's, they are not copied by Instantiate.
 	[Serializable]
@@ -27,22 +24,7 @@ namespace UnityEngine.Events
 			snapshot = null;
 		}
 
-		protected void RemoveCall(Delegate call)
-		{
-			if (calls == null || call == null)
-				return;
-			calls.RemoveAll(c => c.Target == call.Target && c.Method == call.Method);
-			snapshot = null;
-		}
-
-		public void RemoveAllListeners()
-		{
-			if (calls != null)
-				calls.Clear();
-			snapshot = null;
-		}
-
-		// Listeners added or removed while invoking take effect at the next Invoke, as in Unity.
+		// Listeners added while invoking take effect at the next Invoke, as in Unity.
 		protected Delegate[] Calls()
 		{
 			if (snapshot == null)
@@ -62,7 +44,6 @@ namespace UnityEngine.Events
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) { AddCall(call); }
-		public void RemoveListener(UnityAction call) { RemoveCall(call); }
 
 		public void Invoke()
 		{
@@ -76,55 +57,12 @@ namespace UnityEngine.Events
 	public class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) { AddCall(call); }
-		public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
 
 		public void Invoke(T0 arg0)
 		{
 			foreach (Delegate d in Calls())
 				if (AllowInvoke(d))
 					((UnityAction<T0>)d)(arg0);
-		}
-	}
-
-	[Serializable]
-	public class UnityEvent<T0, T1> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0, T1> call) { AddCall(call); }
-		public void RemoveListener(UnityAction<T0, T1> call) { RemoveCall(call); }
-
-		public void Invoke(T0 arg0, T1 arg1)
-		{
-			foreach (Delegate d in Calls())
-				if (AllowInvoke(d))
-					((UnityAction<T0, T1>)d)(arg0, arg1);
-		}
-	}
-
-	[Serializable]
-	public class UnityEvent<T0, T1, T2> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0, T1, T2> call) { AddCall(call); }
-		public void RemoveListener(UnityAction<T0, T1, T2> call) { RemoveCall(call); }
-
-		public void Invoke(T0 arg0, T1 arg1, T2 arg2)
-		{
-			foreach (Delegate d in Calls())
-				if (AllowInvoke(d))
-					((UnityAction<T0, T1, T2>)d)(arg0, arg1, arg2);
-		}
-	}
-
-	[Serializable]
-	public class UnityEvent<T0, T1, T2, T3> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0, T1, T2, T3> call) { AddCall(call); }
-		public void RemoveListener(UnityAction<T0, T1, T2, T3> call) { RemoveCall(call); }
-
-		public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3)
-		{
-			foreach (Delegate d in Calls())
-				if (AllowInvoke(d))
-					((UnityAction<T0, T1, T2, T3>)d)(arg0, arg1, arg2, arg3);
 		}
 	}
 }

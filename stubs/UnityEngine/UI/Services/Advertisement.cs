@@ -8,7 +8,6 @@ namespace UnityEngine.Advertisements
 	public class ShowOptions
 	{
 		public Action<ShowResult> resultCallback { get; set; }
-		public string gamerSid { get; set; }
 	}
 
 	public static class Advertisement
@@ -17,19 +16,7 @@ namespace UnityEngine.Advertisements
 		public static bool ready = true;
 		public static ShowResult nextResult = ShowResult.Finished;
 
-		public static bool isSupported { get { return true; } }
-		public static bool isInitialized { get { return true; } }
-		public static bool isShowing { get { return false; } }
-
-		public static void Initialize(string gameId, bool testMode = false)
-		{
-		}
-
-		public static bool IsReady() { return IsReady(null); }
 		public static bool IsReady(string placementId) { return ready; }
-
-		public static void Show() { Show(null, null); }
-		public static void Show(string placementId) { Show(placementId, null); }
 
 		public static void Show(string placementId, ShowOptions showOptions)
 		{
