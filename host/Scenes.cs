@@ -56,6 +56,8 @@ namespace Host
 			Obj("MessengerManager", root.transform).AddComponent<MessengerManager>();
 			Obj("GameplaySettings", root.transform).AddComponent<GameplaySettings>();
 			Obj("InputManager", root.transform).AddComponent<InputManager>();
+			// The UI's EventSystem lives with the persistent UI, so a touch held over a load is released where it was pressed.
+			Obj("EventSystem", root.transform).AddComponent<UnityEngine.EventSystems.EventSystem>();
 			Obj("WorldManager", root.transform).AddComponent<WorldManager>();
 			GameObject audio = Obj("AudioManager", root.transform);
 			audio.AddComponent<AudioManager>();
@@ -89,6 +91,8 @@ namespace Host
 				g.lander = lander;
 				g.mainCamera = main;
 				g.backgroundCamera = background;
+				// The screen fade the loads and the map wait on (no art: its triggers only).
+				g.transition = UIObj("Transition", ui.transform).AddComponent<Animator>();
 				g.cameraModifierUniverseMap = new CameraModifierValue { fieldOfView = 10f, distance = 10000f, trackMode = CameraModifierValue.TrackMode.None, blendTime = 1f, unscaledTime = true };
 				g.sceneInfos = new SceneInfoMap();
 				for (int i = 0; i < names.Length; i++)
@@ -285,11 +289,13 @@ namespace Host
 			ui.adsPanel = Panel("AdsPanel", go.transform, false);
 			ui.gameOverPanel = Panel("GameOverPanel", go.transform, false);
 			ui.mapPanel = Panel("MapPanel", go.transform, true, UIPanel.UISide.Right);
-			foreach (UIPanel p in new[] { ui.tutorialPanel, ui.landerTutorialPanel, ui.satelliteTutorialPanel, ui.satellitePanel, ui.pausePanel, ui.gameOverPanel })
+			foreach (UIPanel p in new[] { ui.tutorialPanel, ui.landerTutorialPanel, ui.satelliteTutorialPanel, ui.satellitePanel, ui.pausePanel })
 			{
 				UIPanel panel = p;
 				Button(p.name.Replace("Panel", "Close"), p.transform, () => panel.Activate(false));
 			}
+			// Game over's button starts the game anew.
+			Button("GameOverClose", ui.gameOverPanel.transform, () => GameManager.Instance.ResetGame());
 			// The pause button's icon sinks and swaps while pressed; the pause panel's sound toggle
 			// swaps its on/off sprites.
 			UIButton pause = Button("PauseButton", ui.inputPanel.transform, () => ui.OpenPanel("Pause"));
@@ -310,7 +316,7 @@ namespace Host
 				a.zoneId = "rewardedVideo";
 				a.onAdsFinished = new UnityAdsButton.AdsFinishedvent();
 				a.onAdsFailed = new UnityAdsButton.AdsFinishedvent();
-				a.onAdsFinished.AddListener(() => { PlayerHealth h = GameManager.Instance.player.GetComponent<PlayerHealth>(); h.health += 20; h.UpdateHealthBar(); });
+				a.onAdsFinished.AddListener(() => GameManager.Instance.player.GetComponent<PlayerHealth>().AddHealth(20));
 				// The reward is reported to analytics.
 				a.onAdsFinished.AddListener(() => AdsManager.Instance.AnalyticsEvent("RewardedVideo"));
 			});

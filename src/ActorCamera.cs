@@ -30,6 +30,7 @@ public class CameraModifierValue {
 		modifierValue.distance = distance;
 		modifierValue.trackOffset = trackOffset;
 		modifierValue.trackVelocity = trackVelocity;
+		modifierValue.trackMode = trackMode;
 		modifierValue.trackTarget = trackTarget;
 		modifierValue.trackTargetOffset = trackTargetOffset;
 		modifierValue.blendTime = blendTime;
@@ -81,6 +82,9 @@ public class CameraModifier {
 			appliedValue.trackVelocity = Mathf.Lerp(appliedValue.trackVelocity, modifierValue.trackVelocity, appliedValue.lerpFactor);
 		}
 
+		if (enabled == true) {
+			appliedValue.trackMode = modifierValue.trackMode;
+		}
 		if (modifierValue.trackTarget != null && enabled == true) {
 			appliedValue.trackTarget = modifierValue.trackTarget; 
 			appliedValue.trackTargetOffset = modifierValue.trackTargetOffset;

@@ -30,6 +30,12 @@ public class PlayerHealth : MonoBehaviour {
 		UIManager.Instance.SetBubbleCount(health);
 	}
 
+	// A reward handed out by the scene, such as a watched ad.
+	public void AddHealth(int amount) {
+		health += amount;
+		UpdateHealthBar();
+	}
+
 	void OnTakeDamage(DamageEvent damageEvent) {
 		// Already dead and waiting for the reload.
 		if (health <= 0)

@@ -83,8 +83,6 @@ public class UIManager : MonoBehaviour {
 		pausePanel.OnHide.AddListener(OnHidePanel);
 		gameOverPanel.OnShow.AddListener(OnShowPanel);
 		gameOverPanel.OnHide.AddListener(OnHidePanel);
-		blockInputPanel.OnShow.AddListener(OnShowPanel);
-		blockInputPanel.OnHide.AddListener(OnHidePanel);
 	}
 
 	void OnEnable() {

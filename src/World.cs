@@ -406,6 +406,7 @@ public class World : MonoBehaviour, IGameSerializable
     public void ComputeGrassland(PrettyPoly.PrettyPolyEdgePoint[] edgePoints)
     {
         grasslandMap.Clear();
+        areaCount = 0;
         // prepare intermediate checker
         var tempMap = new Dictionary<MathHelper.Point, List<PrettyPoly.PrettyPolyEdgePoint>>();
         for (int i = 0; i < edgePoints.Length; i++)

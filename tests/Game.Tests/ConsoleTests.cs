@@ -61,8 +61,10 @@ namespace Game.Tests
 
 			Start.Run("key Escape");
 			Assert.True(Open);
-			Start.Run("key Escape");
+			// Escape cancels a half-typed line: the console hides and nothing runs.
+			Start.Run("typing camera_fov 30", "key Escape");
 			Assert.False(Open);
+			Assert.Equal(15f, Camera.main.fieldOfView);
 			Start.Run("key Escape", "type quit");
 			Assert.True(HostGame.Quit);
 		}

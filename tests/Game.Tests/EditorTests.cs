@@ -102,10 +102,14 @@ namespace Game.Tests
 			Start.Run("key LeftControl+Y");
 			Assert.Contains("sel=[PolygonPoint(-16.0,17.0)] undo=1/0", HostGame.Status());
 			Assert.False(ColliderHas(to));
+			World world = Object.FindObjectOfType<World>();
+			int flowers = world.areaCount;
 			Start.Run("button SubObjectButton");
 			Assert.Contains(" ed=ObjectEditor sel=[Planet(0.0,0.0)] undo=0/0 Planet=16pts collider=1x16 modified=[polygonDatas]", HostGame.Status());
 			Assert.True(ColliderHas(to));
 			Assert.False(ColliderHas(from));
+			// The rebuilt map counts its own flowered cells only.
+			Assert.Equal(flowers, world.areaCount);
 		}
 
 		[Fact]

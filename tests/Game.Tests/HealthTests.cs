@@ -37,7 +37,7 @@ namespace Game.Tests
 			AssertHud(Health.health, 3);
 			for (int i = 0; i < 20 && GameManager.Instance.life == 3; i++)
 				Start.Run("wait 1s");
-			Start.Run("wait 1s");
+			Start.Run("wait 2s");
 			AssertHud(100, 2);
 			Assert.Contains("scene=WorldSystem1 player=(0.0,20.0) Idle", HostGame.Status().Replace("-0.0", "0.0"));
 		}
@@ -69,15 +69,15 @@ namespace Game.Tests
 			AssertHud(100, 4);
 		}
 
-		// A death keeps the lost life when a save exists; dying with no life left opens game over.
+		// A death keeps the lost life when a save exists; dying with no life left opens game over, whose button starts anew.
 		[Fact]
 		public void DeathKeepsTheLostLifeWhenASaveExistsAndTheLastOneOpensGameOver()
 		{
-			Start.Boot();
+			string saves = Start.Boot();
 			GameManager.Instance.SavePlayer();
 			Hit(150);
 			Assert.Equal(0, Health.health);
-			Start.Run("wait 0.5s");
+			Start.Run("wait 1.5s");
 			AssertHud(100, 2);
 			Start.Run("wait 1s");
 			GameManager.Instance.life = 0;
@@ -86,6 +86,9 @@ namespace Game.Tests
 			Assert.Equal(0, Health.health);
 			Assert.Equal(0, GameManager.Instance.life);
 			Assert.Contains("GameOverPanel", HostGame.Status());
+			Start.Run("button GameOverClose", "wait 2s");
+			AssertHud(100, 3);
+			Assert.Empty(System.IO.Directory.GetFiles(saves, "*", System.IO.SearchOption.AllDirectories));
 		}
 	}
 }

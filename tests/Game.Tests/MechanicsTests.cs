@@ -64,7 +64,7 @@ namespace Game.Tests
 			At(255f);
 			Tap(() => Player.state == PlayerControl.State.ExternalControl);
 			Assert.Equal("PathMover", Player.transform.parent.name);
-			Start.Run("wait 3s");
+			Start.Run("wait 4s");
 			Assert.Equal(new[] { "InsidePipe1" }, Scenes.Loaded());
 			Assert.Equal("Cave", Player.transform.parent.name);
 			At(65f);

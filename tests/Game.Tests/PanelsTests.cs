@@ -70,24 +70,24 @@ namespace Game.Tests
 			Assert.Null(HostGame.FindActive("IntroTrigger"));
 		}
 
-		// Each open panel counts once: the first pauses, the last closed resumes (block input too); P toggles the pause.
+		// Each open panel counts once: the first pauses, the last closed resumes; P toggles the pause.
 		[Fact]
 		public void PanelsPauseOnceAndTheLastClosedResumes()
 		{
 			Start.Boot();
 			UIManager ui = UIManager.Instance;
 			ui.OpenPanel("Tutorial");
-			ui.OpenPanel("BlockInput");
+			ui.OpenPanel("Pause");
 			ui.OpenPanel("Tutorial");
 			Start.Run("wait 1s");
 			Assert.Equal(0f, Time.timeScale);
 			ui.ClosePanel(UIManager.UIPanelType.Tutorial);
 			Start.Run("wait 1s");
 			Assert.Equal(0f, Time.timeScale);
-			ui.ClosePanel(UIManager.UIPanelType.BlockInput);
+			ui.ClosePanel(UIManager.UIPanelType.Pause);
 			Start.Run("wait 1s");
 			Assert.Equal(1f, Time.timeScale);
-			Assert.Null(HostGame.FindActive("BlockInputPanel"));
+			Assert.Null(HostGame.FindActive("PausePanel"));
 			Start.Run("key P", "wait 1s");
 			Assert.Equal(0f, Time.timeScale);
 			Start.Run("key P", "wait 1");

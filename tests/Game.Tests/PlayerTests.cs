@@ -25,6 +25,15 @@ namespace Game.Tests
 			return Time.time - t0;
 		}
 
+		// A touch held over a level load is released where it was pressed: the player stops.
+		[Fact]
+		public void ATouchHeldOverALoadIsReleased()
+		{
+			Start.Boot();
+			Start.Run("press left", "wait 0.3s", "key Escape", "type load 1", "key Escape", "wait 2s", "release left", "wait 1s");
+			Assert.Equal(PlayerControl.State.Idle, P.state);
+		}
+
 		// Bodies on the ground keep a small gap to it (the contact offset): running, the feet never sink into the planet,
 		// so the gravity search and the shadow's ray work on every frame, and a jump tap from standing always jumps.
 		[Fact]

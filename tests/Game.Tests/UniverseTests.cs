@@ -63,11 +63,12 @@ namespace Game.Tests
 			Start.Run("drag 640 360 600 360");
 			Assert.True(gm.mainCamera.transform.position.x > x + 50f, "dragging left moves the camera right");
 			Start.Run("wait 2s");
+			Assert.True(gm.mainCamera.transform.position.x > x + 50f, "the pan holds");
 			Start.Run(Click(ws2));
 			Assert.Equal(0, universe.TargetConstellationId);
 			Assert.Equal(1, universe.TargetWorldSystemId);
 			Assert.Equal(new Vector2(12f, 0f), UIManager.Instance.radarPOI.universePosition);
-			Start.Run("button MapButton", "wait 1");
+			Start.Run("button MapButton", "wait 1.2s");
 			Assert.False(gm.isUniverseMapOpen);
 			Assert.Equal(1f, Time.timeScale);
 			Assert.False(universe.constellations[0].gameObject.activeSelf);

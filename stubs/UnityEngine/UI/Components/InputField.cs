@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: InputField (text, focus, onEndEdit); keys come from UIInput.Type/Submit.
+// Stand-in for the Unity engine: InputField (text, focus, onEndEdit); keys come from UIInput.Type/Submit, Escape from Input.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -16,6 +16,7 @@ namespace UnityEngine.UI
 		[NonSerialized] bool m_AllowInput;
 		[NonSerialized] bool m_SelectAll;
 		[NonSerialized] int m_CaretPosition;
+		[NonSerialized] string m_OriginalText = "";
 
 		// The field UIInput types into when the EventSystem has nothing selected.
 		internal static InputField s_LastActivated;
@@ -48,6 +49,7 @@ namespace UnityEngine.UI
 			m_AllowInput = true;
 			m_SelectAll = true;
 			m_CaretPosition = m_Text.Length;
+			m_OriginalText = m_Text;
 			s_LastActivated = this;
 			EventSystem system = EventSystem.current;
 			if (system != null && system.currentSelectedGameObject != gameObject && !system.alreadySelecting)
@@ -65,6 +67,16 @@ namespace UnityEngine.UI
 			{
 				m_CaretPosition = 0;
 				m_OnEndEdit.Invoke(m_Text);
+			}
+		}
+
+		// Escape cancels the edit, as Unity's key handling does: the text goes back to what it was at focus, then the edit ends.
+		void Update()
+		{
+			if (m_AllowInput && Input.GetKeyDown(KeyCode.Escape))
+			{
+				text = m_OriginalText;
+				DeactivateInputField();
 			}
 		}
 
