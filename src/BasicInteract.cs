@@ -27,7 +27,7 @@ public class BasicInteract : MonoBehaviour
 		if(uiManager != null)
 		{
 			// Stays null if UIManager is missing at Awake or the touch area is not a
-			// UITouchInteract. Update relies on it.
+			// UITouchInteract. Update then neither reads nor requests a touch.
 			touchInteract = uiManager.touchArea[(int)UITouchArea.UIControl.Interact] as UITouchInteract;
 		}
 	}
@@ -36,7 +36,7 @@ public class BasicInteract : MonoBehaviour
 	{	
 		bool touchDetected = false;
 
-		if(touchInteract.TouchedUp())
+		if(touchInteract != null && touchInteract.TouchedUp())
 		{
 			if(interactAction == InteractAction.Satellite)
 			{
@@ -70,7 +70,7 @@ public class BasicInteract : MonoBehaviour
 					UIManager.Instance.OpenPanel(UIManager.UIPanelType.Satellite);
 					break;
 				}
-			}else
+			}else if(touchInteract != null)
 			{
 				switch(interactAction)
 				{

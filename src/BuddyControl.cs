@@ -212,8 +212,6 @@ public class BuddyControl : MonoBehaviour, ICharacterControl {
 				} else {
 					gravityDir = localGravityCurrent.transform.TransformVector(localGravityCurrent.gravity);
 					gravity = gravityForce * gravityDir;
-
-					gravity = -Vector3.up * gravityForce;
 				}
 			}
 		}

@@ -485,7 +485,7 @@ public class CameraControl : MonoBehaviour
 		{
 			if(target != player)
 			{
-				if(target != null)
+				if(target != null && player != null)
 				{
 					targetSwitchOffset = target.transform.position + targetOffset + targetSwitchOffset * targetSwitchOffsetFactor - player.transform.position;
 				}

@@ -638,6 +638,7 @@ public class EnemyControl : MonoBehaviour, ICharacterControl
     void UpdatePath(float deltaTime)
     {
         // Defaults to the current position, so swimmers hold still once the path ends.
+        Vector3 lastPathPosition = pathPosition;
         pathPosition = transform.position;
 
         if (targetNode == null || targetNode.Current == null)
@@ -688,7 +689,7 @@ public class EnemyControl : MonoBehaviour, ICharacterControl
                 float movespeed = moveSpeed;
                 // Progress slows as the body lags: at 1 unit behind it moves at half speed, and at
                 // 2 or more units it stops, so the path point never runs away.
-                float distFromPath = Mathf.Min((pathPosition - transform.position).magnitude, 2) / 2;
+                float distFromPath = Mathf.Min((lastPathPosition - transform.position).magnitude, 2) / 2;
                 movespeed *= (1-distFromPath);
 
                 pathPosition = MathHelper.MoveOnBezierCurve(p0, cp0, cp1, p1, ref pathOffset, movespeed * deltaTime);

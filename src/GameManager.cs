@@ -241,7 +241,8 @@ public class GameManager : MonoBehaviour, __Core__.IGameSerializable
     public static int postLoadLevel = -1;
     void Update()
     {        
-    	// Loads a level at most once per request; postLoadLevel is reset to -1 after the load.
+    	// Loads a level at most once per request; postLoadLevel is reset to -1 after the load, or
+    	// at once when it names the level already loaded.
     	if(postLoadLevel != -1 && Application.loadedLevel != postLoadLevel)
     	{	
             isLoadedLevelAdditive = false;
@@ -265,6 +266,10 @@ public class GameManager : MonoBehaviour, __Core__.IGameSerializable
     		{
     			transition.enabled = true;
     		}
+    		postLoadLevel = -1;
+    	}
+    	else
+    	{
     		postLoadLevel = -1;
     	}
         if(Input.GetKeyUp(KeyCode.Escape))

@@ -14,6 +14,8 @@ public class GravityControl : MonoBehaviour
 
 	Vector3 groundPosition = Vector3.zero;
 	Vector3 gravityDir = -Vector3.up;
+	// Physics steps run so far; render frames may pass without one.
+	uint fixedStepCount;
 
 	void Start()
 	{
@@ -30,7 +32,7 @@ public class GravityControl : MonoBehaviour
 
         // Full gravity search runs on roughly one physics step in 30 per object, spread out by
         // instance id, and whenever no area is held yet; other steps reuse the last area found.
-        if(localGravityCurrent != null && (uint)transform.GetInstanceID() % 30 != (uint)Time.frameCount % 30)
+        if(localGravityCurrent != null && (uint)transform.GetInstanceID() % 30 != fixedStepCount++ % 30)
         {
             calcGravity = false;
         }

@@ -37,14 +37,14 @@ public class GravitySwitch: MonoBehaviour, IGameSerializable
         UIManager uim = UIManager.Instance;
         if(uim != null)
         {
-            // Interaction input comes from the interact touch area; Update requires this to be found.
+            // Interaction input comes from the interact touch area; without it Update reads no touch.
             touchInteract = uim.touchArea[(int)UITouchArea.UIControl.Interact] as UITouchInteract;
         }
     }   
 	private void Update()
 	{
         bool touchedUp = false;
-        if(touchInteract.TouchedUp())
+        if(touchInteract != null && touchInteract.TouchedUp())
         {
             bool touchedInteract = touchInteract.TouchActionId ==
 				UITouchAction.TouchActionId.Interact;
@@ -63,7 +63,7 @@ public class GravitySwitch: MonoBehaviour, IGameSerializable
              {
              	ToggleSwitchGravity();
 			 }
-			 else
+			 else if(touchInteract != null)
 			 {
                 touchInteract.RequestAction(UITouchAction.TouchActionId.Interact);
              }

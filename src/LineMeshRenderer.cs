@@ -71,6 +71,7 @@ public class LineMeshRenderer : MonoBehaviour {
 	/// Drops the old mesh instead of clearing it.
 	/// </summary>
 	public void ClearLine(){
+		Destroy(ml);
 		ml = new Mesh();
 	}
 	private List<Vector3> MakeQuad(Vector3 s, Vector3 e, float w){

@@ -62,6 +62,8 @@ public class MarchingSquare {
 	}
 
     public void UpdateMesh(Mesh _mesh, float value) {
+		_vertices.Clear();
+		_triangles.Clear();
 		int gridSize = _grid.Length;
 		for (int i=0; i<gridSize; i++) {
 			var grid = _grid[i];

@@ -156,12 +156,12 @@ public partial class MathHelper {
 	}
 
 	/// <summary>
-	/// Vector2GetAngle returns degrees but Vector2Rotate takes radians, so the clamped value is
-	/// passed on as radians.
+	/// Vector2GetAngle returns degrees but Vector2Rotate takes radians, so the angle is turned into
+	/// radians before it is clamped and passed on.
 	/// </summary>
 	public static Vector2 Vector2RotateTowards(Vector2 v1, Vector2 v2, float radians)
 	{
-		float angle = Vector2GetAngle(v1, v2);
+		float angle = Vector2GetAngle(v1, v2) * Mathf.Deg2Rad;
 		angle = Mathf.Clamp(angle, -radians, radians);
 		return Vector2Rotate(v1, angle);
 	}
@@ -195,9 +195,9 @@ public partial class MathHelper {
 			Vector2 d = s2 - s1;
 			float dot = Vector2.Dot(res - s1, d);
 			
-			// Compares squared values to check that the projection lies between s1 and s2 without
-			// a square root.
-			if (dot >= 0 && dot * dot <= d.sqrMagnitude)
+			// The projection lies between s1 and s2 when the dot is between 0 and the squared length,
+			// so no square root is needed.
+			if (dot >= 0 && dot <= d.sqrMagnitude)
 				return true;
 		}
 		

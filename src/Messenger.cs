@@ -391,9 +391,12 @@ internal static class Messenger
         OnListenerRemoving(events, eventType, handler);
         EventCallback ec = events[eventType];
         // Delegate.Remove drops the last matching occurrence; the cast holds because
-        // OnListenerRemoving rejected any other delegate type.
+        // OnListenerRemoving rejected any other delegate type. A handler that is not there
+        // leaves the callback and the count as they were.
+        Delegate before = ec.callback;
         ec.callback = (Callback)Delegate.Remove(ec.callback, handler);
-        ec.count--;
+        if (ec.callback != before)
+            ec.count--;
         // Must run after the decrement so an entry reaching zero is deleted.
         OnListenerRemoved(events, eventType);
     }
@@ -402,8 +405,10 @@ internal static class Messenger
 	{
         OnListenerRemoving(events, eventType, handler);
         EventCallback ec = events[eventType];
+        Delegate before = ec.callback;
         ec.callback = (CallbackResult<TResult>)Delegate.Remove(ec.callback, handler);
-        ec.count--;
+        if (ec.callback != before)
+            ec.count--;
         OnListenerRemoved(events, eventType);
     }
 
@@ -411,8 +416,10 @@ internal static class Messenger
 	{
         OnListenerRemoving(events, eventType, handler);
         EventCallback ec = events[eventType];
+        Delegate before = ec.callback;
         ec.callback = (Callback<T>)Delegate.Remove(ec.callback, handler);
-        ec.count--;
+        if (ec.callback != before)
+            ec.count--;
         OnListenerRemoved(events, eventType);
     }
 
@@ -420,8 +427,10 @@ internal static class Messenger
 	{
         OnListenerRemoving(events, eventType, handler);
         EventCallback ec = events[eventType];
+        Delegate before = ec.callback;
         ec.callback = (Callback<T, U>)Delegate.Remove(ec.callback, handler);
-        ec.count--;
+        if (ec.callback != before)
+            ec.count--;
         OnListenerRemoved(events, eventType);
     }
 
@@ -429,8 +438,10 @@ internal static class Messenger
 	{
         OnListenerRemoving(events, eventType, handler);
         EventCallback ec = events[eventType];
+        Delegate before = ec.callback;
         ec.callback = (Callback<T, U, V>)Delegate.Remove(ec.callback, handler);
-        ec.count--;
+        if (ec.callback != before)
+            ec.count--;
         OnListenerRemoved(events, eventType);
     }
 

@@ -39,7 +39,7 @@ public class ParticlesAttractor : MonoBehaviour {
 		// into the same frame.
 		if (!worldSpaceParticles)
 		{
-			attractorPos-= pSys.transform.position;
+			attractorPos = pSys.transform.InverseTransformPoint(attractorPos);
 		}
 
 		// Change only the particles that are alive

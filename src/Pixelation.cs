@@ -6,8 +6,8 @@ public class Pixelation : MonoBehaviour
 
     void Start()
     {
-        // The ratio is rounded to a whole number, so 16:9 gives 2.
-        int asratio = Mathf.RoundToInt((float)Screen.width / Screen.height);
+        // The ratio is rounded to a whole number, so 16:9 gives 2; it is at least 1.
+        int asratio = Mathf.Max(1, Mathf.RoundToInt((float)Screen.width / Screen.height));
         renderTexture.width = NearestSuperiorPowerOf2(Mathf.RoundToInt(renderTexture.width * asratio));
         Debug.Log("(Pixelation)(Start)renderTexture.width: " + renderTexture.width);
     }

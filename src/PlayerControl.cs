@@ -540,6 +540,7 @@ public class PlayerControl : MonoBehaviour, ICharacterControl
 
 				    Vector2.Dot(hit0.normal, -gravityDir) > 0.65f)
 				{
+					groundCollider = hit0.collider;
 					hit01Distance = hit0.distance;
 					hit01Normal = hit0.normal;
 					hit01Point = hit0.point;
@@ -909,11 +910,11 @@ public class PlayerControl : MonoBehaviour, ICharacterControl
             {
                 // In water, gravity is partly offset by buoyancy. Holding jump leaves 20% of the
                 // net pull and letting go leaves 70%, so the player rises or sinks.
-                nextExternalForce += 0.2f * gravity;
+                nextExternalForce -= 0.8f * gravity;
             }
             else
             {
-                nextExternalForce += 0.7f * gravity;
+                nextExternalForce -= 0.3f * gravity;
             }
 
             Vector2 xDir = new Vector2(gravityDir.y, -gravityDir.x);

@@ -291,7 +291,12 @@ public class PolygonWorld : MonoBehaviour, ed_IPatchableComponent
 			}
 		}
 		else
+		{
+			// No regions left: nothing is drawn and no edge points remain.
+			mesh.Clear();
+			edges.Clear();
 			success = false;
+		}
 
 		return success;
 	}
@@ -399,8 +404,9 @@ public class PolygonWorld : MonoBehaviour, ed_IPatchableComponent
 	public void UpdateWorld()
 	{
 		UpdatePolygon();
-		UpdatePolygonMesh();
-		UpdateEdgeMesh();
+		// A failed fill leaves its lists half rebuilt, so the rims are not added to them.
+		if (UpdatePolygonMesh())
+			UpdateEdgeMesh();
 		UpdateCollider();
 		PrettyPolyEdgePoint[] edgesArray = edges.ToArray();
 		world.ComputeGrassland(edgesArray);

@@ -125,8 +125,8 @@ public struct PosQuatScale
             result.position = transform.position;
             result.orientation = transform.rotation;
         }
-        // Scale is taken from localScale in both modes.
-        result.scale = transform.localScale;
+        // The world state takes the world scale.
+        result.scale = local ? transform.localScale : transform.lossyScale;
     }
 
     /// <summary>
@@ -151,8 +151,8 @@ public struct PosQuatScale
         // The orientation is inverted first because the position uses it. With p = (1,0,0) and 90
         // degrees about z, the result position is (0,1,0).
         result.orientation = Quaternion.Inverse(posQuatScale.orientation);
-        result.position = -(result.orientation * posQuatScale.position);
-        result.scale = posQuatScale.scale;
+        result.scale = new Vector3(1f / posQuatScale.scale.x, 1f / posQuatScale.scale.y, 1f / posQuatScale.scale.z);
+        result.position = -Vector3.Scale(result.scale, result.orientation * posQuatScale.position);
     }
 
     public static PosQuatScale Multiply(PosQuatScale left, PosQuatScale right)
@@ -169,7 +169,7 @@ public struct PosQuatScale
     {
         // left is applied first, then right. The * operator uses this same order, which is the
         // reverse of Matrix4x4 products, where the right factor applies first.
-        Vector3 temp = right.orientation * left.position;
+        Vector3 temp = right.orientation * Vector3.Scale(right.scale, left.position);
         result.position = temp + right.position;
         result.orientation = right.orientation * left.orientation;
         result.scale.x = left.scale.x * right.scale.x;

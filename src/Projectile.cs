@@ -53,6 +53,7 @@ public class Projectile : MonoBehaviour
 	private			bool		explode;
 	private			DamageEvent	damageEvent = new DamageEvent();
 	private			GameObject	externalControled;
+	private			string		sortingLayerName;
 	
 	private void	Awake()
 	{
@@ -71,7 +72,8 @@ public class Projectile : MonoBehaviour
 			bubblePickup	=	transform.GetComponent<BubblePickup>();
 			bubblePickup.canPickup = false;
 			bubblePickup.pickupDelay = 0.3f;
-			
+			// Kept so Reset can take a bubble that held a target off the UI layer.
+			sortingLayerName = GetComponent<Renderer>().sortingLayerName;
 		}
 
 		// Captured after Inspector values load so Reset restores the designer's count, not the
@@ -483,8 +485,8 @@ public class Projectile : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Returns a pooled projectile to launch state; the collider ids are cleared so the next Launch
-	/// runs a full search.
+	/// Returns a pooled projectile to launch state; the collider ids and the ground are cleared so
+	/// the next Launch runs a full search.
 	/// </summary>
 	public void	Reset()
 	{
@@ -498,9 +500,11 @@ public class Projectile : MonoBehaviour
 		
 		colliderPathId = -1;
 		colliderPointId = -1;
+		groundCollider = null;
 		
 		if(bubblePickup != null)
 		{
+			GetComponent<Renderer>().sortingLayerName = sortingLayerName;
 			bubblePickup.Reset();
 			bubblePickup.canMerge = false;
 			if(projectileType == ProjectileType.Bubble)

@@ -36,6 +36,30 @@ public class SaveManager : MonoBehaviour
 
     private static SaveManager s_Instance;
 
+    /// <summary>
+    /// A save holds only the game's own types and the values, arrays and lists they are made of;
+    /// any other type in a file is refused.
+    /// </summary>
+    class SaveDataBinder : SerializationBinder
+    {
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = Type.GetType(typeName + ", " + assemblyName);
+            if (type == null || !IsSaveType(type))
+                throw new SerializationException("Type not allowed in a save: " + typeName);
+            return type;
+        }
+
+        static bool IsSaveType(Type type)
+        {
+            if (type.IsArray)
+                return IsSaveType(type.GetElementType());
+            if (type.IsGenericType)
+                return type.GetGenericTypeDefinition() == typeof(List<>) && type.GetGenericArguments().All(IsSaveType);
+            return type.Assembly == typeof(SaveData).Assembly || type.IsPrimitive || type == typeof(string);
+        }
+    }
+
     public string SaveDirectoryName
     {
         get { return Application.persistentDataPath + mSaveDirectory; }
@@ -152,10 +176,9 @@ public class SaveManager : MonoBehaviour
             Debug.Log("Loading game from: " + filename);
             try
             {
-                BinaryFormatter formatter = new BinaryFormatter();
-                FileStream file = File.Open(filename, FileMode.Open);
-                mSaveData[saveName] = formatter.Deserialize(file) as SaveData;
-                file.Close();
+                BinaryFormatter formatter = new BinaryFormatter { Binder = new SaveDataBinder() };
+                using (FileStream file = File.Open(filename, FileMode.Open))
+                    mSaveData[saveName] = formatter.Deserialize(file) as SaveData;
                 mSaveData[saveName].OnAfterDeserialize();
                 return true;
             }
@@ -206,10 +229,9 @@ public class SaveManager : MonoBehaviour
             Debug.Log("Loading game from: " + filename);
             try
             {
-                BinaryFormatter formatter = new BinaryFormatter();
-                FileStream file = File.Open(filename, FileMode.Open);
-                mSaveData[saveName] = formatter.Deserialize(file) as SaveData;
-                file.Close();
+                BinaryFormatter formatter = new BinaryFormatter { Binder = new SaveDataBinder() };
+                using (FileStream file = File.Open(filename, FileMode.Open))
+                    mSaveData[saveName] = formatter.Deserialize(file) as SaveData;
                 mSaveData[saveName].OnAfterDeserialize();
                 return true;
             }
@@ -376,7 +398,7 @@ public class SaveManager : MonoBehaviour
     {
         if (index < array.Count)
         {
-            BinaryFormatter formatter = new BinaryFormatter();
+            BinaryFormatter formatter = new BinaryFormatter { Binder = new SaveDataBinder() };
             MemoryStream memoryStream = new MemoryStream(array[index]);
             T data = (T)formatter.Deserialize(memoryStream);
             index++;

@@ -99,7 +99,7 @@ public class SceneController : MonoBehaviour, IGameSerializable
 
             if (lander != null)
             {
-                if (landerAllowed && landerSpawnPoints != null)
+                if (landerAllowed && landerSpawnPoints != null && landerSpawnPoints.Length > 0)
                 {
                     Vector3 pos = landerSpawnPoints[0].position;
                     lander.transform.position = pos;

@@ -215,7 +215,7 @@ public class SerializableDictionary<TKey, TValue> : IDictionary<TKey, TValue>, I
     public Dictionary<TKey, TValue>.Enumerator GetEnumerator()
     {
         if (_dict == null)
-            return default(Dictionary<TKey, TValue>.Enumerator);
+            _dict = new Dictionary<TKey, TValue>();
 
         return _dict.GetEnumerator();
     }

@@ -35,7 +35,7 @@ public class Spline : MonoBehaviour
         // A curve needs at least two nodes.
         if ( nodes == null || nodes.Count < 2 ) return;
 
-        for ( int i = 0; i < nodes.Count; i++ )
+        for ( int i = nodes.Count - 1; i >= 0; i-- )
         {
             if ( nodes[ i ] == null )
             {
@@ -111,7 +111,7 @@ public class Spline : MonoBehaviour
             // Example: 5 nodes give chunks of 0.25; t = 0.6 lands on segment 2 with a local t of
             // 0.4.
             float dist = 1f / ( nodes.Count - 1 );    //how long is any given 'chunk' of the line, in normalized distance?
-            segment = Mathf.FloorToInt( t / dist );   //what segment is 't' on?
+            segment = Mathf.Min( Mathf.FloorToInt( t / dist ), nodes.Count - 2 );   //what segment is 't' on? t = 1 ends the last one
             t -= segment * dist;                      //find out how far along on that particular segment we are by subtracting off the previous lengths
             t /= dist;                                //convert that normalized distance back into a full 0 - 1 range.
         }

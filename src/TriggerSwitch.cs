@@ -21,7 +21,7 @@ public class TriggerSwitch : MonoBehaviour, IGameSerializable {
 
 	void Update () {
 		bool touched = false;
-		if (touchInteract.TouchedUp()) {
+		if (touchInteract != null && touchInteract.TouchedUp()) {
 			bool isInteract = touchInteract.TouchActionId == UITouchAction.TouchActionId.Interact;
 			if (isInteract) {
 				touched = true;
@@ -31,7 +31,7 @@ public class TriggerSwitch : MonoBehaviour, IGameSerializable {
 			if (touched) {
 				ToggleSwitch();
 			}
-			else {
+			else if (touchInteract != null) {
 				touchInteract.RequestAction(UITouchAction.TouchActionId.Interact);
 			}		
 

@@ -245,7 +245,7 @@ public class UniverseManager : MonoBehaviour, IGameSerializable {
 			if (pointOfInterestTuto != null) {
 				// The tutorial marker shows only while in the first system with no other target
 				// chosen.
-				if (currentConstellationId == 0 && currentWorldSystemId == 0 && targetWorldSystemId == 0) {
+				if (currentConstellationId == 0 && currentWorldSystemId == 0 && targetConstellationId == 0 && targetWorldSystemId == 0) {
 					pointOfInterestTuto.gameObject.SetActive(true);
 				} else {
 					pointOfInterestTuto.gameObject.SetActive(false);

@@ -307,8 +307,8 @@ public class Wave : MonoBehaviour
 				// if this point is the first in the row
 				if (i == 0)
 				{
-					// the velocity is made up of the left neigbhour being the last point (and thank god its a loop...)
-					float leftHeightDiff = points[points.Length - 1].position - point.position;
+					// the velocity is made up of the left neigbhour being the last point when the wave loops; an open wave's first point has none
+					float leftHeightDiff = loopWave ? points[points.Length - 1].position - point.position : 0f;
 					leftVel = springStiffness * leftHeightDiff;
 				}
 				else
@@ -321,8 +321,8 @@ public class Wave : MonoBehaviour
 				// if this point is the last in the row
 				if (i == points.Length - 1)
 				{
-					// the velocity is made up of the right neigbhour being the first point (and thank god its a loop...)
-					float rightHeightDiff = points[0].position - point.position;
+					// the velocity is made up of the right neigbhour being the first point when the wave loops; an open wave's last point has none
+					float rightHeightDiff = loopWave ? points[0].position - point.position : 0f;
 					rightVel = springStiffness * rightHeightDiff;
 				}
 				else
@@ -378,8 +378,11 @@ public class Wave : MonoBehaviour
 				// Splash depth scales with vertical speed; a fall at -10 moves the hit point by
 				// -0.9 and its neighbours by -0.6.
 				wavePoints[nearestPoint].position += rb2d.velocity.y*0.09f;
-				wavePoints[(nearestPoint+1) % numPoints].position += rb2d.velocity.y * 0.06f;
-				wavePoints[(nearestPoint+numPoints-1) % numPoints].position += rb2d.velocity.y * 0.06f;
+				// An open wave's end point has one neighbour only.
+				if (loopWave || nearestPoint + 1 < numPoints)
+					wavePoints[(nearestPoint+1) % numPoints].position += rb2d.velocity.y * 0.06f;
+				if (loopWave || nearestPoint > 0)
+					wavePoints[(nearestPoint+numPoints-1) % numPoints].position += rb2d.velocity.y * 0.06f;
 			}
 		}
 	}
@@ -456,8 +459,8 @@ public class Wave : MonoBehaviour
 			coords[2] = coords[2] * radius + center;
 			coords[3] = coords[3] * radius + center;
 
-			// roughly compute the area (should be middle of the two side lengths)
-			colliderArea = (radius * radius);
+			// the area of that square
+			colliderArea = 4f * radius * radius;
 		}
 		
 		if (other is BoxCollider2D)

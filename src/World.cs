@@ -110,9 +110,9 @@ public class World : MonoBehaviour, IGameSerializable
                             colors[index].a = (byte)Mathf.Min(kvp.Value.height * 255f, 255f);
                         }
                     }
-                    // synchronize grassland height to eased flower
+                    // synchronize grassland height to eased flower; this runs on one frame in five
                     if (kvp.Value.height < 1f)
-                        kvp.Value.height += 2f * Time.deltaTime;
+                        kvp.Value.height += 5f * 2f * Time.deltaTime;
                 }
             }
             // Mesh arrays are copies, so the edited colors only show once they are assigned back.
@@ -162,7 +162,7 @@ public class World : MonoBehaviour, IGameSerializable
                         float lerpRatio = 1f - bubbleCount / (spawnCount * 1f);
                         Vector3 bubblePos = area.spawnPosition + bubbleDir * (5f * lerpRatio);
                         area.bubble.transform.localPosition = bubblePos;
-                        area.bubble.GetComponent<Rigidbody2D>().velocity = bubbleDir * 1.5f * (1f - lerpRatio);
+                        area.bubble.GetComponent<Rigidbody2D>().velocity = transform.TransformDirection(bubbleDir) * 1.5f * (1f - lerpRatio);
                         // shorter explode delay
                         bubblePickup.ExplodeOnSpawn(bubblePickup.explodeDelay * (1.5f - lerpRatio));
                         bubbleLastSpawnId = i;

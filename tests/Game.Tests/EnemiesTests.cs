@@ -72,7 +72,7 @@ namespace Game.Tests
 			Assert.InRange(threadMin, 1.9f, 2.1f);
 			Assert.InRange(threadMax, 3.9f, 4.1f);
 			Assert.InRange(angles[fish].Max() - angles[fish].Min(), 12f, 18f);
-			Assert.InRange(angles[jelly].Max() - angles[jelly].Min(), 5f, 10f);
+			Assert.InRange(angles[jelly].Max() - angles[jelly].Min(), 9.5f, 12f);
 			Assert.True(angles[fish].Concat(angles[jelly]).All(a => a > 296f && a < 326f), "the swimmers stay in the pool");
 			List<float> walk = angles[buddy].Select(a => Mathf.DeltaAngle(0f, a)).ToList();
 			Assert.InRange(walk.Max() - walk.Min(), 8f, 13f);

@@ -55,10 +55,13 @@ namespace Game.Tests
 			Assert.Equal(0.5f * 48 * 400f * Mathf.Sin(7.5f * Mathf.Deg2Rad), FillArea(world), 1);
 			Assert.InRange(world.grasslandCount, 50, world.grasslandMap.Count - 1);
 
+			// The caterpillar's bites would keep its cells bare: a bubble thrown from beyond the block at 341° takes it away.
+			Start.Run("press right", "wait 3.9s", "release right", "wait 1.8s", "press right", "press jump", "wait 0.3s", "release jump", "release right", "wait 1.3s", "tap throw", "wait 6s");
+			Assert.Contains(" enemies=[] ", HostGame.Status());
 			int flowered = world.areaCount;
 			var bent = new HashSet<string>();
 			Start.Run("press left");
-			for (int i = 0; i < 60; i++)
+			for (int i = 0; i < 100; i++)
 			{
 				Start.Run("wait 5");
 				foreach (Match m in Regex.Matches(HostGame.Status(), "(\\w+) bent"))
