@@ -71,6 +71,19 @@ namespace Game.Tests
 			Assert.InRange(((Vector2)(Cam.transform.position - Player.position)).magnitude, 0f, 0.5f);
 		}
 
+		// A death while the lander holds the camera, then leaving the lander: the camera goes on without errors.
+		[Fact]
+		public void LeavingTheLanderAfterADeathKeepsTheCameraRunning()
+		{
+			int errors = 0;
+			Start.Boot(null, line => { if (line.Contains("[Exception]")) errors++; });
+			Start.Run("press right", "wait 30", "release right", "wait 10", "press interact", "wait 4", "release interact", "wait 1.5s");
+			Messenger.Broadcast("Death");
+			Start.Run("wait 10", "press interact", "wait 4", "release interact", "wait 1.5s");
+			Assert.Contains(" pilot=- ", HostGame.Status());
+			Assert.Equal(0, errors);
+		}
+
 		[Fact]
 		public void SunLightAndAmbientFollowTheCameraAndSceneryAnimates()
 		{

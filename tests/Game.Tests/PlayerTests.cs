@@ -25,6 +25,18 @@ namespace Game.Tests
 			return Time.time - t0;
 		}
 
+		// Afloat, the water carries most of the player's weight: at rest its centre rides near the surface.
+		[Fact]
+		public void AfloatThePlayerRidesNearTheSurface()
+		{
+			Start.Boot();
+			Start.Place(30f);
+			Start.Run("wait 2s");
+			Assert.Equal(PlayerControl.State.Swim, P.state);
+			float depth = Object.FindObjectsOfType<Wave>().Max(w => w.getWaveDepth(P.transform.position));
+			Assert.True(depth < 0.75f, "depth " + depth);
+		}
+
 		// A touch held over a level load is released where it was pressed: the player stops.
 		[Fact]
 		public void ATouchHeldOverALoadIsReleased()
