@@ -84,6 +84,14 @@ namespace Game.Tests
 			Assert.Equal(0, errors);
 		}
 
+		// On a screen narrower than half its height the pixelated view keeps its texture's own width.
+		[Fact]
+		public void ThePixelatedViewKeepsAWidthOnANarrowScreen()
+		{
+			HostGame.Boot(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests-" + System.Guid.NewGuid().ToString("N")), 300, 720, _ => { });
+			Assert.Equal(256, Object.FindObjectOfType<Pixelation>().renderTexture.width);
+		}
+
 		[Fact]
 		public void SunLightAndAmbientFollowTheCameraAndSceneryAnimates()
 		{

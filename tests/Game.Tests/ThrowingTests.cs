@@ -83,6 +83,26 @@ namespace Game.Tests
 			Assert.Equal(4, handed.Take(4).Distinct().Count(p => p.gameObject.activeSelf));
 		}
 
+		// A bubble back from the pool keeps no ground from its last flight: launched in the gravity column it falls along
+		// the column's pull.
+		[Fact]
+		public void ARelaunchedBubbleFallsAlongItsNewZone()
+		{
+			Start.Boot();
+			ObjectPoolManager pools = ObjectPoolManager.Instance;
+			LocalGravity surface = Object.FindObjectsOfType<LocalGravity>().First(g => g.gravity == Vector3.zero && g.transform.parent.name == "Planet");
+			LocalGravity column = GameObject.Find("GravityColumn").GetComponent<LocalGravity>();
+			var first = (Projectile)pools.Get(typeof(Projectile), false);
+			first.transform.position = new Vector3(0f, 40f, 0f);
+			first.Launch(surface, 0f, null);
+			Assert.True(Within(10f, () => !first.gameObject.activeSelf));
+			Projectile again = Enumerable.Range(0, 4).Select(i => (Projectile)pools.Get(typeof(Projectile), false)).First(p => p == first);
+			again.transform.position = new Vector3(0f, 40f, 0f);
+			again.Launch(column, 0f, null);
+			Start.Run("wait 0.2s");
+			Assert.InRange(Vector2.Angle(again.rigidBody2D.velocity, column.transform.TransformDirection(Vector3.down)), 0f, 5f);
+		}
+
 		// Anything pulled toward a planet's surface (projectiles, enemies, the buddy) follows the nearest point found
 		// from the last one; round the home planet, whose outline runs clockwise, it is the true nearest point.
 		[Fact]
