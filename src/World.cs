@@ -107,7 +107,9 @@ public class World : MonoBehaviour, IGameSerializable
                             // world's block in the shared mesh, so grasslandIndex is added to
                             // reach the real vertex.
                             int index = grasslandIndex + i;
-                            colors[index].a = (byte)Mathf.Min(kvp.Value.height * 255f, 255f);
+                            // Part editing rebuilds the fill alone, so the rim vertices may be gone.
+                            if (index < colors.Length)
+                                colors[index].a = (byte)Mathf.Min(kvp.Value.height * 255f, 255f);
                         }
                     }
                     // synchronize grassland height to eased flower; this runs on one frame in five

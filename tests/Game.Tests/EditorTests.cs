@@ -9,10 +9,14 @@ namespace Game.Tests
 	// The runtime level editor in the edit scene, driven by the host's input lines.
 	public class EditorTests
 	{
+		// Exceptions the engine logged since the editor was opened.
+		static int errors;
+
 		// Boots, loads the edit scene (build index 4) from the console and lets the editor start.
 		static string OpenEditor()
 		{
-			Start.Boot();
+			errors = 0;
+			Start.Boot(null, line => { if (line.Contains("[Exception]")) errors++; });
 			Start.Run("key Escape", "type load 4", "key Escape", "wait 2s");
 			string status = HostGame.Status();
 			Assert.Contains("scene=EditLevel", status);
@@ -110,6 +114,8 @@ namespace Game.Tests
 			Assert.False(ColliderHas(from));
 			// The rebuilt map counts its own flowered cells only.
 			Assert.Equal(flowers, world.areaCount);
+			// While the parts were edited the planet showed its fill alone, and the flowers went on without errors.
+			Assert.Equal(0, errors);
 		}
 
 		[Fact]
