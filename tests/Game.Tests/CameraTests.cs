@@ -88,7 +88,7 @@ namespace Game.Tests
 		[Fact]
 		public void ThePixelatedViewKeepsAWidthOnANarrowScreen()
 		{
-			HostGame.Boot(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests-" + System.Guid.NewGuid().ToString("N")), 300, 720, _ => { });
+			Start.Boot(width: 300, height: 720);
 			Assert.Equal(256, Object.FindObjectOfType<Pixelation>().renderTexture.width);
 		}
 

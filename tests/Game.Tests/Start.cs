@@ -8,10 +8,10 @@ namespace Game.Tests
 	// Starts the game as the host does, with a save folder of its own.
 	public static class Start
 	{
-		public static string Boot(string saves = null, Action<string> log = null)
+		public static string Boot(string saves = null, Action<string> log = null, int width = 1280, int height = 720)
 		{
 			saves = saves ?? Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-			HostGame.Boot(saves, 1280, 720, log ?? (_ => { }));
+			HostGame.Boot(saves, width, height, log ?? (_ => { }));
 			return saves;
 		}
 
