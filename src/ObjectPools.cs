@@ -12,7 +12,7 @@ public class BubblePickupPool : SerializablePool<BubblePickup>
 
 	private BubblePickup Create()
 	{
-		var newInstance = (BubblePickup)Object.Instantiate(prefab);
+		var newInstance = Object.Instantiate(prefab);
 		// Deactivated right away so a pooled instance stays idle until Get activates it.
 		newInstance.gameObject.SetActive(false);
 		newInstance.transform.parent = ObjectPoolManager.Instance.transform;
@@ -60,7 +60,7 @@ public class ProjectilePool : SerializablePool<Projectile>
 
 	private Projectile Create()
 	{
-		var newInstance = (Projectile)Object.Instantiate(prefab);
+		var newInstance = Object.Instantiate(prefab);
 		newInstance.gameObject.SetActive(false);
 		newInstance.transform.parent = ObjectPoolManager.Instance.transform;
 

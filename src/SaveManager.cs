@@ -389,8 +389,7 @@ public class SaveManager : MonoBehaviour
         using (var memoryStream = new MemoryStream())
         {
             formatter.Serialize(memoryStream, data);
-            var serializedData = memoryStream.ToArray();
-            array.Add(serializedData);
+            array.Add(memoryStream.ToArray());
         }
     }
 

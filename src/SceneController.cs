@@ -101,8 +101,7 @@ public class SceneController : MonoBehaviour, IGameSerializable
             {
                 if (landerAllowed && landerSpawnPoints != null && landerSpawnPoints.Length > 0)
                 {
-                    Vector3 pos = landerSpawnPoints[0].position;
-                    lander.transform.position = pos;
+                    lander.transform.position = landerSpawnPoints[0].position;
                     lander.transform.rotation = landerSpawnPoints[0].rotation;
                 }
                 else if (disablePoint != null)
