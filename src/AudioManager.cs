@@ -41,8 +41,8 @@ public class AudioManager : MonoBehaviour {
 	/// <summary>
 	/// Event names of two parts, e.g. MakeEvent("STAR", "COLLECT") gives "STAR_COLLECT".
 	/// </summary>
-	public static string MakeEvent(string a, string b) {
-		return a + "_" + b;
+	public static string MakeEvent(string prefix, string suffix) {
+		return prefix + "_" + suffix;
 	}
 
 	public void LoadEventBank(string bankName) {
