@@ -145,7 +145,7 @@ public class EnemyControl : MonoBehaviour, ICharacterControl
             }
         }
 
-        List<Renderer> renderersTemp = new List<Renderer>(GetComponentsInChildren<Renderer>() as Renderer[]);
+        List<Renderer> renderersTemp = new List<Renderer>(GetComponentsInChildren<Renderer>());
         for (int rt = 0; rt < renderersTemp.Count; )
         {
             if (renderersTemp[rt].sharedMaterial != materials[0]) { renderersTemp.RemoveAt(rt); } else { rt++; }
