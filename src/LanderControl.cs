@@ -225,14 +225,14 @@ public class LanderControl : MonoBehaviour
 
         // A running launch timer while moving against gravity means the lander is rising, so
         // ground-contact rules below are skipped.
-        bool resetThrottle = false;
+        bool throttlePhase = false;
         if (throttleTimer.running && Vector2.Dot(gravityDir, rigidBody2D.velocity) < 0f)
         {
-            resetThrottle = true;
+            throttlePhase = true;
         }
         // On ground, any thruster press starts the launch timer and clears groundCollider so this
         // frame treats the craft as airborne.
-        if (groundCollider && (groundCheckCollider || stickToGround) && !resetThrottle)
+        if (groundCollider && (groundCheckCollider || stickToGround) && !throttlePhase)
         {
             if (inputThrottle)
             {
@@ -879,7 +879,7 @@ public class LanderControl : MonoBehaviour
                 {
                     groundPosition = localGravityInfo.nearestPosition;
 
-                    Vector2 localGravityDefaultCandidateDir = (Vector2)localGravityInfo.nearestPosition - position;
+                    Vector2 localGravityDefaultCandidateDir = localGravityInfo.nearestPosition - position;
 
                     localGravityCandidate = localGravityInfo.localGravity;
                     localGravityCandidateDir = localGravityDefaultCandidateDir;
@@ -979,14 +979,14 @@ public class LanderControl : MonoBehaviour
                     gravity *= finalGravity;
                 }
 
-                float gravityRatio = Vector3.Distance(localGravityDefault.transform.position, transform.position);
-                const float minGravityRatio = 100f;
-                const float maxGravityRatio = 200f;
+                float defaultGravityDistance = Vector3.Distance(localGravityDefault.transform.position, transform.position);
+                const float minGravityDistance = 100f;
+                const float maxGravityDistance = 200f;
                 // Past 100 units from the default zone, gravity fades quadratically to zero at
                 // 200; at 150 it is 0.25 of full.
-                if (gravityRatio > minGravityRatio)
+                if (defaultGravityDistance > minGravityDistance)
                 {
-                    float ratio = 1 - Mathf.Min((gravityRatio - minGravityRatio) / (maxGravityRatio - minGravityRatio), 1);
+                    float ratio = 1 - Mathf.Min((defaultGravityDistance - minGravityDistance) / (maxGravityDistance - minGravityDistance), 1);
                     ratio *= ratio;
                     gravity *= ratio;
                 }
