@@ -918,8 +918,7 @@ public class PlayerControl : MonoBehaviour, ICharacterControl
             }
 
             Vector2 xDir = new Vector2(gravityDir.y, -gravityDir.x);
-            Vector2 velocityNormalized = rigidBody2D.velocity;
-            float velocityWater = -Vector2.Dot(velocityNormalized, xDir);
+            float velocityWater = -Vector2.Dot(rigidBody2D.velocity, xDir);
             float velocityWaterAdd = 0.04f * velocityWater;
             rigidBody2D.velocity = rigidBody2D.velocity + velocityWaterAdd * xDir;
         }
