@@ -170,16 +170,16 @@ public class BuddyControl : MonoBehaviour, ICharacterControl {
 				if (closestRay && farRay) {
 					// do a farther raycast down the right or left side if we are going down a vertical slope
 					float farRaycastRange = 2f;
-					Vector2 leftPerp = gravity.normalized;
+					Vector2 downDir = gravity.normalized;
 					if (facingRight) {
-						Ray2D farRayRight = new Ray2D(transform.position - .3f * transform.up, MathHelper.Vector2GetLeftPerp(leftPerp));
+						Ray2D farRayRight = new Ray2D(transform.position - .3f * transform.up, MathHelper.Vector2GetLeftPerp(downDir));
 						RaycastHit2D hit = PhysicsHelper.Raycast2D(farRayRight.origin, farRayRight.direction, farRaycastRange, defaultTerrainLayerMask);
 						if (hit.collider != null) {
 							farRay = hit;
 						}
 						Debug.DrawRay(farRayRight.origin, farRayRight.direction * farRaycastRange, Color.magenta);
 					} else {
-						Ray2D farRayLeft = new Ray2D(transform.position - .3f * transform.up, MathHelper.Vector2GetRightPerp(leftPerp));
+						Ray2D farRayLeft = new Ray2D(transform.position - .3f * transform.up, MathHelper.Vector2GetRightPerp(downDir));
 						RaycastHit2D hit = PhysicsHelper.Raycast2D(farRayLeft.origin, farRayLeft.direction, farRaycastRange, defaultTerrainLayerMask);
 						if (hit.collider != null) {
 							closestRay = hit;
@@ -429,9 +429,9 @@ public class BuddyControl : MonoBehaviour, ICharacterControl {
 			// disable move control and anim update
 			rigidBody2D.velocity = Vector2.zero;
 			rigidBody2D.isKinematic = true;
-			Collider2D[] columbs = GetComponents<Collider2D>();
-			foreach (Collider2D columb in columbs) {
-				 columb.enabled = false;
+			Collider2D[] colliders = GetComponents<Collider2D>();
+			foreach (Collider2D collider in colliders) {
+				 collider.enabled = false;
 			}
 
 			canUpdate = false;
@@ -465,8 +465,8 @@ public class BuddyControl : MonoBehaviour, ICharacterControl {
 		Destroy(gameObject, 2);
 
 		Collider2D[] colliders = GetComponents<Collider2D>();
-		foreach (Collider2D columb in colliders) {
-			columb.enabled = false;
+		foreach (Collider2D collider in colliders) {
+			collider.enabled = false;
 		}
 	}
 

@@ -45,14 +45,14 @@ public class GravityControl : MonoBehaviour
     	   int priority = -1;
     	   localGravityCurrent = null;
     	   var colliders = Physics2D.OverlapPointAll(transform.position, 1 << LayerMask.NameToLayer("LocalGravity"));
-    	   foreach (var c in colliders)
+    	   foreach (var collider in colliders)
     	   {
-               LocalGravity lc = c.GetComponent<LocalGravity>();
-               if(lc != null)
-               if(lc.priority > priority)
+               LocalGravity localGravity = collider.GetComponent<LocalGravity>();
+               if(localGravity != null)
+               if(localGravity.priority > priority)
                {
-                   localGravityCurrent = lc;
-                   priority = lc.priority;
+                   localGravityCurrent = localGravity;
+                   priority = localGravity.priority;
                }
            }
 
