@@ -40,12 +40,12 @@ public class ParticlesController : MonoBehaviour
 	
 	void OnEnable()
 	{
-		Messenger.AddListener<Vector3>(this.gameObject,"UniverseOffset",(Callback<Vector3>)this.OnUniverseOffset);
+		Messenger.AddListener<Vector3>(this.gameObject,"UniverseOffset",this.OnUniverseOffset);
 	}
 	
 	void OnDisable()
 	{
-		Messenger.RemoveListener<Vector3>(this.gameObject,"UniverseOffset",(Callback<Vector3>)this.OnUniverseOffset);
+		Messenger.RemoveListener<Vector3>(this.gameObject,"UniverseOffset",this.OnUniverseOffset);
 	}
 	
 	void LateUpdate()

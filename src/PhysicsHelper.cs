@@ -207,13 +207,13 @@ public class PhysicsHelper
                 int nextId = (closestIndex + 1) % path.Length;
 
                 // Finally project given position on both segments and find again which of the two projections is the closest to the point
-                Vector2 projectedPoint = MathHelper.Vector3ProjectOnSegment((Vector2)pointInLocalSpace, path[closestIndex], path[prevId]);
-                Vector2 nextProjectedPoint = MathHelper.Vector3ProjectOnSegment((Vector2)pointInLocalSpace, path[closestIndex], path[nextId]);
+                Vector2 projectedPoint = MathHelper.Vector3ProjectOnSegment(pointInLocalSpace, path[closestIndex], path[prevId]);
+                Vector2 nextProjectedPoint = MathHelper.Vector3ProjectOnSegment(pointInLocalSpace, path[closestIndex], path[nextId]);
                 Debug.DrawLine(collider.transform.TransformPoint(path[closestIndex]), collider.transform.TransformPoint(path[prevId]), Color.white);
                 Debug.DrawLine(collider.transform.TransformPoint(path[closestIndex]), collider.transform.TransformPoint(path[nextId]), Color.gray);
 
-                float projectedPointSqrMagnitude = (projectedPoint - (Vector2)pointInLocalSpace).sqrMagnitude;
-                float nextProjectedPointSqrMagnitude = (nextProjectedPoint - (Vector2)pointInLocalSpace).sqrMagnitude;
+                float projectedPointSqrMagnitude = (projectedPoint - pointInLocalSpace).sqrMagnitude;
+                float nextProjectedPointSqrMagnitude = (nextProjectedPoint - pointInLocalSpace).sqrMagnitude;
                 // The nearer of the two edge projections is kept only if it also beats every
                 // earlier path. pointId records the nearest vertex, not the edge.
                 if (projectedPointSqrMagnitude < nextProjectedPointSqrMagnitude && projectedPointSqrMagnitude < nearestSqrDistance)
