@@ -283,8 +283,8 @@ public class CameraControl : MonoBehaviour
 				
 			if(targetRigidBody2D != null)
 			{
-				Vector3 velocity = (Vector3)targetRigidBody2D.velocity * deltaTime * trackSpeed;
-				trackPosition += velocity;
+				Vector3 velocityOffset = (Vector3)targetRigidBody2D.velocity * deltaTime * trackSpeed;
+				trackPosition += velocityOffset;
 			}
 
 			trackPosition += target.position;
@@ -514,7 +514,7 @@ public class CameraControl : MonoBehaviour
 	void AddCameraModifier( CameraModifierValue cameraModifierValue)
 	{
 		// Re-adding the same value moves it to the top instead of stacking a duplicate.
-		cameraModifiers.RemoveAll((CameraModifier obj)=> {return obj.modifierValue == cameraModifierValue;});
+		cameraModifiers.RemoveAll((CameraModifier modifier)=> {return modifier.modifierValue == cameraModifierValue;});
 		cameraModifiers.Add(new CameraModifier(cameraModifierValue));
 	}
 	

@@ -22,8 +22,8 @@ public class ProjectileSpawner : MonoBehaviour
 	{
 		// Destroyed projectiles compare equal to null, so pruning them frees slots under
 		// spawnLimit.
-		spawnedProjectiles.RemoveAll(delegate(GameObject obj){
-			return (obj == null);
+		spawnedProjectiles.RemoveAll(delegate(GameObject spawnedProjectile){
+			return (spawnedProjectile == null);
 		});
 		
 		if(spawnedProjectiles.Count < spawnLimit)
