@@ -138,10 +138,10 @@ public class MarchingSquare {
 	/// </summary>
 	int IndexFunction(float b0, float b1, float b2, float b3, float value){
 		int ret = 0;
-		if(b0 <= value) ret = (int) (ret | 0x1);
-		if(b1 <= value) ret = (int) (ret | 0x2);
-		if(b2 <= value) ret = (int) (ret | 0x4);
-		if(b3 <= value) ret = (int) (ret | 0x8);
+		if(b0 <= value) ret = ret | 0x1;
+		if(b1 <= value) ret = ret | 0x2;
+		if(b2 <= value) ret = ret | 0x4;
+		if(b3 <= value) ret = ret | 0x8;
 		return ret;
 	}
 	
