@@ -46,10 +46,7 @@ public class GravitySwitch: MonoBehaviour, IGameSerializable
         bool touchedUp = false;
         if(touchInteract != null && touchInteract.TouchedUp())
         {
-            bool touchedInteract = touchInteract.TouchActionId ==
-				UITouchAction.TouchActionId.Interact;
-
-			if(touchedInteract)
+			if(touchInteract.TouchActionId == UITouchAction.TouchActionId.Interact)
 			{
 				touchedUp = true;
 			}
@@ -138,9 +135,8 @@ public class GravitySwitch: MonoBehaviour, IGameSerializable
 	}
     public void Deserialize(ref System.Collections.Generic.List<byte[]> data, ref int index)
     {
-    	SerializeStorage serObj = SaveManager.Instance.DeserializeFromArray<SerializeStorage>(ref data, ref index);
-        SerializeStorage ser;
-    	if((ser = serObj) != null)
+    	SerializeStorage ser = SaveManager.Instance.DeserializeFromArray<SerializeStorage>(ref data, ref index);
+    	if(ser != null)
     	{
     		// Restores by toggling, so saved state only applies when it differs from the current
     		// one.

@@ -22,8 +22,7 @@ public class TriggerSwitch : MonoBehaviour, IGameSerializable {
 	void Update () {
 		bool touched = false;
 		if (touchInteract != null && touchInteract.TouchedUp()) {
-			bool isInteract = touchInteract.TouchActionId == UITouchAction.TouchActionId.Interact;
-			if (isInteract) {
+			if (touchInteract.TouchActionId == UITouchAction.TouchActionId.Interact) {
 				touched = true;
 			}
 		}
