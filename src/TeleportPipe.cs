@@ -33,7 +33,7 @@ public class TeleportPipe : MonoBehaviour
     {
         if ( UIManager.Instance != null )
         {
-            touchInteract = UIManager.Instance.touchArea[ 4 ] as UITouchInteract;
+            touchInteract = UIManager.Instance.touchArea[ (int)UITouchArea.UIControl.Interact ] as UITouchInteract;
         }
 
         // pathMover must be assigned; the end of its path drives OnPathEnd.
