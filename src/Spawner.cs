@@ -98,7 +98,7 @@ public class Spawner : MonoBehaviour
                     int enemyIndex = Random.Range(0, prefabs.Length);
 
                     // Instantiate and add the spawned object to the list.
-                    newObject = Instantiate(prefabs[enemyIndex], spawnPosition, transform.rotation) as GameObject;
+                    newObject = Instantiate(prefabs[enemyIndex], spawnPosition, transform.rotation);
                 }
 
                 if (newObject != null)

@@ -94,8 +94,8 @@ public class UniverseManager : MonoBehaviour, IGameSerializable {
 			for (int i = 0; i < constellations.Length; ++i) {
 				Constellation constellation = constellations[i];
 				for (int j = 0; j < constellation.worldSystems.Length; ++j) {
-					Vector2 best = constellation.position + constellation.worldSystems[j].position;
-					Vector2 delta = best - playerPosition;
+					Vector2 systemPosition = constellation.position + constellation.worldSystems[j].position;
+					Vector2 delta = systemPosition - playerPosition;
 					float magnitude = delta.sqrMagnitude;
 
 					if (magnitude < minMagnitude) {
@@ -118,8 +118,8 @@ public class UniverseManager : MonoBehaviour, IGameSerializable {
 					GameManager.Instance.LoadLevelAdditive(newConstellation.worldSystems[currentWorldSystemId].scene);
 					// World objects are shifted by the offset between old and new system,
 					// converted back to world units, so the new system sits at the origin.
-					Vector3 universeOffset2 = (Vector3)(oldPosition - (newConstellation.position + newConstellation.worldSystems[currentWorldSystemId].position));
-					Messenger.Broadcast<Vector3>("UniverseOffset", universeOffset2 / scaleFactor);
+					Vector3 universeOffset = (Vector3)(oldPosition - (newConstellation.position + newConstellation.worldSystems[currentWorldSystemId].position));
+					Messenger.Broadcast<Vector3>("UniverseOffset", universeOffset / scaleFactor);
 
 					// About 40% of system switches spawn a comet.
 					if (Random.Range(0.0f, 1.0f) < 0.4f)
@@ -287,19 +287,19 @@ public class UniverseManager : MonoBehaviour, IGameSerializable {
 	}
 
 	void SpawnComet() {
-		LanderControl player = GameManager.Instance.lander;
+		LanderControl lander = GameManager.Instance.lander;
 		// The comet starts 50 units behind the lander and 30 to 50 units to a random side.
-		Vector3 offset = player.transform.position - player.transform.up * 50.0f;
+		Vector3 spawnPosition = lander.transform.position - lander.transform.up * 50.0f;
 		float side = Random.Range(30.0f, 50.0f);
 		if (Random.Range(0.0f, 1.0f) < 0.5f)
 			side *= -1;
-		offset += player.transform.right * side;
+		spawnPosition += lander.transform.right * side;
 
 		// A fixed z places the comet on a set depth plane.
-		offset.z = 5.0f;
+		spawnPosition.z = 5.0f;
 
-		GameObject comet = (GameObject)Instantiate(cometPrefab);
-		comet.transform.position = offset;
+		GameObject comet = Instantiate(cometPrefab);
+		comet.transform.position = spawnPosition;
 	}
 
 	/// <summary>
