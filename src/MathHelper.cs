@@ -992,11 +992,11 @@ public partial class MathHelper {
 		return position;
 	}
 	
-	public static Vector3 Cube2Sphere(Vector3 sphere)
+	public static Vector3 Cube2Sphere(Vector3 cube)
 	{
-		float x = sphere.x;
-		float y = sphere.y;
-		float z = sphere.z;
+		float x = cube.x;
+		float y = cube.y;
+		float z = cube.z;
 		
 		float x2 = x * x;
 		float y2 = y * y;

@@ -107,10 +107,10 @@ class TreePlant : MonoBehaviour
             BubblePickup bubblePickup = ObjectPoolManager.Instance.bubblePickupPool.objectPool.Get( true );
             bubblePickup.transform.parent = transform;
 
-            Vector3 posRand = maxDist * dirFactor;
+            Vector3 bubblePosition = maxDist * dirFactor;
 
-            posRand += pos;
-            bubblePickup.transform.position = posRand;
+            bubblePosition += pos;
+            bubblePickup.transform.position = bubblePosition;
 
             bubblePickup.body2D.velocity = dirFactor * bubbleSpeed * invPerpFactor;
             bubblePickup.body2D.drag = 0.7f;

@@ -125,12 +125,12 @@ public class World : MonoBehaviour, IGameSerializable
 
     void SpawnBubbles(int spawnCount)
     {
-        int bubbleCount = 0;
+        int spawnedCount = 0;
         int bubbleLastSpawnId = UnityEngine.Random.Range(0, spawnCount);
         int i = bubbleLastSpawnId;
-        // Can place up to spawnCount + 1 bubbles, because the test allows bubbleCount to equal
+        // Can place up to spawnCount + 1 bubbles, because the test allows spawnedCount to equal
         // spawnCount before the last one is added.
-        for (int j = 0; j < bubbleAreas.Count && bubbleCount <= spawnCount; j++)
+        for (int j = 0; j < bubbleAreas.Count && spawnedCount <= spawnCount; j++)
         {
             i = (i + 1) % bubbleAreas.Count;
             BubbleArea area = bubbleAreas[i];
@@ -161,14 +161,14 @@ public class World : MonoBehaviour, IGameSerializable
                         // edge and faster. Example: with spawnCount 6 the first gets ratio 1, so
                         // it sits 5 units out with no speed, and the fourth gets 0.5, so it sits
                         // 2.5 units out at 0.75 speed.
-                        float lerpRatio = 1f - bubbleCount / (spawnCount * 1f);
+                        float lerpRatio = 1f - spawnedCount / (spawnCount * 1f);
                         Vector3 bubblePos = area.spawnPosition + bubbleDir * (5f * lerpRatio);
                         area.bubble.transform.localPosition = bubblePos;
                         area.bubble.GetComponent<Rigidbody2D>().velocity = transform.TransformDirection(bubbleDir) * 1.5f * (1f - lerpRatio);
                         // shorter explode delay
                         bubblePickup.ExplodeOnSpawn(bubblePickup.explodeDelay * (1.5f - lerpRatio));
                         bubbleLastSpawnId = i;
-                        bubbleCount++;
+                        spawnedCount++;
                     }
                 }
             }
@@ -444,11 +444,11 @@ public class World : MonoBehaviour, IGameSerializable
         {
             MeshFilter mf = localGravityArea.GetComponent<MeshFilter>();
             PolygonCollider2D pc2d = localGravityArea.GetComponent<PolygonCollider2D>();
-            PolygonCollider2D world = GetComponent<PolygonCollider2D>();
+            PolygonCollider2D worldCollider = GetComponent<PolygonCollider2D>();
             var path = new List<Vector2>();
-            for (int i = 0; i < world.pathCount; i++)
+            for (int i = 0; i < worldCollider.pathCount; i++)
             {
-                path.AddRange(world.GetPath(i));
+                path.AddRange(worldCollider.GetPath(i));
             }
             // The gravity area is built from the convex hull of every collider path, pushed
             // outward by gravityAreaOffset.
@@ -662,24 +662,24 @@ public class World : MonoBehaviour, IGameSerializable
     /// </summary>
     private int IndexFunction(float b0, float b1, float b2, float b3, float value)
     {
-        int value0 = 0;
+        int patternIndex = 0;
         if (b0 <= value)
         {
-            value0 |= 1;
+            patternIndex |= 1;
         }
         if (b1 <= value)
         {
-            value0 |= 2;
+            patternIndex |= 2;
         }
         if (b2 <= value)
         {
-            value0 |= 4;
+            patternIndex |= 4;
         }
         if (b3 <= value)
         {
-            value0 |= 8;
+            patternIndex |= 8;
         }
-        return value0;
+        return patternIndex;
     }
 
     private void OffsetFill(float[,] area, float testValue, float offsetValue, float newValue)
