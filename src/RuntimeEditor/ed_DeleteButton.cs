@@ -32,7 +32,7 @@ namespace RuntimeEditor
 			editor.OnDeleteSelection(ed_Selection.gameObjects);
 		}
 
-		private void OnSelectionChanged(IEnumerable<GameObject> go)
+		private void OnSelectionChanged(IEnumerable<GameObject> added)
 		{
 			interactable = ed_Selection.activeGameObject != null;
 		}

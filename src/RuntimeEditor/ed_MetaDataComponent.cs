@@ -15,8 +15,7 @@ namespace RuntimeEditor
 
 		public bool UpdateFileId()
         {
-            bool didChange = false;
-            return didChange;
+            return false;
         }
 
 		/// <summary>

@@ -35,7 +35,7 @@ namespace RuntimeEditor
 				ed_InputManager.SetEditor( ed_EditorManager.GetEditor<ed_SubObjectEditor>() );
 		}
 
-		private void OnSelectionChanged(IEnumerable<GameObject> go)
+		private void OnSelectionChanged(IEnumerable<GameObject> added)
 		{
 			if(ed_InputManager.GetCurrentEditor() is ed_SubObjectEditor)
 			{
