@@ -106,11 +106,11 @@ namespace RuntimeEditor
             ed_ComponentDiff.AddDiff(polygonWorld, "polygonDatas", polygonWorld.polygonDatas);
             polygonWorld.UpdateWorld();
 
-            foreach (var dummy in subObjectDummies)
+            foreach (var dummyData in subObjectDummies)
             {
-                Destroy(dummy.dummyAdd);
+                Destroy(dummyData.dummyAdd);
                 // Point handles are only hidden so OnEnableSubObject can reuse them.
-                dummy.dummy.SetActive(false);
+                dummyData.dummy.SetActive(false);
             }
 
             Destroy(lineMeshRenderer);
@@ -137,8 +137,8 @@ namespace RuntimeEditor
         {
             for (int i = 0; i < subObjectDummies.Count; ++i)
             {
-                var dummy = subObjectDummies[i];
-                if (go == dummy.dummyAdd)
+                var dummyData = subObjectDummies[i];
+                if (go == dummyData.dummyAdd)
                 {
                     var subObjectWorlEditor = ed_EditorManager.GetEditor<ed_SubObjectWorldEditor>();
                     var newDummy = ed_Scene.Instantiate(subObjectWorlEditor.polygonPointDummy, go.transform.position, Quaternion.identity);
@@ -146,15 +146,15 @@ namespace RuntimeEditor
                     // Clicking an add handle inserts a new point right after point i of the same
                     // polygon. The undo state is registered before the insert happens.
                     int dummyIndex = i + 1;
-                    int polygonIndex = dummy.polygonIndex;
-                    int pointIndex = dummy.pointIndex + 1;
-                    var subObjectDataArray = new List<int> {
+                    int polygonIndex = dummyData.polygonIndex;
+                    int pointIndex = dummyData.pointIndex + 1;
+                    var subObjectData = new List<int> {
                         dummyIndex, polygonIndex, pointIndex
                     };
                     Undo.RegisterStates(
                         new List<IUndo>{
                             new UndoSelection(),
-                            new UndoSubObjectInstantiate(this, newDummy, subObjectDataArray)
+                            new UndoSubObjectInstantiate(this, newDummy, subObjectData)
                         }, "Create new object");
                     AddPolygonPoint(newDummy, dummyIndex, polygonIndex, pointIndex);
                     ed_Selection.SetSelection(newDummy);
@@ -168,20 +168,20 @@ namespace RuntimeEditor
             // Three ints per deleted object: dummyIndex, polygonIndex, pointIndex. Objects that
             // are not point handles record -1 in all three.
             var subObjectData = new List<int>();
-            foreach (var d in deleted)
+            foreach (var go in deleted)
             {
                 int dummyIndex = -1;
                 int polygonIndex = -1;
                 int pointIndex = -1;
                 for (int i = 0; i < subObjectDummies.Count; ++i)
                 {
-                    var dummy = subObjectDummies[i];
+                    var dummyData = subObjectDummies[i];
 
-                    if (d == dummy.dummy)
+                    if (go == dummyData.dummy)
                     {
                         dummyIndex = i;
-                        polygonIndex = dummy.polygonIndex;
-                        pointIndex = dummy.pointIndex;
+                        polygonIndex = dummyData.polygonIndex;
+                        pointIndex = dummyData.pointIndex;
                         // Each point is removed before the next lookup, so later triples hold
                         // indices taken after earlier removals.
                         RemovePolygonPoint(dummyIndex);
