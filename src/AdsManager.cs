@@ -81,12 +81,11 @@ public class AdsManager : MonoBehaviour {
 	}
 
 	public void AnalyticsEvent(string eventName) {
-		string customEvent = eventName;
 		Dictionary<string, object> data = new Dictionary<string, object>();
 		data.Add( "level", GameManager.Instance.loadedLevel );
 		data.Add( "life", GameManager.Instance.life );
 		data.Add( "bubble", GameManager.Instance.player.GetComponent<PlayerHealth>().health );
-		Analytics.CustomEvent(customEvent, data);
+		Analytics.CustomEvent(eventName, data);
 	}
 
 	public bool IsAdAvailable() {
