@@ -47,7 +47,7 @@ public class GConsoleSettings : MonoBehaviour {
             if (val == 0 || val ==1)
             {
                 // 1 maps to true and 0 to false.
-                GameplaySettings.Instance.globalGravity = val == 1? true: false;
+                GameplaySettings.Instance.globalGravity = val == 1;
                 return "The global_gravity is now " + val;
             }
         }
